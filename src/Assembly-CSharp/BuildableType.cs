@@ -1,0 +1,17 @@
+public enum BuildableType
+{
+    Bad,
+    Floor,
+    Stairs,
+    Wall,
+    Floor_Catcher,
+
+    WallBalustrade,
+    WallWithWindow,
+    Door,
+
+    Pillar,
+    PillarHorizontal,
+
+    Ladder,
+}

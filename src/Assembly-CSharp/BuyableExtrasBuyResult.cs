@@ -1,0 +1,6 @@
+public enum BuyableExtrasBuyResult
+{
+    Ignore = 0,
+    Allow,
+    Disallow
+}

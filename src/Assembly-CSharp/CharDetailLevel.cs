@@ -1,0 +1,5 @@
+enum CharDetailLevel
+{
+    Low,
+    High
+}

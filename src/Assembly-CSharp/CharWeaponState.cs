@@ -1,0 +1,12 @@
+public enum CharWeaponState
+{
+    NoWeapon,
+    Raise,
+    Idle,
+    Aim,
+    Lower,
+    ThrowGrenade,
+    Reload,
+    Melee,
+    MeleeMirrored,
+}

@@ -1,0 +1,14 @@
+public enum CharacterState
+{
+    UnarmedIdle = 0,
+    UnarmedCrouchIdle,
+    UnarmedRunForward,
+    UnarmedCrouchForward,
+    PistolStrafeRight,
+    PistolStrafeLeft,
+    InAir,
+    SprintForward,
+    CrouchStrafeLeft,
+    CrouchStrafeRight,
+    SittingIdle
+}

@@ -1,0 +1,15 @@
+public enum ClothType
+{
+    Bad,
+    BodyTorso,
+    BodyLegs,
+    BodyRest,
+
+    Head,
+
+    Shirt,
+    Pants,
+
+    Legs,
+    Shoes
+}

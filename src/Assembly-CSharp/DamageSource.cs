@@ -1,0 +1,7 @@
+public enum DamageSource
+{
+    Zone,
+    Character,
+    Vehicle,
+    Fall
+}

@@ -1,0 +1,7 @@
+public enum Difficulty
+{
+    Error, // Error must be first!
+    Easy,
+    Medium,
+    Hard,
+}

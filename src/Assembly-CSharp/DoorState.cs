@@ -1,0 +1,9 @@
+using UnityEngine;
+
+enum DoorState
+{
+    Closed,
+    Opening,
+    Open,
+    Closing
+}

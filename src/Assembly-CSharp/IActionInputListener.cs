@@ -1,0 +1,4 @@
+public interface IActionInputListener
+{
+    void OnInputAction(TypeActionInput actionInputType, string actionName, float value);
+}

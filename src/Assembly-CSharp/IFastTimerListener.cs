@@ -1,0 +1,4 @@
+public interface IFastTimerListener
+{
+    void OnFastTimer(int id);
+}

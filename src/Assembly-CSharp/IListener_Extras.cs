@@ -1,0 +1,4 @@
+public interface IListener_Extras
+{
+    BuyableExtrasBuyResult OnExtraBought(BuyableExtras extra);
+}

@@ -1,0 +1,4 @@
+public interface IListener_MainMenu
+{
+    void OnMainMenuContentChanged(IContent newContent);
+}

@@ -1,0 +1,4 @@
+public interface IListener_Settings
+{
+    void OnSettingsChanged(string name);
+}

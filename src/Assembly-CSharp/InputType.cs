@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum InputType
+{
+    None,
+    UnityKey,
+    UnityAxis,
+
+    CustomInput
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class TouchButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
+{
+	public CustomInputCode keyInputCode;
+
+	private bool isDown;
+
+	private PointerEventData downEventData;
+
+	private void UpdateDown()
+	{
+		float num = 1f;
+		if (Input.touchPressureSupported && Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
+		{
+			num = Input.touches[downEventData.pointerId].pressure;
+		}
+		System_InputAction.UpdateCustomInput(keyInputCode, num);
+	}
+
+	private void Update()
+	{
+		if (isDown)
+		{
+			UpdateDown();
+		}
+	}
+
+	private void OnDisable()
+	{
+		System_InputAction.UpdateCustomInput(keyInputCode, 0f);
+	}
+
+	private void OnDestroy()
+	{
+		System_InputAction.UpdateCustomInput(keyInputCode, 0f);
+	}
+
+	public void OnPointerDown(PointerEventData eventData)
+	{
+		isDown = true;
+		downEventData = eventData;
+		UpdateDown();
+	}
+
+	public void OnPointerUp(PointerEventData eventData)
+	{
+		isDown = false;
+		downEventData = null;
+		System_InputAction.UpdateCustomInput(keyInputCode, 0f);
+	}
+
+	public void OnPointerEnter(PointerEventData eventData)
+	{
+	}
+
+	public void OnPointerExit(PointerEventData eventData)
+	{
+	}
+}

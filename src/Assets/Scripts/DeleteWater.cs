@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DeleteWater : MonoBehaviour
+{
+
+    void Start()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Dialog_Credits : MonoBehaviour {
+	public void Close() {
+		this.gameObject.SetActive(false);
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+
+public class UI_GameSummaryListItem : MonoBehaviour
+{
+    public Text nickname;
+    public Text kills;
+    public Text rank;
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class MultiplayerMenuCamera : MonoBehaviour {
+
+    public static MultiplayerMenuCamera Singleton;
+    void Start()
+    {
+        Singleton = this;
+    }
+
+    void Update()
+    {
+    }
+
+}

@@ -1,0 +1,12 @@
+public enum ItemClass
+{
+ Any = 0,
+ Standard,
+ Gun,
+ MeleeWeapon,
+ Throwable,
+ Ammo,
+ Helmet,
+ Vest,
+ Consumable
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public enum WeaponClass
+{
+	WP_Pistol,
+	Rifle,
+	Grenade,
+	Bazooka,
+	RandomWeaponClass,
+	Melee
+}
+
+public enum SlotType
+{
+	Any,
+	Backpack,
+	Head,
+	Chest,
+	Weapon1,
+	Weapon2,
+	Weapon3,
+	Throwable,
+	Consumable,
+	Fists
+}

@@ -1,0 +1,8 @@
+namespace ProceduralToolkit.Examples.UI
+{
+    public enum MazeOutskirtType
+    {
+        None,
+        Simple
+    }
+}
