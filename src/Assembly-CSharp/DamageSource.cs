@@ -3,5 +3,6 @@ public enum DamageSource
     Zone,
     Character,
     Vehicle,
-    Fall
+    Fall,
+    System
 }

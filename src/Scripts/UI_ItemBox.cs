@@ -46,7 +46,7 @@ public class UI_ItemBox : MonoBehaviour
             }
             if (type == UI_ItemBoxType.Inventory)
             {
-                if (inventorySlot == null || itemType == ItemType.Empty)
+                if (inventorySlot == null || itemType == ItemType.None)
                 {
                     txt_num.text = string.Empty;
                     return;
@@ -150,7 +150,7 @@ public class UI_ItemBox : MonoBehaviour
         UpdateNameBasedOnInfo();
         txt_name.text = txt_name.text.ToUpper();
 
-        if (type == UI_ItemBoxType.Inventory && itemType == ItemType.Empty)
+        if (type == UI_ItemBoxType.Inventory && itemType == ItemType.None)
         {
             txt_name.text = "EMPTY";
         }
@@ -167,7 +167,7 @@ public class UI_ItemBox : MonoBehaviour
             img_picture.gameObject.SetActive(false);
             return;
         }
-        if (itemType == ItemType.Empty)
+        if (itemType == ItemType.None)
         {
             img_picture.sprite = null;
             img_picture.gameObject.SetActive(false);
@@ -310,7 +310,7 @@ public class UI_ItemBox : MonoBehaviour
             {
                 return;
             }
-            if (itemType == ItemType.Empty)
+            if (itemType == ItemType.None)
             {
                 return;
             }
@@ -344,7 +344,7 @@ public class UI_ItemBox : MonoBehaviour
         if (type == UI_ItemBoxType.Inventory ||
             type == UI_ItemBoxType.Equipment)
         {
-            if( itemType == ItemType.Empty )
+            if( itemType == ItemType.None )
             {
                 return;
             }
@@ -457,7 +457,7 @@ public class UI_ItemBox : MonoBehaviour
         {
             if (System_UIItems.singleton.ui_inventory.isDragging)
             {
-                if (itemType == ItemType.Empty)
+                if (itemType == ItemType.None)
                 {
                     return;
                 }
@@ -475,7 +475,7 @@ public class UI_ItemBox : MonoBehaviour
         {
             if (System_UIItems.singleton.ui_inventory.isDragging)
             {
-                if (itemType == ItemType.Empty)
+                if (itemType == ItemType.None)
                 {
                     return;
                 }

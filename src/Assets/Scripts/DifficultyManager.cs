@@ -1,10 +1,5 @@
 using UnityEngine;
 
-public enum Difficulty {
-	Hard,
-	Medium,
-	Easy,
-}
 public class DifficultyManager {
 	public static Difficulty difficulty;
 

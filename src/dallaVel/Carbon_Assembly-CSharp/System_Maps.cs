@@ -106,7 +106,7 @@ public class System_Maps : ISystem {
         if(gm == AIGameMode.AllVsPlayer) {
             return "Battle Royale 1 vs All";
         }
-        if( gm == AIGameMode.Battle_Royale ) {
+        if( gm == AIGameMode.Deathmatch ) {
             return "Battle Royale DM";
         }
         if(gm == AIGameMode.DefendBeach) {
@@ -158,7 +158,7 @@ public class System_Maps : ISystem {
         if(gm == AIGameMode.MazeGame) {
             return emptyStrings;
         }
-        if(gm == AIGameMode.Battle_Royale) {
+        if(gm == AIGameMode.Deathmatch) {
             return emptyStrings;
         }
         if(gm == AIGameMode.AllVsPlayer) {
@@ -189,7 +189,7 @@ public class System_Maps : ISystem {
         if(gm == AIGameMode.MazeGame) {
             return enemies;
         }
-        if(gm == AIGameMode.Battle_Royale) {
+        if(gm == AIGameMode.Deathmatch) {
             return enemies;
         }
         if(gm == AIGameMode.AllVsPlayer) {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public enum WeaponClass
 {
-	WP_Pistol,
+	Pistol,
 	Rifle,
 	Grenade,
 	Bazooka,

@@ -230,7 +230,7 @@ public class AIManager : MonoBehaviour {
                     WeaponClass wantedWeaponClass;
                     if(arenaWaveCounter < 2)
                     {
-                        wantedWeaponClass = WeaponClass.WP_Pistol;
+                        wantedWeaponClass = WeaponClass.Pistol;
                     } else if(arenaWaveCounter < 4)
                     {
                         wantedWeaponClass = WeaponClass.Rifle;
@@ -757,7 +757,7 @@ public class AIManager : MonoBehaviour {
 	}
 	
 	public void refreshPlayerCounts(){
-		if(NetGame.state != NetGameState.none) {
+		if(NetGame.state != NetGameState.Offline) {
 			// is refreshed by net!
 			return;
 		}
@@ -895,7 +895,7 @@ public class AIManager : MonoBehaviour {
 			}
 		}
 		
-		if(aiGameMode == AIGameMode.FreeForAllVsPlayer) {
+		if(aiGameMode == AIGameMode.AllVsPlayer) {
 			if(PlayerCharacter.Singleton.ch.isAlive()) {
 				Debug.Log("Character.countAlivesExceptPlayerOrQueen()=" + Character.countAlivesExceptPlayerOrQueen());
 				if(Character.countAlivesExceptPlayerOrQueen() == 0) {

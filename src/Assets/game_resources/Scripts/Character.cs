@@ -653,7 +653,7 @@ public class Character : MonoBehaviour
         }
 
         if (bLocalPlayer) {
-            if (AIManager.aiGameMode == AIGameMode.DeathMatch ||
+            if (AIManager.aiGameMode == AIGameMode.Deathmatch ||
                 AIManager.aiGameMode == AIGameMode.AllVsPlayer ||
                 AIManager.aiGameMode == AIGameMode.DropOutGame ||
                 AIManager.aiGameMode == AIGameMode.TankAttack ||

@@ -16,22 +16,6 @@ public enum MultiplayerConnectionRequestResult
 	Success
 }
 
-public enum NetState
-{
-	Offline,
-	Connecting,
-	Ready,
-	ConnectionFailed
-}
-
-public enum NetGameState
-{
-	Offline,
-	Connecting,
-	Spawning,
-	Playing
-}
-
 public struct ServerInfo
 {
 	public int id;

@@ -149,7 +149,7 @@ public class System_Inventory : ISystem
             return 64;
         }
 
-        if (type == SlotType.None)
+        if (type == SlotType.Any)
         {
             return 100000;
         }
@@ -307,7 +307,7 @@ public class System_Inventory : ISystem
         {
             foreach (SlotType stype in System.Enum.GetValues(typeof(SlotType)))
             {
-                if (stype == SlotType.None) continue;
+                if (stype == SlotType.Any) continue;
                 if (stype == SlotType.Backpack) continue;
 
                 if(System_Inventory.singleton.trySetInventorySlotType(slot, stype))
@@ -407,7 +407,7 @@ public class System_Inventory : ISystem
             return true;
         }
 
-        if (clas == ItemClass.None)
+        if (clas == ItemClass.Any)
         {
             return true;
         }
@@ -442,7 +442,7 @@ public class System_Inventory : ISystem
             return true;
         }
 
-        if (clas == ItemClass.None)
+        if (clas == ItemClass.Any)
         {
             return true;
         }
@@ -457,7 +457,7 @@ public class System_Inventory : ISystem
 
     public bool canInventorySlotTypeContainItemOfClass(SlotType slot, ItemClass clas)
     {
-        if (slot == SlotType.None)
+        if (slot == SlotType.Any)
         {
             return true;
         }

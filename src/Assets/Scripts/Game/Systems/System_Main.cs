@@ -262,7 +262,7 @@ public class System_Main : ISystem
 
 	public static bool IsSinglePlayer()
 	{
-		if (NetGame.state == NetGameState.Local)
+		if (NetGame.state == NetGameState.Offline)
 		{
 			return true;
 		}

@@ -11,7 +11,7 @@ public class MainPlay : MonoBehaviour {
     int doneAirDrops = 0;
 
     private void updateAirdropTimer() {
-        if (NetGame.state != MultiplayerGameState.Offline) {
+        if (NetGame.state != NetGameState.Offline) {
             return;
         }
 
@@ -107,7 +107,7 @@ public class MainPlay : MonoBehaviour {
     void showStartMessage() {
         string text = string.Empty;
 
-        if (AIManager.aiGameMode == AIGameMode.FFA) {
+        if (AIManager.aiGameMode == AIGameMode.Deathmatch) {
             text = "This is Deathmatch - kill everyone!";
         }
         else if (AIManager.aiGameMode == AIGameMode.AllVsPlayer)
@@ -206,7 +206,7 @@ public class MainPlay : MonoBehaviour {
     }
 
     void Update() {
-        if (NetGame.state == MultiplayerGameState.Offline) {
+        if (NetGame.state == NetGameState.Offline) {
             this.updateOfflineGameLogic();
         }
     }

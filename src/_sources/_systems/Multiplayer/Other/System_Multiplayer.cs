@@ -88,12 +88,12 @@ public class System_Multiplayer : ISystem
                 req_waitingForServer.closeTCPClient();
                 req_waitingForServer = null;
             }
-            else if (req_waitingForServer.state == RoomRequestState.Waiting)
+            else if (req_waitingForServer.state == RoomRequestState.Pending)
             {
                 int tsec = (int)gameSearchTime;
                 System_MainMenu.singleton.ui_mainMenu.SetLookingGameText("[" + tsec + "] Searching for game...");
             }
-            else if (req_waitingForServer.state == RoomRequestState.Ready && NetGame.state == NetState.Offline)
+            else if (req_waitingForServer.state == RoomRequestState.Ready && NetGame.state == NetGameState.Offline)
             {
                 if (System_MainMenu.singleton != null && System_MainMenu.singleton.ui_mainMenu != null)
                 {
@@ -183,7 +183,7 @@ class TCPRequestGetRoomsList : ClientTCP
         BinaryReader br = new BinaryReader(ms);
 
         int packet_id = br.ReadByte();
-        if (packet_id == (int)PacketsSC2M.M2C_RoomsList)
+        if (packet_id == (int)M2C.M2C_ServersList)
         {
             // packet length
             br.ReadUInt16();
@@ -231,7 +231,7 @@ class TCPRequestGetRoomsList : ClientTCP
 
         MemoryStream streamCtoS = new MemoryStream();
         BinaryWriter bwCtoS = new BinaryWriter(streamCtoS);
-        bwCtoS.Write((byte)PacketsC2S.C2M_AskRooms);
+        bwCtoS.Write((byte)C2M.C2M_GetServersList);
         bwCtoS.Write((ushort)0); // len of packet
         bwCtoS.Write((int)0); // security id
         BinaryUtils.writeStr(bwCtoS, login);
@@ -263,7 +263,7 @@ class TCPRequestWaitingForServer : ClientTCP
         BinaryReader br = new BinaryReader(ms);
 
         int packet_id = br.ReadByte();
-        if (packet_id == (int)PacketsSC2M.M2C_WaiterGoToServer)
+        if (packet_id == (int)M2C.M2C_WaiterGoToServer)
         {
             // packet length
             br.ReadUInt16();
@@ -292,7 +292,7 @@ class TCPRequestWaitingForServer : ClientTCP
     {
         MemoryStream streamCtoS = new MemoryStream();
         BinaryWriter bwCtoS = new BinaryWriter(streamCtoS);
-        bwCtoS.Write((byte)PacketsC2S.C2M_WaiterMode);
+        bwCtoS.Write((byte)C2M.C2M_RegisterWaiter);
         bwCtoS.Write((ushort)0); // len of packet
         bwCtoS.Write((int)0); // security id
 

@@ -309,7 +309,7 @@ public class System_Characters : ISystem, IListener_Inventory {
         PlayerCharacter.Singleton.onItemDropped(slot.type);
 
         int numDropped = amount;
-        if(NetGame.state != NetGameState.OfflineMode) {
+        if(NetGame.state != NetGameState.Offline) {
             NetGame.Singleton.SendItemSpawn(numDropped, slot.type, dropPos);
         }else {
 

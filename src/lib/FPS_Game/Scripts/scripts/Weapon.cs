@@ -1,16 +1,5 @@
 using UnityEngine;
 
-public enum WeaponClass {
-		Bazooka,
-		SMG,
-		Rifle,
-		Handgun,
-		Shotgun,
-		Melee,
-		Grenade,
-		RandomWeaponClass
-}
-
 public class Weapon : MonoBehaviour {
 	[HideInInspector]
 	public int weaponId;

@@ -266,7 +266,7 @@ public class UI_MainMenu : MonoBehaviour, IListener_Multiplayer {
     public void OnMultiplayerServerConnectionRequestResult(MultiplayerConnectionRequestResult result, ServerInfo server)
     {
         screen_multiplayerConnectingWindow.active = false;
-        if (result == MultiplayerConnectionRequestResult.Ok)
+        if (result == MultiplayerConnectionRequestResult.Success)
         {
             System_LoadScreen.singleton.ShowLoadScreen();
             Scene_Play.requestedMapName = server.map;

@@ -1,0 +1,12 @@
+public enum AITask
+{
+    None,
+    GoToCampSpot,
+    GoToGoalPoint,
+    GoToRandomTarget,
+    ChaseAndAttackEnemy,
+    InspectEnemyPos,
+    InspectSound,
+    HoldPositionForever,
+    FollowTheLeader
+}

@@ -1,0 +1,14 @@
+public enum AIGameMode
+{
+    Deathmatch,
+    AllVsPlayer,
+    TeamDeathMatch,
+    Zombie1vsAll,
+    ZombieTDM,
+    DefendBeach,
+    MazeGame,
+    DropOutGame,
+    TankAttack,
+    Arena,
+    MaxGameModes
+}

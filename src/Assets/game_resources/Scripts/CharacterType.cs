@@ -1,0 +1,5 @@
+public enum CharacterType
+{
+    Knubles,
+    Queen
+}

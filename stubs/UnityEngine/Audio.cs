@@ -1,0 +1,5 @@
+namespace UnityEngine
+{
+    public class AudioClip : Object { }
+    public class AudioSource : Behaviour { }
+}
