@@ -238,7 +238,11 @@ namespace UnityEngine
 
             List<Action> sceneEvents = new List<Action>(pendingSceneEvents);
             pendingSceneEvents.Clear();
-            foreach (Action a in sceneEvents) a();
+            foreach (Action a in sceneEvents)
+            {
+                try { a(); }
+                catch (Exception e) { Debug.LogException(e); } // logged, and the frame goes on, as in the engine
+            }
 
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Add(mb)) SendMessage(mb, "Start");
@@ -289,6 +293,9 @@ namespace UnityEngine
             pendingDestroys.Clear(); pendingSceneEvents.Clear(); invokes.Clear(); coroutines.Clear();
             SceneManagement.SceneManager.Reset();
             Time.Reset();
+            Input.Reset();
+            Cursor.lockState = CursorLockMode.None;
+            Cursor.visible = true;
             Application.persistentDataPath = dataPath;
             PlayerPrefs.Reload();
         }

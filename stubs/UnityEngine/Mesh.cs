@@ -6,12 +6,14 @@ namespace UnityEngine
     public class Mesh : Object
     {
         Vector3[] verts = new Vector3[0];
+        Vector3[] norms = new Vector3[0];
         int[] tris = new int[0];
         readonly List<int[]> submeshes = new List<int[]> { new int[0] };
+        internal MeshFilter owner;
 
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
         public Vector2[] uv = new Vector2[0];
-        public Vector3[] normals { get; private set; } = new Vector3[0];
+        public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
         public int[] triangles
         {
             get { return (int[])tris.Clone(); }
@@ -31,6 +33,19 @@ namespace UnityEngine
         }
         public int[] GetTriangles(int submesh) { return (int[])submeshes[submesh].Clone(); }
 
+        // The box around the vertices, in the mesh's own space.
+        public Bounds bounds
+        {
+            get
+            {
+                if (verts.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
+                Vector3 min = verts[0], max = verts[0];
+                foreach (Vector3 p in verts)
+                    for (int k = 0; k < 3; k++) { min[k] = Mathf.Min(min[k], p[k]); max[k] = Mathf.Max(max[k], p[k]); }
+                return new Bounds((min + max) * 0.5f, max - min);
+            }
+        }
+
         // Vertex normals: the normalised sum of the normals of the triangles that share the vertex.
         public void RecalculateNormals()
         {
@@ -42,7 +57,16 @@ namespace UnityEngine
                 n[tris[i]] += face; n[tris[i + 1]] += face; n[tris[i + 2]] += face;
             }
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            normals = n;
+            norms = n;
+        }
+
+        // The copy that a MeshFilter makes of a shared mesh for its own use.
+        internal Mesh Copy(MeshFilter newOwner)
+        {
+            Mesh m = new Mesh { name = name + " Instance", owner = newOwner, verts = verts, norms = norms, tris = tris, uv = (Vector2[])uv.Clone() };
+            m.submeshes.Clear();
+            m.submeshes.AddRange(submeshes);
+            return m;
         }
     }
 }

@@ -89,6 +89,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag = "Untagged";
         public int layer;
+        public bool isStatic;
         public SceneManagement.Scene scene { get { return sceneOf; } }
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy
@@ -186,6 +187,21 @@ namespace UnityEngine
             return default(T);
         }
 
+        // The engine's plane: 10 by 10 units on x and z, facing up, drawn and with a mesh collider
+        // (here of four vertices where the engine's has 121).
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            Mesh mesh = new Mesh { name = "Plane" };
+            mesh.vertices = new[] { new Vector3(-5f, 0f, -5f), new Vector3(5f, 0f, -5f), new Vector3(-5f, 0f, 5f), new Vector3(5f, 0f, 5f) };
+            mesh.triangles = new[] { 0, 2, 1, 1, 2, 3 };
+            mesh.RecalculateNormals();
+            GameObject go = new GameObject("Plane");
+            go.AddComponent<MeshFilter>().sharedMesh = mesh;
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Default-Material" };
+            go.AddComponent<MeshCollider>().sharedMesh = mesh;
+            return go;
+        }
+
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Engine.AllGameObjects())
@@ -217,6 +233,8 @@ namespace UnityEngine
             return list.ToArray();
         }
     }
+
+    public enum PrimitiveType { Plane = 4 }
 
     public class Component : Object
     {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Time, Debug, Application, PlayerPrefs, Resources and the
+// Stand-in for the Unity engine: Time, Debug, Application, PlayerPrefs, Resources, WWW and the
 // yield instructions of coroutines.
 using System;
 using System.Collections.Generic;
@@ -38,12 +38,16 @@ namespace UnityEngine
         static void Write(string text, string stackTrace, LogType type)
         {
             Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            if (type == LogType.Exception) Console.WriteLine(stackTrace);
             Application.RaiseLog(text, stackTrace, type);
         }
         public static void Log(object message) { Write(message == null ? "Null" : message.ToString(), "", LogType.Log); }
         public static void LogWarning(object message) { Write(message == null ? "Null" : message.ToString(), "", LogType.Warning); }
         public static void LogError(object message) { Write(message == null ? "Null" : message.ToString(), "", LogType.Error); }
         public static void LogException(Exception exception) { Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
+        // Lines drawn in the editor's scene view: nothing is drawn.
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
     public static class Application
@@ -53,11 +57,24 @@ namespace UnityEngine
 
         public static string persistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "PersistentData");
         public static bool isQuitting { get; private set; }
+        // The platform of the host; a test may set another.
+        public static RuntimePlatform platform =
+            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        // The project's player settings are not in the repository: the engine's default version.
+        public static string version = "1.0";
+        // Frames run at the stand-in's fixed rate; the wish is only held.
+        public static int targetFrameRate = -1;
+        public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
+
+        // There is no browser to open.
+        public static void OpenURL(string url) { }
 
         public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
         internal static void RaiseLog(string text, string stackTrace, LogType type) { logCallback?.Invoke(text, stackTrace, type); }
         public static void Quit() { isQuitting = true; Engine.Quit(); }
     }
+
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, tvOS = 31 }
 
     // Prefs are held in memory and written to a plain file under Application.persistentDataPath
     // on each change, so that they survive a restart of the host.
@@ -118,6 +135,22 @@ namespace UnityEngine
 
     public static class Resources
     {
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        // The project's art is not here: a load gives a blank placeholder named after the asset,
+        // the same one for the same path: a Material where the path lies in a Materials folder
+        // (the only kind the scripts load), else a plain Object.
+        public static Object Load(string path)
+        {
+            if (!loaded.TryGetValue(path, out Object o))
+            {
+                o = path.StartsWith("Materials/") || path.Contains("/Materials/") ? new Material((Shader)null) : new Object();
+                o.name = Path.GetFileName(path);
+                loaded[path] = o;
+            }
+            return o;
+        }
+
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
             List<T> list = new List<T>();
@@ -126,6 +159,16 @@ namespace UnityEngine
         }
         // Nothing is cached by the stand-in, so there is nothing to unload.
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+    }
+
+    // There is no network: a request ends at once with an empty body.
+    public class WWW : CustomYieldInstruction
+    {
+        public WWW(string url) { }
+        public bool isDone { get { return true; } }
+        public byte[] bytes { get { return new byte[0]; } }
+        public string text { get { return ""; } }
+        public override bool keepWaiting { get { return false; } }
     }
 
     public class YieldInstruction { }

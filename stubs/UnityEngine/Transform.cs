@@ -26,6 +26,8 @@ namespace UnityEngine
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            // the engine refuses a parent that is the transform itself or one of its children
+            if (p != null && p.IsChildOf(this)) { Debug.LogWarning("Cannot make " + name + " a child of itself."); return; }
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scl = lossyScale;
             if (parentRef != null) parentRef.children.Remove(this);
             parentRef = p;
@@ -47,7 +49,14 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
+        public int GetChildCount() { return children.Count; }
         public int GetSiblingIndex() { return parentRef == null ? 0 : parentRef.children.IndexOf(this); }
+        public void SetSiblingIndex(int index)
+        {
+            if (parentRef == null) return;
+            parentRef.children.Remove(this);
+            parentRef.children.Insert(Mathf.Clamp(index, 0, parentRef.children.Count), this);
+        }
         public void SetAsLastSibling() { if (parentRef != null) { parentRef.children.Remove(this); parentRef.children.Add(this); } }
         public void SetAsFirstSibling() { if (parentRef != null) { parentRef.children.Remove(this); parentRef.children.Insert(0, this); } }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentRef) if (t == p) return true; return false; }

@@ -99,7 +99,7 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 		this.UpdateWeaponHUD(slot);
 	}
 
-	public void UpdatePlayerNum(int alive, int killed, int total, int specs)
+	public void UpdatePlayerNum(int alive, int killed, int total, int specs = 0)
 	{
 		this.txt_playerCountTitle.text = "ALIVE " + alive.ToString() + "\tTOTAL " + total.ToString();
 	}

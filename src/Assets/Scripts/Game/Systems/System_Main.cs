@@ -172,7 +172,7 @@ public class System_Main : ISystem
 		return false;
 	}
 
-	public static void ShowAd(string zone, Action<ShowResult> callback, bool pauseGameDuringAd = true)
+	public static void ShowAd(string zone, Action<ShowResult> callback = null, bool pauseGameDuringAd = true)
 	{
 		if (zone == "video")
 		{
