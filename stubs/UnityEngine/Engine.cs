@@ -62,6 +62,21 @@ namespace UnityEngine
             return m;
         }
 
+        // A message with one argument (OnTriggerEnter(Collider)...) to every live behaviour of the object.
+        internal static void SendMessage(GameObject go, string name, object arg)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || !Live(mb)) continue;
+                MethodInfo m = null;
+                for (Type t = c.GetType(); t != null && m == null; t = t.BaseType)
+                    m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { arg.GetType() }, null);
+                if (m == null) continue;
+                try { m.Invoke(c, new[] { arg }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
+        }
+
         internal static void SendMessage(Component c, string name)
         {
             MethodInfo m = FindMethod(c.GetType(), name);
@@ -248,6 +263,7 @@ namespace UnityEngine
                 if (Live(mb) && started.Add(mb)) SendMessage(mb, "Start");
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) SendMessage(mb, "FixedUpdate");
+            Physics.StepTriggers();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) SendMessage(mb, "Update");
 
@@ -291,6 +307,7 @@ namespace UnityEngine
                 if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
             gameObjects.Clear(); behaviours.Clear(); awoken.Clear(); started.Clear();
             pendingDestroys.Clear(); pendingSceneEvents.Clear(); invokes.Clear(); coroutines.Clear();
+            Physics.ClearTriggers();
             SceneManagement.SceneManager.Reset();
             Time.Reset();
             Input.Reset();

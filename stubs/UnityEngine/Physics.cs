@@ -31,6 +31,10 @@ namespace UnityEngine
         public Vector3 size { get; set; }
         public Vector3 min { get { return center - size * 0.5f; } }
         public Vector3 max { get { return center + size * 0.5f; } }
+        public bool Intersects(Bounds b)
+        {
+            return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
+        }
     }
 
     // The project's layer names live in its settings, which the repo does not hold. Two are pinned by
@@ -64,6 +68,40 @@ namespace UnityEngine
 
     public static class Physics
     {
+        static readonly HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        // Trigger messages, after FixedUpdate: a trigger collider and another collider whose world
+        // boxes overlap, one of them moved by a Rigidbody or a CharacterController, send
+        // OnTriggerEnter(other) to both objects when the overlap begins and OnTriggerExit when it ends.
+        internal static void StepTriggers()
+        {
+            List<Collider> all = new List<Collider>();
+            foreach (Object o in Engine.FindObjects(typeof(Collider), false))
+                if (((Collider)o).enabled && ((Collider)o).WorldBox(out Bounds unused)) all.Add((Collider)o);
+            HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+            foreach (Collider a in all)
+                foreach (Collider b in all)
+                {
+                    if (!a.isTrigger || a == b || (b.isTrigger && b.GetInstanceID() < a.GetInstanceID())) continue;
+                    if (!Moved(a) && !Moved(b)) continue;
+                    a.WorldBox(out Bounds ba); b.WorldBox(out Bounds bb);
+                    if (ba.Intersects(bb)) now.Add(new KeyValuePair<Collider, Collider>(a, b));
+                }
+            foreach (KeyValuePair<Collider, Collider> p in now)
+                if (!touching.Contains(p)) Send(p, "OnTriggerEnter");
+            foreach (KeyValuePair<Collider, Collider> p in new List<KeyValuePair<Collider, Collider>>(touching))
+                if (!now.Contains(p) && p.Key && p.Value) Send(p, "OnTriggerExit");
+            touching.Clear();
+            touching.UnionWith(now);
+        }
+        static bool Moved(Collider c) { return c is CharacterController || c.GetComponentInParent<Rigidbody>() != null; }
+        static void Send(KeyValuePair<Collider, Collider> p, string message)
+        {
+            Engine.SendMessage(p.Key.gameObject, message, p.Value);
+            if (p.Key && p.Value) Engine.SendMessage(p.Value.gameObject, message, p.Key);
+        }
+        internal static void ClearTriggers() { touching.Clear(); }
+
         const int DefaultRaycastLayers = ~(1 << 2);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
@@ -128,6 +166,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
         public Bounds bounds { get { WorldBox(out Bounds b); return b; } }
 
         // The collider's shape as a box in its transform's space; false when it has none.
