@@ -201,14 +201,6 @@ namespace UnityEngine
             Step(s); // runs at once up to its first yield, as in the engine
             return s.handle;
         }
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine handle)
-        {
-            foreach (CoroutineState s in coroutines.FindAll(x => x.owner == owner && (handle == null || x.handle == handle)))
-            {
-                s.handle.done = true;
-                coroutines.Remove(s);
-            }
-        }
 
         static bool Waiting(CoroutineState s)
         {
@@ -318,7 +310,7 @@ namespace UnityEngine
         }
 
         // ---- instantiate ----
-        internal static Object Instantiate(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
+        internal static Object Instantiate(Object original)
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
@@ -332,9 +324,8 @@ namespace UnityEngine
             root.name = source.name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
-            if (parent != null) root.transform.SetParent(parent, false);
-            if (placed) { root.transform.position = position; root.transform.rotation = rotation; }
-            else if (parent == null) { root.transform.localPosition = source.transform.position; root.transform.localRotation = source.transform.rotation; }
+            root.transform.localPosition = source.transform.position;
+            root.transform.localRotation = source.transform.rotation;
             if (root.activeInHierarchy) ActivationChanged(root, true);
             return map[original];
         }

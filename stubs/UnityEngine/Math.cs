@@ -289,7 +289,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int i) { return Math.Abs(i); }
         public static float Min(float a, float b) { return a < b ? a : b; }
@@ -359,6 +358,5 @@ namespace UnityEngine
                 return v;
             }
         }
-        public static void InitState(int seed) { rng = new System.Random(seed); }
     }
 }

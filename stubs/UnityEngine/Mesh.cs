@@ -31,7 +31,6 @@ namespace UnityEngine
             foreach (int[] s in submeshes) all.AddRange(s);
             tris = all.ToArray();
         }
-        public int[] GetTriangles(int submesh) { return (int[])submeshes[submesh].Clone(); }
 
         // The box around the vertices, in the mesh's own space.
         public Bounds bounds

@@ -16,7 +16,6 @@ namespace UnityEngine.SceneManagement
         internal string nameValue;
         public string name { get { return nameValue; } }
         public int handle { get { return handleValue; } }
-        public bool IsValid() { return handleValue != 0; }
     }
 
     public static class SceneManager

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return Engine.FrameSeconds; } }
         public static float realtimeSinceStartup { get; private set; }
         public static float fixedDeltaTime = Engine.FrameSeconds;
         public static float timeScale { get { return timeScaleValue; } set { timeScaleValue = value; } }
@@ -129,8 +128,6 @@ namespace UnityEngine
         {
             return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
         }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
     }
 
     public static class Resources
@@ -191,7 +188,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation = true;
     }
 }
