@@ -46,6 +46,7 @@ public class UI_GoldWindow : MonoBehaviour
     {
         if (iaps.singleton == null)
             return;
+        iaps.singleton.BuyProductID(goldItem.goldPack.ToString());
     }
 
 	public void RequestGoldRewardAd()

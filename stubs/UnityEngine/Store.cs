@@ -1,8 +1,8 @@
 // Stand-in for the game's billing wrapper `iaps` (a Unity IAP "Purchaser"-style MonoBehaviour
 // reached through iaps.singleton) and the store behind it. It answers unpaid: a purchase fails
 // and a restore restores nothing. Only a test's own call, MarkPaid, makes the purchase of that
-// product go through; the wrapper then does what it does on success, System_Main.UnlockFullVer
-// (called by name, as this assembly cannot see the game's).
+// product go through; for the full-version product the wrapper then does what it does on success,
+// System_Main.UnlockFullVer (called by name, as this assembly cannot see the game's).
 // iaps is in the global namespace: three of its callers do not import Store. The namespace Store,
 // which UI_GoldWindow imports and calls nothing from, holds one type so that it exists.
 using System.Collections.Generic;
@@ -11,6 +11,8 @@ using UnityEngine;
 public class iaps : MonoBehaviour
 {
     public static iaps singleton;
+    // the product id the game's unlock buttons buy (UI_MainMenu.UnlockFullVer, UI_PauseMenu "remove_ads")
+    const string FullVersionProduct = "com.example.game.unlock_full_version";
 
     bool initialized;
     readonly HashSet<string> paid = new HashSet<string>();
@@ -28,7 +30,8 @@ public class iaps : MonoBehaviour
             Debug.Log("OnPurchaseFailed: FAIL. Product: '" + productId + "', PurchaseFailureReason: PaymentDeclined");
             return;
         }
-        // ProcessPurchase: the products on sale unlock the full version.
+        // ProcessPurchase: the full-version product unlocks the full version; the wrapper knows no other.
+        if (productId != FullVersionProduct) { Debug.Log("ProcessPurchase: FAIL. Unrecognized product: '" + productId + "'"); return; }
         System.Type.GetType("System_Main, Assembly-CSharp").GetMethod("UnlockFullVer").Invoke(null, null);
     }
 

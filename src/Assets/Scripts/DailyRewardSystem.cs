@@ -29,6 +29,7 @@ public class DailyRewardSystem : MonoBehaviour
     public void ProcessDailyRewards()
     {
         int currentDay = (System_Main.GetLastRewardDayNum() % 5) + 1;
+        TodayDailyRewardItem = null;
 
         foreach (DailyRewardItem item in DailyRewards)
         {

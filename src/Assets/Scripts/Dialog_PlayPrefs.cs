@@ -28,6 +28,7 @@ public class Dialog_PlayPrefs : MonoBehaviour {
 
 	public void UpdateOpponents(float frac) {
 		txt_opponents.text = ((int)(minOpponents+(frac*(maxOpponents-minOpponents)))).ToString();
+		Scene_Play.prefs_singleplayer_opponents_team_a = (int)(minOpponents+(frac*(maxOpponents-minOpponents)));
 	}
 	public void OnDropdownGameModeChanged(int val) {
 		txt_titleTeam.gameObject.SetActive(false);
@@ -117,6 +118,8 @@ public class Dialog_PlayPrefs : MonoBehaviour {
 		Scene_Play.requestedMapName = "Ugandan";
 
         Scene_Play.prefs_singleplayer_gamemode_allow_bazookas = dropdownBazookas.value;
+        Scene_Play.prefs_singleplayer_opponents_team_b = System_Maps.getCountTeamsForGameMode(Scene_Play.prefs_singleplayer_gamemode_id).Count > 1 ? Scene_Play.prefs_singleplayer_opponents_team_a / 2 : 0;
+        Scene_Play.prefs_singleplayer_opponents_team_a -= Scene_Play.prefs_singleplayer_opponents_team_b;
         if (Scene_Play.prefs_singleplayer_gamemode_id == AIGameMode.DefendBeach) {
 			Scene_Play.requestedMapName = "UgandaBeach";
 		}

@@ -77,7 +77,7 @@ public class UI_PauseMenu : MonoBehaviour
         {
             if (iaps.singleton != null)
             {
-                iaps.singleton.BuyProductID("com.pp.bruk.unlock_full_version");
+                iaps.singleton.BuyProductID("com.example.game.unlock_full_version");
             }
             return;
         }

@@ -248,7 +248,7 @@ public class Content_Play : IContent {
             Scene_Play.prefs_singleplayer_opponents_team_a--;
         }
 
-        if (dropdownTeam.options.Count > 0) {
+        if (dropdownTeam.gameObject.activeInHierarchy) {
             Scene_Play.prefs_singleplayer_gamemode_team_id = dropdownTeam.value;
         }
         else {
