@@ -83,7 +83,7 @@ public class NetGame
 			return existingPlayer;
 		}
 		CharacterType spawnType = CharacterType.Knubles;
-		GameObject otherPlayer = CharactersManager.instance.spawnCharacter(spawnType, Vector3.zero);
+		GameObject otherPlayer = CharactersManager.instance.spawnCharacter(spawnType, Vector3.zero, false);
 		NetPlayer np = otherPlayer.AddComponent<NetPlayer>();
 		np.playerID = playerID;
 		np.go = otherPlayer;
@@ -370,7 +370,7 @@ public class NetGame
 					// just like alive count
 					updateAliveNumber(alive, lastTotalPlayers);
 					lastAckedServerEvent = eventIDToRead;
-					System_Characters.Trigger_OnPlayerDeath(damagerName, victimName, wpID);
+					System_Characters.Trigger_OnPlayerDeath(victimName, damagerName, wpID);
 				}
 			} else if ( sEventType == ServerEvent.SE_AlivePlayersCount )
 			{

@@ -12,9 +12,9 @@ public class UI_ServerItem : MonoBehaviour {
         this.serverInfo = info;
         this.title.text = (string.Concat(new object[]
         {
-            info.id,
-            " ",
             info.name,
+            " ",
+            info.map,
             " ",
             info.players,
             " ",

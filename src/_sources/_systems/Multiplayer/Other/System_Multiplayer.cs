@@ -201,7 +201,7 @@ class TCPRequestGetRoomsList : ClientTCP
                 String map = BinaryUtils.readStr(br);
                 int players = br.ReadByte();
                 int maxPlayers = br.ReadByte();
-                int port = br.ReadInt16();
+                int port = br.ReadUInt16();
                 int timeOnMap = 0;
                 int peace = 0;
 
