@@ -28,7 +28,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return downFrame.TryGetValue(key, out int f) && f == Time.frameCount; }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
+        // A finger on the screen holds the left button too, as the engine's mouse simulation with touches does.
+        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button) || button == 0 && touches.Length > 0; }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static float GetAxisRaw(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
 
@@ -49,6 +50,7 @@ namespace UnityEngine
             mousePosition = Vector3.zero;
             mouseScrollDelta = Vector2.zero;
             touches = new Touch[0];
+            GameControllerPlugin.Reset(); // no pad connected
         }
     }
 
@@ -59,7 +61,7 @@ namespace UnityEngine
         Escape = 27,
         Space = 32,
         A = 97, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, N = 110, Q = 113,
-        R = 114, S = 115, U = 117, W = 119, Y = 121,
+        R = 114, S = 115, U = 117, W = 119, X = 120, Y = 121,
         F8 = 289, F9 = 290,
         LeftShift = 304,
         Mouse0 = 323, Mouse1 = 324

@@ -24,17 +24,13 @@ public class AppleGameControllerKit : ISystem
 
 	private static float[] inputValues = new float[Enum.GetValues(typeof(CustomInputCode)).Length];
 
-	[DllImport("__Internal")]
-	private static extern int _GetNumberConnectedGameControllers();
+	private static int _GetNumberConnectedGameControllers() { return GameControllerPlugin.GetNumberConnectedGameControllers(); }
 
-	[DllImport("__Internal")]
-	private static extern float _UpdateInputValues(float[] inputs);
+	private static float _UpdateInputValues(float[] inputs) { return GameControllerPlugin.UpdateInputValues(inputs); }
 
-	[DllImport("__Internal")]
-	private static extern void _SetPlayerIndexLED(int index);
+	private static void _SetPlayerIndexLED(int index) { GameControllerPlugin.SetPlayerIndexLED(index); }
 
-	[DllImport("__Internal")]
-	private static extern float _GetInputValue(int code);
+	private static float _GetInputValue(int code) { return GameControllerPlugin.GetInputValue(code); }
 
 	public override void OnUpdate()
 	{

@@ -318,7 +318,7 @@ public class System_InputAction : ISystem
 				{
 					inputBind.value = Input.GetAxisRaw(inputName);
 				}
-				else
+				else if (inputType == InputType.CustomInput)
 				{
 					inputBind.value = customInputs[inputBind.fastInputCode];
 				}

@@ -297,7 +297,7 @@ public class System_InputController : ISystem, IActionInputListener, IListener_S
 		System_InputAction.singleton.AddBind(inputAction13, "key", "F", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction13, "touch_button", "Touch_buttonUseConsumable", InputType.CustomInput);
 		InputAction inputAction14 = System_InputAction.singleton.RegisterAction("ExitVehicle");
-		System_InputAction.singleton.AddBind(inputAction14, "key", "G", InputType.UnityKey);
+		System_InputAction.singleton.AddBind(inputAction14, "key", "X", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction14, "touch_button", "Touch_buttonExitVehicle", InputType.CustomInput);
 		InputAction inputAction15 = System_InputAction.singleton.RegisterAction("OpenExtras");
 		System_InputAction.singleton.AddBind(inputAction15, "key", "H", InputType.UnityKey);

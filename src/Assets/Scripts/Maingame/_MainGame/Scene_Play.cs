@@ -32,6 +32,7 @@ public class Scene_Play : MonoBehaviour
         Core.LoadSystem(typeof(System_UIItems));
         Core.LoadSystem(typeof(System_Inventory));
         Core.LoadSystem(typeof(System_InputController));
+        Core.LoadSystem(typeof(AppleGameControllerKit));
         Core.LoadSystem(typeof(System_HUD));
         Core.LoadSystem(typeof(System_Interaction));
         Core.LoadSystem(typeof(System_PauseMenu));
