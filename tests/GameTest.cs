@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
         Engine.Reset(dataPath);
         Core.UnloadAllSystems();
         Core.Stop();
+        System_Inventory.eventHandlers.Clear(); // a static list of the game's, empty in a new process
         Application.RegisterLogCallback((text, stack, type) => log.Add(text));
     }
 
