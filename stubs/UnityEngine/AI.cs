@@ -43,6 +43,8 @@ namespace UnityEngine.AI
 
     // Each frame an enabled agent with a path, not stopped, goes straight toward its destination at its
     // speed until it is within its stopping distance. It does not turn: its rotation is left to the code.
+    // It keeps to the level where it was placed: a destination counts at the agent's own height (the
+    // point of the mesh below or above it), so an agent walks and never climbs into the air.
     // Stop() stops it for good, as in the engine (Resume is not called by the scripts).
     public class NavMeshAgent : Behaviour
     {
@@ -59,7 +61,7 @@ namespace UnityEngine.AI
 
         public bool SetDestination(Vector3 target)
         {
-            destination = target;
+            destination = new Vector3(target.x, transform.position.y, target.z);
             hasPath = true;
             return true;
         }

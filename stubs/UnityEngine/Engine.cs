@@ -255,6 +255,7 @@ namespace UnityEngine
                 if (Live(mb) && started.Add(mb)) SendMessage(mb, "Start");
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) SendMessage(mb, "FixedUpdate");
+            Rigidbody.StepGravity();
             Physics.StepTriggers();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) SendMessage(mb, "Update");
@@ -312,6 +313,7 @@ namespace UnityEngine
         // ---- instantiate ----
         internal static Object Instantiate(Object original)
         {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
@@ -379,24 +381,33 @@ namespace UnityEngine
             if (from is Behaviour fb) ((Behaviour)to).SetEnabledSilently(fb.enabled);
         }
 
-        static object CopyValue(object v, Dictionary<Object, Object> map)
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth = 0)
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
             if (v is Array arr)
             {
                 Array copy = (Array)arr.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map), i);
+                for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth), i);
                 return copy;
             }
             Type type = v.GetType();
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 IList list = (IList)Activator.CreateInstance(type);
-                foreach (object e in (IList)v) list.Add(CopyValue(e, map));
+                foreach (object e in (IList)v) list.Add(CopyValue(e, map, depth));
                 return list;
             }
-            if (type.IsClass && type.IsSerializable && !(v is string) && !(v is Delegate)) return CloneShallow(v);
+            if (type.IsClass && type.IsSerializable && !(v is string) && !(v is Delegate))
+            {
+                // a serialized class is copied field by field, its references into the hierarchy
+                // pointing to the copies; as the engine's serializer, no deeper than 10 levels
+                object c = CloneShallow(v);
+                if (depth < 10)
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (!f.IsInitOnly) f.SetValue(c, CopyValue(f.GetValue(v), map, depth + 1));
+                return c;
+            }
             return v;
         }
 

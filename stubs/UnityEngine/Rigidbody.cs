@@ -1,6 +1,10 @@
 // Stand-in for the Unity engine: rigid bodies, joints and wheel colliders. They hold what is set;
-// nothing is simulated: no body falls, moves or turns by itself, forces and torques are not applied,
-// velocity is what was last set, joints never break and wheels touch no ground.
+// the one simulation is the plainest gravity (see StepGravity): a body falls straight down until it
+// rests on a collider. Nothing else is simulated: no body moves sideways or turns by itself, forces
+// and torques are not applied, joints never break and wheels touch no ground.
+using System;
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum ForceMode { VelocityChange = 2, Acceleration = 5 }
@@ -25,6 +29,51 @@ namespace UnityEngine
         public void AddForceAtPosition(Vector3 force, Vector3 position) { }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { }
         public void AddTorque(Vector3 torque, ForceMode mode) { }
+
+        // Gravity, after FixedUpdate: a body that is not kinematic falls straight down, its vertical
+        // speed growing by 9.81 m/s² and slowed by its drag as in the engine (v *= 1 - drag·dt), until
+        // the box of its colliders (its position when it has none) comes down on a solid collider
+        // below it (its own hierarchy and triggers left out); there it rests with no vertical speed.
+        // A body whose box already overlaps a solid across its bottom rests as well (one only touching
+        // it from above, as a character standing on it, does not hold it up). Sideways velocity is held as set.
+        internal static void StepGravity()
+        {
+            float dt = Time.deltaTime;
+            List<Rigidbody> bodies = new List<Rigidbody>();
+            foreach (Object o in Engine.FindObjects(typeof(Rigidbody), false))
+                if (!((Rigidbody)o).isKinematic) bodies.Add((Rigidbody)o);
+            if (dt <= 0f || bodies.Count == 0) return;
+            List<Bounds> solids = new List<Bounds>();
+            List<Transform> owners = new List<Transform>();
+            foreach (Object o in Engine.FindObjects(typeof(Collider), false))
+                if (((Collider)o).enabled && !((Collider)o).isTrigger && ((Collider)o).WorldBox(out Bounds b)) { solids.Add(b); owners.Add(((Collider)o).transform); }
+            foreach (Rigidbody rb in bodies)
+            {
+                Transform t = rb.transform;
+                Vector3 min = t.position, max = t.position;
+                bool any = false;
+                foreach (Collider c in rb.GetComponentsInChildren<Collider>())
+                    if (c.enabled && !c.isTrigger && c.WorldBox(out Bounds b))
+                    {
+                        if (!any) { min = b.min; max = b.max; any = true; }
+                        min = new Vector3(Math.Min(min.x, b.min.x), Math.Min(min.y, b.min.y), Math.Min(min.z, b.min.z));
+                        max = new Vector3(Math.Max(max.x, b.max.x), Math.Max(max.y, b.max.y), Math.Max(max.z, b.max.z));
+                    }
+                float rest = float.PositiveInfinity;
+                for (int i = 0; i < solids.Count; i++)
+                {
+                    Bounds b = solids[i];
+                    if (owners[i].IsChildOf(t) || b.max.x < min.x || b.min.x > max.x || b.max.z < min.z || b.min.z > max.z) continue;
+                    if (b.max.y >= min.y && b.min.y <= min.y) rest = 0f;
+                    else if (b.max.y < min.y) rest = Math.Min(rest, min.y - b.max.y);
+                }
+                Vector3 v = rb.velocity;
+                float vy = (v.y - 9.81f * dt) * Math.Max(0f, 1f - rb.drag * dt);
+                if (vy <= 0f && rest <= -vy * dt) { t.position += Vector3.down * rest; vy = 0f; }
+                else t.position += Vector3.up * (vy * dt);
+                rb.velocity = new Vector3(v.x, vy, v.z);
+            }
+        }
     }
 
     public enum JointProjectionMode { PositionAndRotation = 1 }

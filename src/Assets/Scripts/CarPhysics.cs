@@ -44,7 +44,7 @@ public class VehiclePhysics : MonoBehaviour
 			return;
 
 		chain_left = transform.FindDeepChild("left_chain");
-		chain_right = transform.FindDeepChild("right_chai");
+		chain_right = transform.FindDeepChild("right_chain");
 		bIsTank = handlingData.handlingName == "Tank";
 
 		rb.drag = handlingData.drag - 1;
@@ -324,6 +324,7 @@ public class VehiclePhysics : MonoBehaviour
 
 		if(pedalBrake > 0 || controlHandbrake > 0)
 		{
+			wheel.collider.motorTorque = 0;
 		}
 		else
 		wheel.collider.motorTorque = currentAccelPower * power * pedalThrottle;

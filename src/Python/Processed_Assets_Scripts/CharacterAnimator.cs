@@ -104,7 +104,7 @@ public class CharacterAnimator : MonoBehaviour {
 			return CharacterTorsoState.MeleePunchMirrored;
 		
 	 
-		if(ch.wpState == CharWeaponState.Idle || this.ch.hasMeleeWeapon())
+		if(ch.wpState == CharWeaponState.NoWeapon || this.ch.hasMeleeWeapon())
 		{
 			if(Math.Abs(ci.sideMove) < 0.1f && Math.Abs(ci.forwardMove) < 0.1f)
 				return CharacterTorsoState.Unarmed;

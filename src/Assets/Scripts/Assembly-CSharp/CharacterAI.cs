@@ -586,6 +586,7 @@ public class CharacterAI : MonoBehaviour
 		this.updateLookInterval();
 		this.checkForEnemyDeath();
 		this.aimAndShootEnemy();
+		this.lastDistToTarget = Vector3.Distance(base.transform.position, this.target_campSpot.transform.position);
 		if (this.enemy != null)
 		{
 			if (this.lastDistToEnemy < 10f)

@@ -166,7 +166,7 @@ public class AIManager : MonoBehaviour {
 	
 	private void removeZoneIfPresent() {
 		if(System_GameZone.gameZone != null) {
-			GameObject.Destroy(System_GameZone.gameZone);
+			GameObject.Destroy(System_GameZone.gameZone.gameObject);
 			System_GameZone.gameZone = null;
 		}
 	}
@@ -322,6 +322,7 @@ public class AIManager : MonoBehaviour {
 	
 	public void setupAIGame() {
 		playerTeam = AITeam.None;
+		winningTeam = AITeam.None;
 
 		// modify opponent counts if needed
 		DifficultyManager.difficulty = (Difficulty)Scene_Play.prefs_singleplayer_difficulity;

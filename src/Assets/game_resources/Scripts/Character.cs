@@ -268,6 +268,7 @@ public class Character : MonoBehaviour
      */
 
     public void enableParachute() {
+        if (this.parachute != null) return;
         GameObject ng = CharactersManager.instance.instantiateChute();
         if (ng == null) return;
         ng.transform.SetParent(this.transform, false);
@@ -297,6 +298,7 @@ public class Character : MonoBehaviour
 
         setupHealth(maxHealth);
         curSprintTime = maxSprintTime;
+        moveDirection = Vector3.zero;
 
         wpState = CharWeaponState.NoWeapon;
         if (curWeapon != null) {
@@ -362,7 +364,7 @@ public class Character : MonoBehaviour
         }
 
         setupSkinForTeamIfRequired();
-        enableParachute();
+        if (bLocalPlayer) enableParachute();
         onHealthChange();
         
         ca.onRespawn();
@@ -1817,8 +1819,8 @@ public class Character : MonoBehaviour
 
     internal void addHealth(int val) {
         health += val;
-        if (health > 100) {
-            health = 100;
+        if (health > maxHealth) {
+            health = maxHealth;
         }
         onHealthChange();
     }
@@ -1906,12 +1908,12 @@ public class Character : MonoBehaviour
 
         Core.DebugLog("Player has " + totalBullets + " rounds, so I will load " + loadBullets);
 
+        curSlot.count += loadBullets;
         if (!System_Inventory.singleton.takeFunds(ammo, loadBullets)) {
             Core.DebugLog("startReload: somehow takeFunds failed?!");
             return;
         }
 
-        curSlot.count += loadBullets;
         System_Characters.Trigger_OnLocalPlayerChangedActiveWeapon(actiSlot);
         System_Inventory.singleton.onInventoryModified();
     }

@@ -101,6 +101,7 @@ public class CloudsGen : MonoBehaviour, IListener_Settings
         if (!cloudsEnabled) {
             return;
         }
+        isAnyActiveCloud = false;
         for (int i = (clouds.Count - 1); i >= 0 ; --i)
         {
             var cloud = clouds[i];
@@ -115,6 +116,7 @@ public class CloudsGen : MonoBehaviour, IListener_Settings
             }else {
                 if(cloud.active) {
                     cloud.transform.position += windDirection * 1.5f * Time.deltaTime;
+                    isAnyActiveCloud = true;
                 }
             }
         }
