@@ -139,7 +139,7 @@ public class UI_Inventory : MonoBehaviour, IListener_Inventory
         if (isVisible == true)
             return;
 
-        if (equipmentChr == null)
+        if (characterPoint.childCount == 0)
         {
             CharacterType chrType = CharacterType.Knubles;
             equipmentChr = CharactersManager.instance.spawnCharacter(chrType, characterPoint.position, false, false).GetComponent<Character>();

@@ -19,8 +19,9 @@ public class BoxOfItems : MonoBehaviour, Interactionable, IUITrader
 			System_Interaction.singleton.RegisterInteraction(this);
 		}
 
-		// online the server holds the contents (SE_BoxContents); offline the box gets its own loot
-		if (NetGame.state != NetGameState.Playing)
+		// online the server holds the contents (SE_BoxContents); offline an air-drop crate (made in
+		// code by AirDropBox) gets its own loot, from what AIManager scatters; a chest keeps what it is given
+		if (cameFromAirDrop && NetGame.state != NetGameState.Playing)
 		{
 			ItemType gun = WeaponManager.Singleton.getWeaponDefForId(WeaponManager.Singleton.getRandomGunId()).itemType;
 			addToBox(gun, WeaponManager.Singleton.getMaxClipSizeForItemType(gun));
