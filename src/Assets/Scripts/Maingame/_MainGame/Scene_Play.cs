@@ -17,17 +17,9 @@ public class Scene_Play : MonoBehaviour
         Core.SetScriptExecutionOrder(this, Core.ScriptExecutionOrder_MainScenes);
         Core.Start(gameObject);
 
-        Core.LoadAllSystemsByGroup(SystemGroup.Engine);
+        Scene_MainMenu.LoadSystemsOfBothScenes();
         Core.LoadSystem(typeof(System_Items));
         Core.LoadSystem(typeof(System_Crafting));
-        Core.LoadSystem(typeof(System_Settings));
-        Core.LoadSystem(typeof(System_Gold));
-        Core.LoadSystem(typeof(System_LoadScreen));
-        Core.LoadSystem(typeof(System_Water));
-        Core.LoadSystem(typeof(System_Characters));
-        Core.LoadSystem(typeof(System_TimeOfDay));
-        Core.LoadSystem(typeof(System_SceneBaseSetup));
-        Core.LoadSystem(typeof(System_Clouds));
         Core.LoadSystem(typeof(System_Maps));
         Core.LoadSystem(typeof(System_UIItems));
         Core.LoadSystem(typeof(System_Inventory));

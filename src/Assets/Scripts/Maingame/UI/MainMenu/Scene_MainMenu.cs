@@ -16,6 +16,14 @@ public class Scene_MainMenu : MonoBehaviour
             DontDestroyOnLoad(store);
         }
 
+        LoadSystemsOfBothScenes();
+        Core.LoadSystem(typeof(System_MainMenu));
+        Core.LoadSystem(typeof(System_Garage));
+    }
+
+    // The Engine group and the systems that the menu and the play scene both use.
+    public static void LoadSystemsOfBothScenes()
+    {
         Core.LoadAllSystemsByGroup(SystemGroup.Engine);
         Core.LoadSystem(typeof(System_Settings));
         Core.LoadSystem(typeof(System_Gold));
@@ -25,7 +33,5 @@ public class Scene_MainMenu : MonoBehaviour
         Core.LoadSystem(typeof(System_TimeOfDay));
         Core.LoadSystem(typeof(System_SceneBaseSetup));
         Core.LoadSystem(typeof(System_Clouds));
-        Core.LoadSystem(typeof(System_MainMenu));
-        Core.LoadSystem(typeof(System_Garage));
     }
 }
