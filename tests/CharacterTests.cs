@@ -510,7 +510,7 @@ public class CharacterTests : GameTest
     }
 
     // The extras shop as its window lists them: an entry's button.
-    static UI_ExtrasItem Extra(string id)
+    internal static UI_ExtrasItem Extra(string id)
     {
         foreach (UI_ExtrasItem i in System_UIItems.singleton.ui_extras.contentTransform.GetComponentsInChildren<UI_ExtrasItem>())
             if (i.extra.id == id) return i;

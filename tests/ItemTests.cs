@@ -112,7 +112,7 @@ public class ItemTests : GameTest
     static System_Inventory Inv { get { return System_Inventory.singleton; } }
     static UI_Inventory InvUI { get { return System_UIItems.singleton.ui_inventory; } }
 
-    static void Press(KeyCode key)
+    internal static void Press(KeyCode key)
     {
         Input.PressKey(key); Engine.RunFrame(); Input.ReleaseKey(key); Engine.RunFrame();
     }

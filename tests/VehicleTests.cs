@@ -63,8 +63,8 @@ public class VehicleTests : GameTest
         Engine.RunFrame();
     }
 
-    // A vehicle as its prefab holds it: handling, four wheels with their models, the front seat, the
-    // two front doors; a tank also has the turret with the gun and its muzzle, and the two tracks.
+    // A vehicle as its prefab holds it: handling, four wheel colliders each with its wheel model, the
+    // front seat, the two front doors; a tank also has the turret with the gun and its muzzle, and the two tracks.
     internal static Vehicle BuildVehicle(bool tank)
     {
         GameObject go = new GameObject(tank ? "Tank" : "Car");
@@ -85,9 +85,8 @@ public class VehicleTests : GameTest
         {
             float x = (a & WheelAlignment.Left) != 0 ? -1 : 1, z = (a & WheelAlignment.Front) != 0 ? 1.5f : -1.5f;
             GameObject col = Child(go, "wheel_" + a, new Vector3(x, 0.4f, z));
-            GameObject model = Child(go, "wheel_" + a + "_model", new Vector3(x, 0.4f, z));
-            model.AddComponent<MeshFilter>().sharedMesh = wheelMesh;
-            v.wheels.Add(new VehicleWheel { alignment = a, collider = col.AddComponent<WheelCollider>(), renderWheel = model });
+            col.AddComponent<WheelCollider>();
+            Child(col, "wheel_" + a + "_model", Vector3.zero).AddComponent<MeshFilter>().sharedMesh = wheelMesh;
         }
         v.ped_frontseat = Child(go, "ped_frontseat", new Vector3(0.4f, 0.9f, 0.2f)).transform;
         foreach (string d in new[] { "door_lf", "door_rf" })
@@ -130,14 +129,64 @@ public class VehicleTests : GameTest
 
     static WheelCollider Wheel(Vehicle v, WheelAlignment a) { return v.wheels.Find(w => w.alignment == a).collider; }
 
+    // A vehicle of the map with its left front door just ahead of where the player stands; he presses Use.
+    internal static Vehicle Enter(bool tank)
+    {
+        Vehicle v = BuildVehicle(tank);
+        v.transform.position = new Vector3(1.9f, 0, 1.5f);
+        Engine.RunFrames(20);
+        ItemTests.Press(KeyCode.Tab);
+        Assert.Same(v, PlayerCharacter.Singleton.ch.currentVehicle);
+        return v;
+    }
+
+    [Fact]
+    public void PlayerWalksToTheVehicleUsesItDrivesItAndGetsOutByTheDoor()
+    {
+        StartTankPlay();
+        Vehicle car = BuildVehicle(false);
+        car.transform.position = new Vector3(1.9f, 0, 8);
+        Character ch = PlayerCharacter.Singleton.ch;
+        UI_Interaction hint = System_Interaction.singleton.ui_interaction;
+        Input.PressKey(KeyCode.W);
+        for (int i = 0; i < 300 && !hint.hintBox.activeSelf; i++) Engine.RunFrame();
+        Input.ReleaseKey(KeyCode.W);
+        Assert.Equal("TO ENTER", hint.txt_hint.text);
+        Assert.InRange(ch.transform.position.z, 4, 6.5f); // the door is within reach
+
+        ItemTests.Press(KeyCode.Tab);
+        Assert.Same(ch, car.owner);
+        Assert.Same(car.transform, ch.transform.parent);
+        Assert.Equal(new Vector3(-0.4f, 0.9f - 0.569f, 0.2f), ch.transform.localPosition); // the left seat mirrors the seat dummy
+        Assert.False(ch.GetComponent<CharacterController>().enabled);
+        Assert.False(hint.hintBox.activeSelf);
+
+        Input.PressKey(KeyCode.W);
+        Engine.RunFrames(60);
+        Assert.Equal(3000 * 0.75f, Wheel(car, WheelAlignment.LeftRear).motorTorque, 2); // first gear, the rear's share
+        Assert.InRange(car.transform.position.z, 8 + 2, 8 + 4); // a second of 6.7 m/s²
+        Assert.Equal(car.transform.position.z + 0.2f, ch.transform.position.z, 3); // the driver goes along
+
+        Input.PressKey(KeyCode.X); // the "ExitVehicle" key, with W still held
+        Engine.RunFrame();
+        Input.ReleaseKey(KeyCode.X);
+        Vector3 door = car.transform.Find("door_lf_ok").position - car.transform.right * 0.9f;
+        Assert.Null(ch.currentVehicle);
+        Assert.Null(car.owner);
+        Assert.Null(ch.transform.parent);
+        Assert.Equal(door.ToString(), ch.transform.position.ToString()); // beside the left front door
+        Assert.True(ch.GetComponent<CharacterController>().enabled);
+        Input.ReleaseKey(KeyCode.W);
+        Engine.RunFrames(60);
+        Assert.Equal(0, Wheel(car, WheelAlignment.LeftRear).motorTorque); // no one drives it: it rolls to a stop
+        Assert.Equal(Vector3.zero, car.GetComponent<Rigidbody>().velocity);
+    }
+
     [Fact]
     public void VehicleDrivesFromItsHandlingWithinTopSpeedAndGears()
     {
-        Ground();
-        Vehicle car = BuildVehicle(false);
-        Handling h = car.GetComponent<Handling>();
-        VehiclePhysics vp = car.gameObject.AddComponent<VehiclePhysics>();
-        vp.InitializePhysics(car, h);
+        StartTankPlay();
+        Vehicle car = Enter(false);
         Rigidbody rb = car.GetComponent<Rigidbody>();
         Assert.Equal(1500, rb.mass);
         Assert.Equal(0.4f * 1.5f, Wheel(car, WheelAlignment.LeftFront).radius, 4);
@@ -145,8 +194,8 @@ public class VehicleTests : GameTest
         Assert.Equal(0.5f * 0.4f, Wheel(car, WheelAlignment.LeftRear).suspensionSpring.targetPosition, 4);
 
         // throttle from a standstill: first gear, the drive force split by the drive bias
-        vp.controlVertical = 1;
-        Engine.RunFrame();
+        Input.PressKey(KeyCode.W);
+        Engine.RunFrames(2);
         Assert.Equal(3000 * 0.75f, Wheel(car, WheelAlignment.LeftRear).motorTorque, 2);
         Assert.Equal(3000 * 0.25f, Wheel(car, WheelAlignment.RightFront).motorTorque, 2);
         Assert.Equal(0, Wheel(car, WheelAlignment.LeftRear).brakeTorque);
@@ -156,42 +205,51 @@ public class VehicleTests : GameTest
         Engine.RunFrame();
         Assert.Equal(1000 * 0.75f, Wheel(car, WheelAlignment.LeftRear).motorTorque, 2);
 
-        // never above the handling's top speed
+        // never above the handling's top speed (but for the frame's push of fourth gear)
         rb.velocity = car.transform.forward * (200 / 3.6f);
         Engine.RunFrame();
-        Assert.Equal(120 / 3.6f, rb.velocity.magnitude, 3);
+        Assert.InRange(rb.velocity.magnitude, 120 / 3.6f, 120 / 3.6f + 0.03f);
+
+        // the handbrake (jump) holds the rear wheels, and the engine lets go
+        Input.PressKey(KeyCode.Space);
+        Engine.RunFrames(2);
+        Input.ReleaseKey(KeyCode.Space);
+        Assert.Equal(10000, Wheel(car, WheelAlignment.LeftRear).brakeTorque);
+        Assert.Equal(0, Wheel(car, WheelAlignment.LeftRear).motorTorque);
 
         // steering: the front wheels turn toward the steering lock, the inner one less
-        vp.controlHorizontal = 1;
+        Input.ReleaseKey(KeyCode.W);
+        Input.PressKey(KeyCode.D);
+        Engine.RunFrame();
         rb.velocity = Vector3.zero;
         Engine.RunFrames(90);
         Assert.Equal(35f, Wheel(car, WheelAlignment.RightFront).steerAngle, 0);
         Assert.Equal(35f * 0.6f, Wheel(car, WheelAlignment.LeftFront).steerAngle, 0);
         Assert.Equal(0, Wheel(car, WheelAlignment.LeftRear).steerAngle);
+        Input.ReleaseKey(KeyCode.D);
 
         // backward input while rolling forward brakes, with the brake bias, and the engine lets go
+        Input.PressKey(KeyCode.S);
+        Engine.RunFrame();
         rb.velocity = car.transform.forward * 10;
-        vp.controlVertical = -1;
         Engine.RunFrame();
         Assert.Equal(0.6f * 0.8f * 20000, Wheel(car, WheelAlignment.LeftFront).brakeTorque, 1);
         Assert.Equal(0.4f * 0.8f * 20000, Wheel(car, WheelAlignment.LeftRear).brakeTorque, 1);
         Assert.Equal(0, Wheel(car, WheelAlignment.LeftRear).motorTorque);
 
         // no pedal: the rolling brake
-        vp.controlVertical = 0;
-        Engine.RunFrame();
+        Input.ReleaseKey(KeyCode.S);
+        Engine.RunFrames(2);
         Assert.Equal(2000, Wheel(car, WheelAlignment.LeftRear).brakeTorque);
     }
 
     [Fact]
     public void TankTurnsOnTheSpotAndBothTracksRoll()
     {
-        Ground();
-        Vehicle tank = BuildVehicle(true);
-        VehiclePhysics vp = tank.gameObject.AddComponent<VehiclePhysics>();
-        vp.InitializePhysics(tank, tank.GetComponent<Handling>());
-        vp.controlHorizontal = 1;
-        Engine.RunFrames(30);
+        StartTankPlay();
+        Vehicle tank = Enter(true);
+        Input.PressKey(KeyCode.D);
+        Engine.RunFrames(31);
         Assert.Equal(30f, tank.transform.eulerAngles.y, 1); // half a degree a rear wheel a step
         Quaternion left = tank.transform.Find("left_chain").GetChild(0).localRotation;
         Assert.NotEqual(Quaternion.identity, left);
@@ -199,44 +257,18 @@ public class VehicleTests : GameTest
     }
 
     [Fact]
-    public void DriverSitsInTheSeatAndTheExitActionPutsHimByTheDoor()
-    {
-        StartTankPlay();
-        Vehicle car = BuildVehicle(false);
-        car.transform.position = new Vector3(10, 0, 20);
-        Character ch = PlayerCharacter.Singleton.ch;
-
-        ch.warpToVehicle(car, 0); // no caller in src: the game's seat entry is not in the repo
-        Engine.RunFrame();
-        Assert.Same(ch, car.owner);
-        Assert.Same(car.transform, ch.transform.parent);
-        Assert.Equal(new Vector3(-0.4f, 0.9f - 0.569f, 0.2f), ch.transform.localPosition); // the left seat mirrors the seat dummy
-        Assert.False(ch.GetComponent<CharacterController>().enabled);
-
-        System_InputAction.UpdateCustomInput(CustomInputCode.Touch_buttonExitVehicle, 1); // the "ExitVehicle" button
-        Engine.RunFrame();
-        System_InputAction.UpdateCustomInput(CustomInputCode.Touch_buttonExitVehicle, 0);
-        Assert.Null(ch.currentVehicle);
-        Assert.Null(car.owner);
-        Assert.Null(ch.transform.parent);
-        Assert.Equal(new Vector3(10 - 1 - 0.9f, 0.8f, 20.3f).ToString(), ch.transform.position.ToString()); // beside the left front door
-        Assert.True(ch.GetComponent<CharacterController>().enabled);
-    }
-
-    [Fact]
     public void TankTurretAndGunFollowThePlayersAimAndFireRockets()
     {
         StartTankPlay();
-        Vehicle tank = BuildVehicle(true);
+        Vehicle tank = Enter(true);
         PlayerCharacter pc = PlayerCharacter.Singleton;
-        pc.ch.warpToVehicle(tank, 0);
         Assert.Same(tank.turret, pc.transform.parent);
 
         // the player looks 90 degrees right and 30 up, at a hill
         typeof(PlayerCharacter).GetMethod("setRotY", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pc, new object[] { 270f });
         typeof(PlayerCharacter).GetMethod("setRotX", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pc, new object[] { -30f });
         BoxCollider hill = new GameObject("Hill").AddComponent<BoxCollider>();
-        hill.transform.position = new Vector3(60, 25, 0);
+        hill.transform.position = new Vector3(60, 25, 3);
         hill.size = new Vector3(10, 60, 10);
         Engine.RunFrames(60);
         Assert.Equal(30f, tank.turret.localEulerAngles.y, 1f); // 30 degrees a second
@@ -254,20 +286,20 @@ public class VehicleTests : GameTest
     [Fact]
     public void DamageWrecksTheTankAndPutsTheDriverOutTheExtrasRepairIt()
     {
+        PlayerPrefs.SetInt("gametimestamp", 50); // the gold
         StartTankPlay();
-        Vehicle tank = BuildVehicle(true);
-        tank.transform.position = new Vector3(0, 0, 0);
-        Character ch = PlayerCharacter.Singleton.ch;
-        ch.warpToVehicle(tank, 0);
-        Engine.RunFrame();
+        CharacterTests.Extra("repair_tank").Clicked(); // no tank used yet: nothing to repair, no gold taken
+        Assert.Equal(50, System_Gold.GetGold());
 
-        Character enemy = CharactersManager.instance.spawnCharacter(CharacterType.Knubles, new Vector3(0, 2, 30), false).GetComponent<Character>();
+        Vehicle tank = Enter(true);
+        Character ch = PlayerCharacter.Singleton.ch;
+        Character enemy = CharactersManager.instance.spawnCharacter(CharacterType.Knubles, new Vector3(1.9f, 2, 30), false).GetComponent<Character>();
         enemy.team = AITeam.Blues;
         Rocket rocket = new GameObject("Rocket").AddComponent<Rocket>(); // as the enemy's bazooka fires it
         rocket.myFX = new GameObject("RocketFX");
         rocket.speed = 40;
         rocket.owner = enemy;
-        rocket.transform.position = new Vector3(0, 0.5f, 20);
+        rocket.transform.position = new Vector3(1.9f, 0.5f, 23);
         rocket.transform.forward = Vector3.back;
         Engine.RunFrames(30);
         Assert.InRange(tank.curHealth, 1, Vehicle.TANK_HEALTH - 1); // the blast hurts the tank, not its driver
@@ -285,7 +317,8 @@ public class VehicleTests : GameTest
         Assert.Null(ch.currentVehicle); // ...then throws the driver out
         Assert.Equal("damaged", tank.transform.Find("hull").GetComponent<MeshRenderer>().sharedMaterial.name);
 
-        PlayerCharacter.Singleton.OnExtraBought(UI_Extras.CreateBuyableExtra("Repair Tank", "repair_tank", 10));
+        CharacterTests.Extra("repair_tank").Clicked();
+        Assert.Equal(40, System_Gold.GetGold());
         Assert.Equal(Vehicle.TANK_HEALTH, tank.curHealth);
         Assert.Equal("working", tank.transform.Find("hull").GetComponent<MeshRenderer>().sharedMaterial.name);
     }
@@ -293,14 +326,14 @@ public class VehicleTests : GameTest
     [Fact]
     public void RepairWhileTheWreckBurnsKeepsTheDriverIn()
     {
+        PlayerPrefs.SetInt("gametimestamp", 50);
         StartTankPlay();
-        Vehicle tank = BuildVehicle(true);
+        Vehicle tank = Enter(true);
         Character ch = PlayerCharacter.Singleton.ch;
-        ch.warpToVehicle(tank, 0);
         tank.transform.position = new Vector3(0, -150, 0);
         Engine.RunFrames(3);
         tank.transform.position = Vector3.zero;
-        PlayerCharacter.Singleton.OnExtraBought(UI_Extras.CreateBuyableExtra("Repair Tank", "repair_tank", 10));
+        CharacterTests.Extra("repair_tank").Clicked();
         Engine.RunFrames(180);
         Assert.Contains("Player fixed tank during explosion!", log);
         Assert.Same(tank, ch.currentVehicle);

@@ -63,10 +63,8 @@ public class WorldTests : GameTest
     public void SinkingBelowTheWaterWrecksTheTankAndDrownsItsDriver()
     {
         VehicleTests.StartTankPlay("TankLand2", () => BuildWater()); // water at -56.1
-        Vehicle tank = VehicleTests.BuildVehicle(true);
+        Vehicle tank = VehicleTests.Enter(true);
         Character ch = PlayerCharacter.Singleton.ch;
-        ch.warpToVehicle(tank, 0);
-        Engine.RunFrame();
         Assert.True(ch.health > 0);
 
         tank.transform.position = new Vector3(0, -60, 0);

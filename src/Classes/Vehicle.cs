@@ -14,7 +14,7 @@ public class VehicleWheel {
 	public bool IsRear { get { return (alignment & WheelAlignment.Rear) == WheelAlignment.Rear; } }
 }
 
-public class Vehicle : MonoBehaviour  {
+public class Vehicle : MonoBehaviour, Interactionable  {
 	public TankDef td;
 	public Transform ped_frontseat;
 	public Transform ped_backseat;
@@ -82,6 +82,52 @@ public class Vehicle : MonoBehaviour  {
 		source.rolloffMode = AudioRolloffMode.Linear;
 		source.clip = GetComponent<Handling>().engineSound;
 		source.Play();
+
+		// the wheels of the model: each WheelCollider with its mesh, aligned by where it stands
+		foreach (WheelCollider wc in GetComponentsInChildren<WheelCollider> ()) {
+			Vector3 p = transform.InverseTransformPoint (wc.transform.position);
+			VehicleWheel wheel = new VehicleWheel ();
+			wheel.alignment = (p.x < 0 ? WheelAlignment.Left : WheelAlignment.Right) | (p.z > 0 ? WheelAlignment.Front : WheelAlignment.Rear);
+			wheel.collider = wc;
+			wheel.renderWheel = wc.GetComponentInChildren<MeshFilter> ().gameObject;
+			wheels.Add (wheel);
+		}
+		gameObject.AddComponent<VehiclePhysics> ().InitializePhysics (this, GetComponent<Handling> ());
+
+		if (System_Interaction.singleton != null) {
+			System_Interaction.singleton.RegisterInteraction (this);
+		}
+	}
+
+	void OnDestroy() {
+		if (System_Interaction.singleton != null) {
+			System_Interaction.singleton.UnregisterInteraction (this);
+		}
+	}
+
+	public GameObject GetTarget() {
+		return gameObject;
+	}
+
+	public Vector3 GetInteractionablePosition() {
+		return GetNearVehiclePositionForSeat (0);
+	}
+
+	public string GetHint() {
+		return "ENTER";
+	}
+
+	public InteractionIconType GetInteractionIcoType() {
+		return InteractionIconType.Door;
+	}
+
+	// a vehicle without a driver takes the local player into the driver's seat
+	public bool GetState() {
+		return owner == null;
+	}
+
+	public void OnLocalPlayerInteraction() {
+		PlayerCharacter.Singleton.ch.warpToVehicle (this, 0);
 	}
 
     public Vector3 GetNearVehiclePositionForSeat(int seat)

@@ -571,6 +571,15 @@
         x = System_InputController.actionMoveX.value;
         y = System_InputController.actionMoveY.value;
       }
+      if ((UnityEngine.Object) this.ch.currentVehicle != (UnityEngine.Object) null)
+      {
+        VehiclePhysics vehiclePhysics = this.ch.currentVehicle.GetComponent<VehiclePhysics>();
+        vehiclePhysics.controlVertical = y;
+        vehiclePhysics.controlHorizontal = x;
+        vehiclePhysics.controlHandbrake = System_InputAction.singleton.GetAction("Jump").value;
+        x = 0.0f;
+        y = 0.0f;
+      }
 
       if (this.isStrafeMode() || (UnityEngine.Object) this.ch.parachute != (UnityEngine.Object) null)
       {
@@ -877,6 +886,7 @@
         if (repairLastUsedVehicle())
         {
           System_UINotification.SafeShow("Something went wrong!");
+          return BuyableExtrasBuyResult.Disallow;
         }
         else
         {

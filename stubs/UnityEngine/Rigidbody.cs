@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: rigid bodies, joints and wheel colliders. They hold what is set;
-// the one simulation is the plainest gravity (see StepGravity): a body falls straight down until it
-// rests on a collider. Nothing else is simulated: no body moves sideways or turns by itself, forces
-// and torques are not applied, joints never break and wheels touch no ground.
+// the simulation is the plainest gravity (see StepGravity): a body falls straight down until it
+// rests on a collider, and a resting body on wheels rolls as its wheels drive and brake it (see Roll).
+// Nothing else is simulated: no body turns by itself, forces and torques are not applied, joints
+// never break and wheels have no grip, slip or suspension.
 using System;
 using System.Collections.Generic;
 
@@ -69,10 +70,29 @@ namespace UnityEngine
                 }
                 Vector3 v = rb.velocity;
                 float vy = (v.y - 9.81f * dt) * Math.Max(0f, 1f - rb.drag * dt);
-                if (vy <= 0f && rest <= -vy * dt) { t.position += Vector3.down * rest; vy = 0f; }
+                if (vy <= 0f && rest <= -vy * dt) { t.position += Vector3.down * rest; vy = 0f; v = Roll(rb, v, dt); }
                 else t.position += Vector3.up * (vy * dt);
                 rb.velocity = new Vector3(v.x, vy, v.z);
             }
+        }
+
+        // A resting body with wheel colliders: each wheel's motor torque pushes it along the wheel's
+        // heading (force = torque / radius), each brake torque holds it back down to a stop, and the
+        // body moves by its level velocity. A body without wheels keeps its velocity as set.
+        static Vector3 Roll(Rigidbody rb, Vector3 v, float dt)
+        {
+            WheelCollider[] wheels = rb.GetComponentsInChildren<WheelCollider>();
+            if (wheels.Length == 0) return v;
+            Vector3 level = new Vector3(v.x, 0f, v.z);
+            float brake = 0f;
+            foreach (WheelCollider w in wheels)
+            {
+                level += w.transform.rotation * Quaternion.Euler(0f, w.steerAngle, 0f) * Vector3.forward * (w.motorTorque / w.radius / rb.mass * dt);
+                brake += w.brakeTorque / w.radius / rb.mass * dt;
+            }
+            level = level.magnitude <= brake ? Vector3.zero : level - level.normalized * brake;
+            rb.transform.position += level * dt;
+            return level;
         }
     }
 

@@ -2254,6 +2254,8 @@ public class Character : MonoBehaviour
 
         transform.SetParent(null);
         currentVehicle.owner = null;
+        VehiclePhysics vehiclePhysics = currentVehicle.GetComponent<VehiclePhysics>(); // the driver lets go of the controls
+        vehiclePhysics.controlVertical = vehiclePhysics.controlHorizontal = vehiclePhysics.controlHandbrake = 0;
         transform.position = currentVehicle.GetNearVehiclePositionForSeat(currentVehicleSeat);
 
         currentVehicle = null;

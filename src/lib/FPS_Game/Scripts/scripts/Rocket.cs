@@ -13,27 +13,22 @@ public class Rocket : MonoBehaviour {
 		float step = speed * Time.deltaTime;
 		RaycastHit rh;
 		if(Physics.Raycast(r, out rh, step, Character.shootableMaskInteger)) {
-			explode(rh.point, rh.normal, rh.collider.GetComponentInParent<Vehicle>());
+			explode(rh.point, rh.normal);
 			return;
 		}
 		timeLeft -= Time.deltaTime;
 		if(bImmediateExplode || timeLeft < 0) {
-			explode(r.origin, -r.direction, null);
+			explode(r.origin, -r.direction);
 			return;
 		}
 		transform.position = r.origin + r.direction * step;
 		myFX.transform.position = transform.position;
 	}
 
-	void explode(Vector3 p, Vector3 n, Vehicle v) {
+	void explode(Vector3 p, Vector3 n) {
 		WeaponManager.Singleton.doFX_Explosion(p, n);
 		WeaponManager.Singleton.doExplosion_Interaction(p, owner, true, true);
 		CharacterAudio.OnWeaponHit(owner.bLocalPlayer, ItemType.WP_Bazooka, null, p);
-		// a driven vehicle takes the blast through its driver (Character.applyDamage_offline);
-		// an empty one only by a direct hit, as hard as the blast's centre
-		if(v != null && v.owner == null) {
-			v.applyDamage_offline(owner, 250, ItemType.WP_Bazooka);
-		}
 		Destroy(myFX);
 		Destroy(gameObject);
 	}
