@@ -370,6 +370,33 @@ public class CharacterTests : GameTest
     }
 
     [Fact]
+    public void GrenadeThrownWithGFliesAlongTheAimLandsAndItsBlastHurtsThoseNear()
+    {
+        StartPlay(AIGameMode.Deathmatch, () => Marker<RespawnZone>("Zone", Vector3.zero));
+        Engine.RunFrames(3);
+        Input.PressKey(KeyCode.G); Engine.RunFrame(); Input.ReleaseKey(KeyCode.G); Engine.RunFrame();
+        Assert.Null(GameObject.Find("Grenade")); // no grenade, nothing thrown
+
+        System_Inventory.singleton.addItem(ItemType.Grenade, 2, false, false); // picked up: to the Throwable slot
+        Input.PressKey(KeyCode.G); Engine.RunFrame(); Input.ReleaseKey(KeyCode.G); Engine.RunFrame();
+        Assert.Equal(1, System_Inventory.singleton.getInventorySlotOfSlotType(SlotType.Throwable).count);
+        GameObject grenade = GameObject.Find("Grenade");
+        Engine.RunFrames(60);
+        Vector3 landed = grenade.transform.position;
+        Assert.Equal(0, landed.y, 3); // on the ground...
+        Assert.InRange(Vector3.Dot(landed - Player.transform.position, Player.transform.forward), 6, 12); // ...ahead, where the camera aims
+        Character near = CharactersManager.instance.spawnCharacter(CharacterType.Knubles, landed, false).GetComponent<Character>();
+        Character far = CharactersManager.instance.spawnCharacter(CharacterType.Knubles, landed + Player.transform.forward * 15, false).GetComponent<Character>();
+        Engine.RunFrames(60);
+        Assert.Equal(landed, grenade.transform.position); // it lies where it landed
+        Assert.Equal(100, near.health);
+        Engine.RunFrames(60); // the fuse: 3 s
+        Assert.True(grenade == null);
+        Assert.Equal(0, near.health);
+        Assert.Equal(100, far.health);
+    }
+
+    [Fact]
     public void PlayerFallingOffTheBoardDiesAsARagdollInTheKillFeedAndSeesTheSummary()
     {
         StartPlay(AIGameMode.DropOutGame, () => Marker<RespawnZone>("Tile", new Vector3(0, 2, 0)));

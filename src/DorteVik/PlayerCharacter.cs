@@ -758,6 +758,16 @@
 
     public void throwWeapon()
     {
+      if (!this.ch.isAlive())
+        return;
+      InventorySlot slot = System_Inventory.singleton.getInventorySlotOfSlotType(SlotType.Throwable);
+      if (slot == null || slot.type != ItemType.Grenade)
+        return;
+      System_Inventory.singleton.decrementInventorySlotCount(slot);
+      ThrownGrenade grenade = new GameObject("Grenade").AddComponent<ThrownGrenade>();
+      grenade.transform.position = this.ch.getEyes();
+      grenade.velocity = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0.5f)).direction * 20f;
+      grenade.owner = this.ch;
     }
 
     public void setupExtras()

@@ -104,6 +104,9 @@ namespace UnityEngine
 
         const int DefaultRaycastLayers = ~(1 << 2);
 
+        // The engine's default gravity, as the project's physics settings leave it.
+        public static Vector3 gravity { get { return new Vector3(0f, -9.81f, 0f); } }
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
