@@ -228,9 +228,10 @@ public class AITests : GameTest
         Assert.All(AIs(), a => Assert.Equal(AITeam.Survivors, a.ch.team));
         Assert.All(AIs(), a => Assert.Equal(ItemType.WP_Bazooka, a.ch.curWeapon.itemType));
 
-        StartMatch(AIGameMode.ZombieTDM, 1, 2, () => Field(6));
+        StartMatch(AIGameMode.ZombieTDM, 1, 2, () => Field(6), bazookas: 1);
         Engine.RunFrames(60);
         Assert.Equal(AITeam.Survivors, Player.team);
+        Assert.Equal(6, System_Inventory.singleton.getItemCount(ItemType.Ammo_Rocket)); // the free gun's bazooka: a zombie mode's rockets
         CharacterAI zombie = AIs().Single(a => a.ch.team == AITeam.Zombies);
         Assert.Null(zombie.ch.curWeapon);
         Assert.Equal(2, AIs().Count(a => a.ch.team == AITeam.Survivors && a.ch.curWeapon != null));

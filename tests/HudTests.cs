@@ -58,6 +58,7 @@ static class PlayScene
     {
         GameObject p = new GameObject("Notif", typeof(RectTransform), typeof(CanvasGroup)); p.SetActive(false);
         UI_FastNotif n = p.AddComponent<UI_FastNotif>();
+        n.cnvsGroup = p.GetComponent<CanvasGroup>();
         n.leftText = p.AddComponent<Text>(); n.rightText = new GameObject("Right").AddComponent<Text>();
         n.rightText.transform.SetParent(p.transform);
         return p;

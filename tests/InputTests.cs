@@ -132,6 +132,17 @@ public class InputTests : GameTest
         crouch.OnPointerDown(Pointer(0f, 0f)); Engine.RunFrame();
         crouch.OnPointerUp(Pointer(0f, 0f)); Engine.RunFrame();
         Assert.True(pc.ch.bCrouch);
+        RuntimePlatform host = Application.platform;
+        try
+        {
+            Application.platform = RuntimePlatform.Android; // the button reads its finger's pressure
+            Input.touches = new[] { new Touch { fingerId = 1, phase = TouchPhase.Began, pressure = 0.8f } }; // a second finger, alone now
+            crouch.OnPointerDown(new PointerEventData(EventSystem.current) { pointerId = 1 }); Engine.RunFrame();
+            Assert.Equal(0.8f, System_InputAction.customInputs[(int)CustomInputCode.Touch_buttonToggleCrouch]);
+            crouch.OnPointerUp(new PointerEventData(EventSystem.current) { pointerId = 1 }); Engine.RunFrame();
+            Assert.False(pc.ch.bCrouch);
+        }
+        finally { Application.platform = host; Input.touches = new Touch[0]; }
         fire.OnPointerDown(Pointer(0f, 0f)); Engine.RunFrame();
         Assert.True(pc.inp.bAttack);
         Assert.True(screen.bAllowScreenInput());
@@ -173,28 +184,26 @@ public class InputTests : GameTest
     }
 
     [Fact]
-    public void AnApplePadsButtonsAndSticksReachTheCustomInputs()
+    public void AnApplePadsSticksAndTriggersMoveAndFireThePlayer()
     {
         PlayScene.Start();
         Assert.True(Core.IsSystemLoaded(typeof(AppleGameControllerKit)));
-        Listener listener = new Listener();
-        System_InputAction.singleton.RegisterListener(listener);
-        System_InputAction.singleton.AddBind(System_InputAction.singleton.RegisterAction("PadA"), "pad", "MFi_buttonA", InputType.CustomInput);
-        GameControllerPlugin.values[(int)AppleGameControllerKit.GameControllerInput.buttonA] = 1f;
+        PlayerCharacter pc = PlayerCharacter.Singleton;
         GameControllerPlugin.values[(int)AppleGameControllerKit.GameControllerInput.leftThumbstickAxisX] = -0.5f;
+        GameControllerPlugin.values[(int)AppleGameControllerKit.GameControllerInput.rightTrigger] = 1f;
         RuntimePlatform host = Application.platform;
         try
         {
             Application.platform = RuntimePlatform.IPhonePlayer;
             Engine.RunFrames(2);
             Assert.Equal(0, AppleGameControllerKit.GetConnectedGameControllerCount());
-            Assert.Empty(listener.heard); // no pad: every input reads 0
+            Assert.Equal((0f, false), (pc.inp.sideMove, pc.inp.bAttack)); // no pad: every input reads 0
 
             GameControllerPlugin.connectedControllers = 1;
             Engine.RunFrames(2);
             Assert.Equal(1, AppleGameControllerKit.GetConnectedGameControllerCount());
-            Assert.Equal(-0.5f, System_InputAction.customInputs[(int)CustomInputCode.MFi_leftThumbstickAxisX]);
-            Assert.Equal("PadA OnDown 1", listener.heard[0]);
+            Assert.Equal(-0.5f, pc.inp.sideMove); // the left stick moves...
+            Assert.True(pc.inp.bAttack); // ...the right trigger fires
 
             Application.platform = RuntimePlatform.Android; // the kit reads the pad on Apple devices only
             System_InputAction.UpdateCustomInput(CustomInputCode.MFi_leftThumbstickAxisX, 0f);

@@ -230,11 +230,32 @@ public class ItemTests : GameTest
         Assert.NotNull(Inv.findSlotWithSlotType(ItemType.Helmet_M88, SlotType.Head));
         Assert.NotNull(Inv.findSlotWithSlotType(ItemType.Helmet_Bust, SlotType.Backpack));
 
-        Assert.False(Inv.addItem(ItemType.GoldBar, 7)); // gold goes to the purse
+        Assert.True(Inv.addItem(ItemType.GoldBar, 7)); // gold goes to the purse
         Assert.Equal(7, System_Gold.GetGold());
         Assert.Empty(Counts(ItemType.GoldBar));
         while (Inv.addItem(ItemType.Vest1)) { }
         Assert.Equal(64, Inv.getInventorySlotCountWithSlotType(SlotType.Backpack));
+    }
+
+    [Fact]
+    public void FullBackpackLeavesAPickupOnTheGroundAndRefusesACraftSpendingNothing()
+    {
+        StartPlay();
+        Inv.addItem(ItemType.Scrap, 4);
+        Inv.addItem(ItemType.Plank, 2);
+        while (Inv.addItem(ItemType.Vest1)) { }
+        ItemPickup kit = Spawn(ItemType.FirstAidKit, 1, new Vector3(0f, 0.3f, 1.5f));
+        Engine.RunFrames(20);
+        Press(KeyCode.Tab);
+        Assert.True(kit != null && kit.gameObject.activeSelf); // refused: it stays where it lies
+        Assert.Equal(0, Inv.getItemCount(ItemType.FirstAidKit));
+
+        Press(KeyCode.N);
+        UI_Crafting crafting = System_UIItems.singleton.ui_crafting;
+        Array.Find(crafting.content_craftables.GetComponentsInChildren<UI_ItemBox>(), b => b.itemType == ItemType.Helmet_Spartan).OnClicked();
+        crafting.CraftSelectedCraftableItem();
+        Assert.Equal((4, 2, 0), (Inv.getItemCount(ItemType.Scrap), Inv.getItemCount(ItemType.Plank), Inv.getItemCount(ItemType.Helmet_Spartan)));
+        Assert.StartsWith("No room in your Inventory", System_UINotification.singleton.ui_notifications.txt_text.text);
     }
 
     static string[] MenuTitles(UI_ItemBox box)

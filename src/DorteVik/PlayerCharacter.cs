@@ -71,7 +71,7 @@
       if ((UnityEngine.Object) WeaponManager.Singleton != (UnityEngine.Object) null && WeaponManager.Singleton.isOnlyBazookaGame())
       {
         System_Inventory.singleton.addItem(ItemType.WP_Bazooka, 1, false, false);
-        if (AIManager.aiGameMode == AIGameMode.Zombie1vsAll || AIManager.aiGameMode == AIGameMode.Zombie1vsAll)
+        if (AIManager.aiGameMode == AIGameMode.Zombie1vsAll || AIManager.aiGameMode == AIGameMode.ZombieTDM)
           System_Inventory.singleton.addItem(ItemType.Ammo_Rocket, 60, false, false);
         else
           System_Inventory.singleton.addItem(ItemType.Ammo_Rocket, 20, false, false);
@@ -79,7 +79,7 @@
       else if ((UnityEngine.Object) WeaponManager.Singleton != (UnityEngine.Object) null && WeaponManager.Singleton.isBazookaEnabled())
       {
         System_Inventory.singleton.addItem(ItemType.WP_Bazooka, 1, false, false);
-        if (AIManager.aiGameMode == AIGameMode.Zombie1vsAll || AIManager.aiGameMode == AIGameMode.Zombie1vsAll)
+        if (AIManager.aiGameMode == AIGameMode.Zombie1vsAll || AIManager.aiGameMode == AIGameMode.ZombieTDM)
           System_Inventory.singleton.addItem(ItemType.Ammo_Rocket, 6, false, false);
         else
           System_Inventory.singleton.addItem(ItemType.Ammo_Rocket, 3, false, false);
@@ -645,11 +645,6 @@
         return;
       if ((UnityEngine.Object) this.ch != (UnityEngine.Object) null && !this.ch.isAlive())
         return;
-      if (NetGame.state == NetGameState.Playing)
-      {
-        NetGame.Singleton.OnItemPickedUp(lastPickupHit);
-      }
-      lastPickupHit.gameObject.active = false;
       int count;
       if (!lastPickupHit.bDroppedByPlayer && WeaponManager.Singleton.isWeapon(lastPickupHit.itemType))
       {
@@ -662,7 +657,13 @@
       }
       else
         count = lastPickupHit.count;
-      System_Inventory.singleton.addItem(lastPickupHit.itemType, count, false, false);
+      if (!System_Inventory.singleton.addItem(lastPickupHit.itemType, count, false, false))
+        return;
+      if (NetGame.state == NetGameState.Playing)
+      {
+        NetGame.Singleton.OnItemPickedUp(lastPickupHit);
+      }
+      lastPickupHit.gameObject.active = false;
       CharacterAudio component = this.GetComponent<CharacterAudio>();
       component.OnPickupItem(true, lastPickupHit.itemType);
       UnityEngine.Object.Destroy((UnityEngine.Object) lastPickupHit.gameObject);

@@ -12,7 +12,6 @@ public class UI_FastNotifcations : MonoBehaviour
 			component.transform.localScale = Vector3.one;
 			component.leftDuration = 0f;
 			component.secsDuration = 0f;
-			component.cnvsGroup = component.GetComponent<CanvasGroup>();
 			component.gameObject.SetActive(false);
 			this.Slots[i] = component;
 		}

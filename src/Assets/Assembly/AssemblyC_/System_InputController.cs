@@ -211,6 +211,10 @@ public class System_InputController : ISystem, IActionInputListener, IListener_S
 		System_InputAction.singleton.AddBind(actionMoveX, "right_key", "A", InputType.UnityKey, -1f);
 		System_InputAction.singleton.AddBind(actionMoveY, "forward_key", "W", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(actionMoveY, "backward_key", "S", InputType.UnityKey, -1f);
+		System_InputAction.singleton.AddBind(actionMoveX, "pad", "MFi_leftThumbstickAxisX", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(actionMoveY, "pad", "MFi_leftThumbstickAxisY", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(lookX, "pad", "MFi_rightThumbstickAxisX", InputType.CustomInput, basePadLookSensitivity * senivity);
+		System_InputAction.singleton.AddBind(lookY, "pad", "MFi_rightThumbstickAxisY", InputType.CustomInput, basePadLookSensitivity * senivity);
 		if (Core.IsMobile())
 		{
 			if (controllingMode == 0)
@@ -257,21 +261,26 @@ public class System_InputController : ISystem, IActionInputListener, IListener_S
 			System_InputAction.singleton.AddBind(inputAction, "key", "Mouse0", InputType.UnityKey);
 		}
 		System_InputAction.singleton.AddBind(inputAction, "touch_button", "Touch_buttonShoot", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction, "pad", "MFi_rightTrigger", InputType.CustomInput);
 		InputAction inputAction2 = System_InputAction.singleton.RegisterAction("Aim");
 		if (!Core.IsMobile())
 		{
 			System_InputAction.singleton.AddBind(inputAction2, "key", "Mouse1", InputType.UnityKey);
 		}
 		System_InputAction.singleton.AddBind(inputAction2, "touch_button", "Touch_buttonToggleAim", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction2, "pad", "MFi_leftTrigger", InputType.CustomInput);
 		InputAction inputAction3 = System_InputAction.singleton.RegisterAction("Reload");
 		System_InputAction.singleton.AddBind(inputAction3, "key", "R", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction3, "touch_button", "Touch_buttonReload", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction3, "pad", "MFi_buttonX", InputType.CustomInput);
 		InputAction inputAction4 = System_InputAction.singleton.RegisterAction("ToggleCrouch");
 		System_InputAction.singleton.AddBind(inputAction4, "key", "C", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction4, "touch_button", "Touch_buttonToggleCrouch", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction4, "pad", "MFi_buttonB", InputType.CustomInput);
 		InputAction inputAction5 = System_InputAction.singleton.RegisterAction("Jump");
 		System_InputAction.singleton.AddBind(inputAction5, "key", "Space", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction5, "touch_button", "Touch_buttonJump", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction5, "pad", "MFi_buttonA", InputType.CustomInput);
 		InputAction inputAction6 = System_InputAction.singleton.RegisterAction("Sprint");
 		System_InputAction.singleton.AddBind(inputAction6, "key", "LeftShift", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction6, "touch_button", "Touch_buttonSprint", InputType.CustomInput);
@@ -287,9 +296,11 @@ public class System_InputController : ISystem, IActionInputListener, IListener_S
 		InputAction inputAction10 = System_InputAction.singleton.RegisterAction("lWeapon");
 		System_InputAction.singleton.AddBind(inputAction10, "key", "Q", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction10, "touch_button", "Touch_buttonLeftWeapon", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction10, "pad", "MFi_leftShoulder", InputType.CustomInput);
 		InputAction inputAction11 = System_InputAction.singleton.RegisterAction("rWeapon");
 		System_InputAction.singleton.AddBind(inputAction11, "key", "E", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction11, "touch_button", "Touch_buttonRightWeapon", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction11, "pad", "MFi_rightShoulder", InputType.CustomInput);
 		InputAction inputAction12 = System_InputAction.singleton.RegisterAction("ThrowThrowable");
 		System_InputAction.singleton.AddBind(inputAction12, "key", "G", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction12, "touch_button", "Touch_buttonThrow", InputType.CustomInput);
@@ -305,6 +316,7 @@ public class System_InputController : ISystem, IActionInputListener, IListener_S
 		InputAction inputAction16 = System_InputAction.singleton.RegisterAction("Use");
 		System_InputAction.singleton.AddBind(inputAction16, "key", "Tab", InputType.UnityKey);
 		System_InputAction.singleton.AddBind(inputAction16, "touch_button", "Touch_buttonUse", InputType.CustomInput);
+		System_InputAction.singleton.AddBind(inputAction16, "pad", "MFi_buttonY", InputType.CustomInput);
 	}
 
 	internal bool isAnyGUIBlockingInput()

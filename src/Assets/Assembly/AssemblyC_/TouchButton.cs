@@ -14,7 +14,7 @@ public class TouchButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		float num = 1f;
 		if (Input.touchPressureSupported && Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
 		{
-			num = Input.touches[downEventData.pointerId].pressure;
+			num = System.Array.Find(Input.touches, touch => touch.fingerId == downEventData.pointerId).pressure;
 		}
 		System_InputAction.UpdateCustomInput(keyInputCode, num);
 	}

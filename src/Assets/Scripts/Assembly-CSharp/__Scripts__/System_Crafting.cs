@@ -111,9 +111,13 @@ public class System_Crafting : ISystem
             return false;
         }
 
-        System_Inventory.singleton.takeFunds(findDef);
+        if(System_Inventory.singleton.addItem(findDef.createdType, 1) == false)
+        {
+            System_UINotification.SafeShow("No room in your Inventory for " + Helpers.FixSpacesInStr(findDef.createdType.ToString()) + ".");
+            return false;
+        }
 
-        System_Inventory.singleton.addItem(findDef.createdType, 1);
+        System_Inventory.singleton.takeFunds(findDef);
         System_UINotification.SafeShow("Successfully crafted " + Helpers.FixSpacesInStr(findDef.createdType.ToString()) + ". You can find it in your Inventory.");
         return true;
     }

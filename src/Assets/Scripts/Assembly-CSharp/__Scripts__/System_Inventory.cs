@@ -805,7 +805,7 @@ public class System_Inventory : ISystem
         if(t == ItemType.GoldBar)
         {
             System_Gold.GiveGold(cnt, 0.25f);
-            return false;
+            return true;
         }
 
         var itemInfo = System_Items.singleton.GetItemInfo(t);
