@@ -109,12 +109,13 @@ public class MultiplayerTests : GameTest, IDisposable
         Make<UI_FastNotifcations>("FastNotifications", n => n.Prefab_NewItem = NotifPrefab());
         Make<UI_FastKillNotifications>("FastKillNotifications", n => n.Prefab_NewItem = NotifPrefab());
         Make<UI_Inventory>("UI_Inventory"); Make<UI_Crafting>("UI_Crafting"); Make<UI_Trade>("UI_Trade"); Make<UI_Extras>("UI_Extras");
-        Make<UI_PauseMenu>("UI_PauseMenu"); Make<UI_Settings>("UI_Settings"); Make<UI_GoldWindow>("UI_GoldWindow");
+        Make<UI_PauseMenu>("UI_PauseMenu", m => m.window.SetActive(false)); Make<UI_Settings>("UI_Settings"); Make<UI_GoldWindow>("UI_GoldWindow", g => g.window.SetActive(false));
         GameObject summaryItem = Make<UI_GameSummaryListItem>("SummaryItem", null, false).gameObject;
         summaryItem.AddComponent<Image>();
         Make<UI_GameSummary>("UI_GameSummary", g => g.prefab_playerListItem = summaryItem);
         Make<UI_PlayerSummary>("UI_PlayerSummary"); Make<UI_Interaction>("UI_Interaction");
         Make<AirDropManager>("AirDropManager");
+        Make<BoxCollider>("Ground", g => { g.size = new Vector3(2000, 1, 2000); g.transform.position = new Vector3(500, -0.5f, 500); });
         Engine.RunFrame();
     }
 
@@ -137,6 +138,8 @@ public class MultiplayerTests : GameTest, IDisposable
         RunUntil(() => SceneManager.GetActiveScene().name == "Play", "the play scene");
         BuildPlayScene();
         RunUntil(() => NetGame.state == NetGameState.Playing, "playing");
+        Engine.RunFrames(10);
+        System_HUD.singleton.uiHud.dialog_freeGun.Response_No(); // the player declines the free gun the HUD offers
         return NetGame.Singleton.localPlayer;
     }
 
@@ -189,8 +192,8 @@ public class MultiplayerTests : GameTest, IDisposable
 
         RunUntil(() => ListedRooms().Count == 2, "the room list");
         List<UI_ServerItem> items = ListedRooms();
-        Assert.Equal("Alpha Ugandan 0 8", items[0].title.text);
-        Assert.Equal("Beta Maze 0 4", items[1].title.text);
+        Assert.Equal("0 Alpha 0 8", items[0].title.text);
+        Assert.Equal("0 Beta 0 4", items[1].title.text);
         Assert.Equal(servers.rooms[1].Port, items[1].serverInfo.port);
     }
 
@@ -255,11 +258,31 @@ public class MultiplayerTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void KilledOnlineThePlayerAsksForARespawnAndComesBackAtTheServersTeleport()
+    {
+        StartServers("Alpha,Ugandan,8,0");
+        Character me = PlayOnline();
+        Bot bot = new Bot(servers.rooms[0].Port, "Bot");
+        Vector3 at = new Vector3(520, 30, 530);
+        RunUntil(() => { bot.State(at); return bot.Seen.Count == 1; }, "the bot seeing us");
+
+        bot.State(at, Bot.Event(1, w => { w.Write((short)bot.Seen[0]); w.Write((byte)100); }));
+        RunUntil(() => !me.enabled, "our death");
+        Assert.Equal(0, me.health);
+        RunUntil(() => me.enabled, "the respawn");
+        Assert.Equal(100, me.health);
+        Assert.InRange(me.transform.position.x, 500, 550); // where the server's teleport puts us
+        Assert.InRange(me.transform.position.z, 500, 550);
+    }
+
+    [Fact]
     public void QuickPlayReportsAMissingServerAndStopsWhenCancelled()
     {
         StartMenu(); // no server: nothing listens on the master port
         menu.DoAction("quick_game");
         RunUntil(() => menu.txt_lookingGameTxt.text == "Cannot connect to server. Please try again later.", "the report");
+        menu.DoAction("cancel_looking_game");
+        Assert.False(menu.lookingGame.activeSelf);
 
         StartServers("Alpha,Ugandan,8,0");
         menu.DoAction("quick_game");

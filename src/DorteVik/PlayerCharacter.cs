@@ -748,6 +748,7 @@
     internal void respawnAt(float x, float y, float z)
     {
       this.transform.position = new Vector3(x, y, z);
+      this.ch.enabled = true; // back from the ragdoll, as System_MainPlay's spawn does
       this.ch.handleRespawn();
     }
 

@@ -568,6 +568,7 @@ public class Character : MonoBehaviour
         if (bLocalPlayer) {
             myPC.sendAllItemsDropToServer();
             System_Inventory.singleton.deleteAllIventorySlots();
+            if (NetGame.state == NetGameState.Playing) NetGame.Singleton.requestRespawn(); // the server answers with full health and a teleport
         }
     }
 

@@ -12,9 +12,9 @@ public class UI_ServerItem : MonoBehaviour {
         this.serverInfo = info;
         this.title.text = (string.Concat(new object[]
         {
-            info.name,
+            info.id,
             " ",
-            info.map,
+            info.name,
             " ",
             info.players,
             " ",

@@ -117,6 +117,7 @@ public class System_Multiplayer : ISystem
 
     public static void RequestLookingForGameStop()
     {
+        System_MainMenu.singleton.ui_mainMenu.SetLookingGameVisible(false);
         if (req_waitingForServer == null)
         {
             return;
@@ -124,7 +125,6 @@ public class System_Multiplayer : ISystem
 
         req_waitingForServer.closeTCPClient();
         req_waitingForServer = null;
-        System_MainMenu.singleton.ui_mainMenu.SetLookingGameVisible(false);
     }
 
     public static int GetPing()
