@@ -374,11 +374,11 @@ public class CharacterTests : GameTest
     {
         StartPlay(AIGameMode.Deathmatch, () => Marker<RespawnZone>("Zone", Vector3.zero));
         Engine.RunFrames(3);
-        Input.PressKey(KeyCode.G); Engine.RunFrame(); Input.ReleaseKey(KeyCode.G); Engine.RunFrame();
+        ItemTests.Press(KeyCode.G);
         Assert.Null(GameObject.Find("Grenade")); // no grenade, nothing thrown
 
         System_Inventory.singleton.addItem(ItemType.Grenade, 2, false, false); // picked up: to the Throwable slot
-        Input.PressKey(KeyCode.G); Engine.RunFrame(); Input.ReleaseKey(KeyCode.G); Engine.RunFrame();
+        ItemTests.Press(KeyCode.G);
         Assert.Equal(1, System_Inventory.singleton.getInventorySlotOfSlotType(SlotType.Throwable).count);
         GameObject grenade = GameObject.Find("Grenade");
         Engine.RunFrames(60);

@@ -32,7 +32,7 @@ namespace UnityEngine
         public void AddTorque(Vector3 torque, ForceMode mode) { }
 
         // Gravity, after FixedUpdate: a body that is not kinematic falls straight down, its vertical
-        // speed growing by 9.81 m/s² and slowed by its drag as in the engine (v *= 1 - drag·dt), until
+        // speed growing by gravity's 9.81 m/s² and slowed by its drag as in the engine (v *= 1 - drag·dt), until
         // the box of its colliders (its position when it has none) comes down on a solid collider
         // below it (its own hierarchy and triggers left out); there it rests with no vertical speed.
         // A body whose box already overlaps a solid across its bottom rests as well (one only touching
@@ -69,7 +69,7 @@ namespace UnityEngine
                     else if (b.max.y < min.y) rest = Math.Min(rest, min.y - b.max.y);
                 }
                 Vector3 v = rb.velocity;
-                float vy = (v.y - 9.81f * dt) * Math.Max(0f, 1f - rb.drag * dt);
+                float vy = (v.y + Physics.gravity.y * dt) * Math.Max(0f, 1f - rb.drag * dt);
                 if (vy <= 0f && rest <= -vy * dt) { t.position += Vector3.down * rest; vy = 0f; v = Roll(rb, v, dt); }
                 else t.position += Vector3.up * (vy * dt);
                 rb.velocity = new Vector3(v.x, vy, v.z);
