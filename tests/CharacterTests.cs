@@ -121,7 +121,8 @@ public class CharacterTests : GameTest
             w.weapons = new[] {
                 Gun("AKM", WeaponClass.Rifle, ItemType.WP_Ak47, ItemType.Ammo_9mm, 25, 30),
                 Gun("Makarov", WeaponClass.Pistol, ItemType.WP_Makarov, ItemType.Ammo_9mm, 15, 8),
-                Gun("Bazooka", WeaponClass.Rifle, ItemType.WP_Bazooka, ItemType.Ammo_Rocket, 0, 1) };
+                Gun("Bazooka", WeaponClass.Rifle, ItemType.WP_Bazooka, ItemType.Ammo_Rocket, 0, 1),
+                Gun("Grenade", WeaponClass.Grenade, ItemType.Grenade, ItemType.Grenade, 0, 1) };
             w.pfb_rocket = rocket;
             w.stream_blood = Make<ParticleStream>("BloodStream", p => p.particlePrefab = blood);
         });
@@ -377,9 +378,11 @@ public class CharacterTests : GameTest
         ItemTests.Press(KeyCode.G);
         Assert.Null(GameObject.Find("Grenade")); // no grenade, nothing thrown
 
-        System_Inventory.singleton.addItem(ItemType.Grenade, 2, false, false); // picked up: to the Throwable slot
+        System_Inventory.singleton.addItem(ItemType.Grenade, 1, false, false); // picked up: to the Throwable slot
         ItemTests.Press(KeyCode.G);
-        Assert.Equal(1, System_Inventory.singleton.getInventorySlotOfSlotType(SlotType.Throwable).count);
+        ItemTests.Press(KeyCode.G); // the slot, a weapon's, stays empty: nothing more to throw
+        Assert.Equal(0, System_Inventory.singleton.getInventorySlotOfSlotType(SlotType.Throwable).count);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<ThrownGrenade>());
         GameObject grenade = GameObject.Find("Grenade");
         Engine.RunFrames(60);
         Vector3 landed = grenade.transform.position;

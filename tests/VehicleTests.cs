@@ -153,6 +153,7 @@ public class VehicleTests : GameTest
         Input.ReleaseKey(KeyCode.W);
         Assert.Equal("TO ENTER", hint.txt_hint.text);
         Assert.InRange(ch.transform.position.z, 4, 6.5f); // the door is within reach
+        float ground = ch.transform.position.y;
 
         ItemTests.Press(KeyCode.Tab);
         Assert.Same(ch, car.owner);
@@ -167,6 +168,7 @@ public class VehicleTests : GameTest
         Assert.InRange(car.transform.position.z, 8 + 2, 8 + 4); // a second of 6.7 m/s²
         Assert.Equal(car.transform.position.z + 0.2f, ch.transform.position.z, 3); // the driver goes along
 
+        ItemTests.Press(KeyCode.Space); // the handbrake, which is the jump key
         Input.PressKey(KeyCode.X); // the "ExitVehicle" key, with W still held
         Engine.RunFrame();
         Input.ReleaseKey(KeyCode.X);
@@ -178,6 +180,7 @@ public class VehicleTests : GameTest
         Assert.True(ch.GetComponent<CharacterController>().enabled);
         Input.ReleaseKey(KeyCode.W);
         Engine.RunFrames(60);
+        Assert.Equal(ground, ch.transform.position.y, 2); // out on foot, no jump
         Assert.Equal(0, Wheel(car, WheelAlignment.LeftRear).motorTorque); // no one drives it: it rolls to a stop
         Assert.Equal(Vector3.zero, car.GetComponent<Rigidbody>().velocity);
     }

@@ -763,7 +763,7 @@
       if (!this.ch.isAlive())
         return;
       InventorySlot slot = System_Inventory.singleton.getInventorySlotOfSlotType(SlotType.Throwable);
-      if (slot == null || slot.type != ItemType.Grenade)
+      if (slot == null || slot.type != ItemType.Grenade || slot.count == 0)
         return;
       System_Inventory.singleton.decrementInventorySlotCount(slot);
       ThrownGrenade grenade = new GameObject("Grenade").AddComponent<ThrownGrenade>();

@@ -2257,6 +2257,7 @@ public class Character : MonoBehaviour
         currentVehicle.owner = null;
         VehiclePhysics vehiclePhysics = currentVehicle.GetComponent<VehiclePhysics>(); // the driver lets go of the controls
         vehiclePhysics.controlVertical = vehiclePhysics.controlHorizontal = vehiclePhysics.controlHandbrake = 0;
+        bJumpFlag = false; // Space was the handbrake
         transform.position = currentVehicle.GetNearVehiclePositionForSeat(currentVehicleSeat);
 
         currentVehicle = null;
