@@ -198,6 +198,20 @@ public class MultiplayerTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void TheTestMenusRefreshShowsTheRoomsAsTheyAreNow()
+    {
+        StartServers("Alpha,Ugandan,8,0");
+        MultiiTest m = Make<MultiiTest>("MultiiTest");
+        Engine.RunFrame();
+
+        m.onButtonRefreshList();
+        RunUntil(() => m.txtList.text == "Alpha Ugandan 0/8" + Environment.NewLine, "the room list");
+        new Bot(servers.rooms[0].Port, "Bot");
+        m.onButtonRefreshList();
+        RunUntil(() => m.txtList.text == "Alpha Ugandan 1/8" + Environment.NewLine, "the refreshed list");
+    }
+
+    [Fact]
     public void QuickPlaySendsThePlayerToARoomAndLoadsItsMap()
     {
         StartServers("Alpha,Dropout,8,0");

@@ -34,7 +34,12 @@ public class ClientTCP  {
         st = NetState.Connecting;
         try {
             s.Connect( new IPEndPoint( IPAddress.Parse( ip ), port ) );
-        } catch( System.Exception ) {
+        } catch( System.Exception e ) {
+            SocketException se = e as SocketException;
+            if( se == null || ( se.SocketErrorCode != SocketError.WouldBlock && se.SocketErrorCode != SocketError.InProgress ) ) {
+                st = NetState.ConnectionFailed;
+                onError();
+            }
         }
     }
     public void closeTCPClient() {

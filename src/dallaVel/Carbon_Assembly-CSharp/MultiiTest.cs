@@ -48,6 +48,8 @@ public class MultiiTest : MonoBehaviour
                     s += System.Environment.NewLine;
                 }
                 txtList.text = s;
+                req_getServers.closeTCPClient();
+                req_getServers = null;
             }
 
         }

@@ -51,10 +51,11 @@ public class NetEventsQueue {
     //so all we need to do now is store events from there and send them over..
     //because first event index is known, we can calculate the indices of each additional one..
     public void writeTo( BinaryWriter bw ) {
-        bw.Write( (byte)pending.Count );
-        if( pending.Count > 0 ) {
+        int count = Math.Min( pending.Count, 255 );
+        bw.Write( (byte)count );
+        if( count > 0 ) {
             bw.Write( (short)pending[0].eventIndex );
-            for( int i = 0; i < pending.Count; i++ ) {
+            for( int i = 0; i < count; i++ ) {
                 NetEventData e = pending[i];
 
                 Core.DebugLog( "NetEventsQueue::writeTo: writing C2S event " + e.eventIndex + "! Last acked C2S " + lastAckedIndex+" " );

@@ -108,6 +108,10 @@ public class NetGame
 	public void setupUDPClient()
 	{
 		remoteEndPoint = new IPEndPoint( IPAddress.Parse(targetIP), targetPort );
+		if ( client != null )
+		{
+			client.Close();
+		}
 		client = new UdpClient();
 	}
 

@@ -72,6 +72,7 @@ public class System_Multiplayer : ISystem
             {
                 Trigger_OnServerListFetched(req_getServers.rooms);
 
+                req_getServers.closeTCPClient();
                 req_getServers = null;
             }
         }
@@ -105,6 +106,7 @@ public class System_Multiplayer : ISystem
                 targetServer.map = req_waitingForServer.targetServerMap;
                 NetGame.Singleton.BeginConnect(targetServer);
 
+                req_waitingForServer.closeTCPClient();
                 req_waitingForServer = null;
             }
         }
