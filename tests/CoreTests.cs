@@ -11,6 +11,8 @@ public class CoreTests : GameTest
         Core.Start(new GameObject("Scene_Test"));
         Core.LoadSystem(typeof(System_Garage));
         Core.LoadSystem(typeof(Module_FastTimer));
+        Core.LoadSystem(typeof(LateSystem));
+        Assert.True(Core.IsSystemLoaded(typeof(LateSystem)));
         Assert.Contains("ISystem:Load:System_Garage frame=0", log);
         Assert.DoesNotContain(log, l => l.StartsWith("ISystem:OnReady"));
 
@@ -50,6 +52,9 @@ public class CoreTests : GameTest
         Assert.True(Core.IsSystemLoaded(typeof(System_SimplyData)));
         Assert.False(Core.IsSystemLoaded(typeof(Module_FastTimer)));
     }
+
+    // A system that asks to run fifth, loaded when fewer are.
+    public class LateSystem : ISystem { public static int __executeOrder = 5; }
 
     class Timers : IFastTimerListener
     {

@@ -221,6 +221,11 @@ public class MenuTests : GameTest, IDisposable
         Assert.False(character.gameObject.activeSelf);
         Assert.True(joinGame.gameObject.activeSelf);
         Engine.RunFrames(2); // its server-list request ends: no master server here
+
+        Dialog_Rate rate = Make<Dialog_Rate>("Dialog_Rate", r => r.Window_GameRating.SetActive(false));
+        PlayerPrefs.SetString("rated_ver", Application.version); // this version was rated
+        rate.DecideToShowRaitingWindow();
+        Assert.False(rate.Window_GameRating.activeSelf);
     }
 
     // ---- 2. single-player setup ----
@@ -359,6 +364,23 @@ public class MenuTests : GameTest, IDisposable
         Assert.Equal(5, System_Gold.GetGold());
         Assert.Equal(1, PlayerPrefs.GetInt("cloth_shirt"));
         Assert.Equal(3, PlayerPrefs.GetInt("cloth_shirt_colorId"));
+
+        RestartHost(); // a later visit: the worn shirt again keeps its colour, then none is worn
+        StartMainMenu();
+        System_Gold.GiveGold(25);
+        menu.ChangeActiveContent(character);
+        character.DoAction("show_shirts");
+        character.DoAction("put_on"); // nothing chosen yet: no gold is taken
+        Assert.Equal(30, System_Gold.GetGold());
+        character.OnClothItemSelected(ClothItem("SHIRT B"));
+        character.DoAction("put_on");
+        Assert.Equal(3, PlayerPrefs.GetInt("cloth_shirt_colorId"));
+        character.DoAction("show_shirts");
+        character.OnClothItemSelected(ClothItem("NONE"));
+        Assert.False(presentation.GetComponent<CharacterClothes>().shirts[1].owner.lowPoly.activeSelf);
+        character.DoAction("put_on");
+        Assert.Equal(-1, PlayerPrefs.GetInt("cloth_shirt"));
+        Assert.Equal(0, System_Gold.GetGold());
     }
 
     [Fact]
@@ -462,7 +484,7 @@ public class MenuTests : GameTest, IDisposable
         rewards.ClaimReward();
         Assert.Equal(10, System_Gold.GetGold());
 
-        PlayerPrefs.SetInt("last_reward_day_month", DateTime.Now.Day % 28 + 1); // the next day
+        PlayerPrefs.SetInt("last_reward_day_month", (int)(DateTime.Today.AddDays(-1).Ticks / TimeSpan.TicksPerDay)); // claimed the day before
         rewards.Show();
         rewards.ClaimReward();
         Assert.Equal(30, System_Gold.GetGold());
@@ -612,8 +634,9 @@ public class MenuTests : GameTest, IDisposable
     public void DeathSummaryOffersSpectatingARestartOrTheMenu()
     {
         StartPlay(PlayerWorld);
-        playerSummary.Show(2, 5, 3, "You were killed!", string.Empty);
+        playerSummary.Show(2, 5, 3, "You were killed!", "by Bot");
         Assert.True(playerSummary.isVisible);
+        Assert.Equal("by Bot", playerSummary.txt_subtitle.text);
         Assert.Equal("2/5", playerSummary.txt_rank.text);
         Assert.Equal("3", playerSummary.txt_kills.text);
         Engine.RunFrame();
@@ -623,6 +646,7 @@ public class MenuTests : GameTest, IDisposable
         Assert.True(Camera.main.GetComponent<SpectatorCamera>().enabled);
 
         playerSummary.Show(2, 5, 3, "You were killed!", string.Empty);
+        Assert.Equal(string.Empty, playerSummary.txt_subtitle.text);
         playerSummary.DoAction("restart");
         Engine.RunFrame();
         Assert.True(playerSummary == null);
@@ -735,5 +759,8 @@ public class MenuTests : GameTest, IDisposable
         new GameObject("FpsCounter").AddComponent<DbgLine>();
         Engine.RunFrames(5);
         Assert.Equal("FPS: 60\n", dbg.txt_dbg.text);
+        pauseMenu.DoAction("menu");
+        Engine.RunFrame();
+        Debug.Log("in the menu"); // the console went with its scene
     }
 }

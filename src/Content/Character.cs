@@ -88,7 +88,7 @@ public class Content_Character : IContent {
 			return;
 		}
 
-		if(item.clothId < 0) {
+		if(item.clothId < -1) {
 			DoAction("show_"+item.cat);
 			return;
 		}
@@ -118,6 +118,7 @@ public class Content_Character : IContent {
 								
 								if(System_SimplyData.GetInt("addon_"+i) == selectedClothItem.clothId) {
 									int clothColorId = System_SimplyData.GetInt("addon_color_"+i);
+									selectedClothColorId = clothColorId;
 									addonManager.setAddon(i, j, System_Main.ClothColorIdToColor(clothColorId));	
 								} else {
 									selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
@@ -152,6 +153,7 @@ public class Content_Character : IContent {
 					selectedClothItem = item;
 					if(System_SimplyData.GetInt("cloth_shirt") == selectedClothItem.clothId) {
 						int clothColorId = System_SimplyData.GetInt("cloth_shirt_colorId");
+						selectedClothColorId = clothColorId;
 						cloth.setShirtColor(System_Main.ClothColorIdToColor(clothColorId));
 					} else {
 						selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
@@ -164,6 +166,7 @@ public class Content_Character : IContent {
 					selectedClothItem = item;
 					if(System_SimplyData.GetInt("cloth_shoes") == selectedClothItem.clothId) {
 						int clothColorId = System_SimplyData.GetInt("cloth_shoes_colorId");
+						selectedClothColorId = clothColorId;
 						cloth.setShoesColor(System_Main.ClothColorIdToColor(clothColorId));
 					} else {
 						selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
@@ -175,6 +178,7 @@ public class Content_Character : IContent {
 					selectedClothItem = item;
 					if(System_SimplyData.GetInt("cloth_legs") == selectedClothItem.clothId) {
 						int clothColorId = System_SimplyData.GetInt("cloth_legs_colorId");
+						selectedClothColorId = clothColorId;
 						cloth.setLegsColor(System_Main.ClothColorIdToColor(clothColorId));
 					} else {
 						selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
@@ -403,7 +407,7 @@ public class Content_Character : IContent {
 		if(name == "put_on")
 		{
 			int price = 15;
-			if(System_Gold.TryTakeGold(price)) {
+			if(selectedClothItem != null && System_Gold.TryTakeGold(price)) {
 				ProcessClothChange();
 			}
 			return ;
@@ -454,18 +458,20 @@ public class Content_Character : IContent {
 					cloth.SetSkinColor(System_Main.SkinColorIdToColor(System_SimplyData.GetInt("skin_color_id")));
 				}
 			}
-			CharacterFullBodySkins fullBodySkins = chrObj.GetComponent<CharacterFullBodySkins>();
-			fullBodySkins.SetSkin(System_SimplyData.GetInt("skin_id"));
-			
-			CharacterAddons fullClothes = chrObj.GetComponent<CharacterAddons>();
-			if(fullClothes != null) {
-				fullClothes.setupPlayerAddons();
+			if(chrObj != null) {
+				CharacterFullBodySkins fullBodySkins = chrObj.GetComponent<CharacterFullBodySkins>();
+				fullBodySkins.SetSkin(System_SimplyData.GetInt("skin_id"));
+				
+				CharacterAddons fullClothes = chrObj.GetComponent<CharacterAddons>();
+				if(fullClothes != null) {
+					fullClothes.setupPlayerAddons();
+				}
 			}
 			
 			AddClothViewItem("Skins", -6, "def");
 			
 			int id = -12;			
-			CharacterAddons addonManager = chrObj.GetComponent<CharacterAddons>();
+			CharacterAddons addonManager = chrObj != null ? chrObj.GetComponent<CharacterAddons>() : null;
 			if(addonManager != null) {
 				for(int i=0; i<addonManager.cats.Length; i++) {
 					string catname = addonManager.cats[i].name;

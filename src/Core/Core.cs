@@ -62,7 +62,7 @@ public class Core : MonoBehaviour
         if (__executeOrder != null)
         {
             int executeOrder = Convert.ToInt32(__executeOrder.GetValue(null));
-            loadedSystems.Insert(executeOrder, sys);
+            loadedSystems.Insert(Math.Min(executeOrder, loadedSystems.Count), sys);
         } else
         {
             loadedSystems.Add(sys);

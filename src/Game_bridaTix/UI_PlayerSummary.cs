@@ -40,6 +40,7 @@ public class UI_PlayerSummary : MonoBehaviour
         txt_rank.text = rank.ToString() + "/" + maxRank.ToString();
 
         txt_title.text = title;
+        txt_subtitle.text = subtitle;
 
         window.SetActive(true);
 

@@ -40,7 +40,7 @@ public class DailyRewardSystem : MonoBehaviour
             else if (item.day == currentDay)
             {
                 //same day
-                if (System_Main.GetLastRewardMonthDay() == DateTime.Now.Day)
+                if (System_Main.GetLastRewardMonthDay() == (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay))
                 {
                     item.Checkmark.SetActive(false);
                     item.GetComponent<CanvasGroup>().alpha = 0.6f;
@@ -48,6 +48,7 @@ public class DailyRewardSystem : MonoBehaviour
                 else
                 {
                     item.Checkmark.SetActive(false);
+                    item.GetComponent<CanvasGroup>().alpha = 1f;
                     TodayDailyRewardItem = item;
                 }
             }
@@ -61,7 +62,7 @@ public class DailyRewardSystem : MonoBehaviour
             item.TxtDay.text = "DAY " + item.day.ToString();
         }
 
-        if (System_Main.GetLastRewardMonthDay() == DateTime.Now.Day)
+        if (System_Main.GetLastRewardMonthDay() == (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay))
         {
             ClaimRwrd.interactable = false;
 
@@ -109,7 +110,7 @@ public class DailyRewardSystem : MonoBehaviour
                     System_UINotification.SafeShow("You have received your DAILY REWARD, come back tomorrow to grab a more valuable one!");
 
                     System_Main.SetRewardDayNum();
-                    System_Main.SetRewardMonthDay(DateTime.Now.Day);
+                    System_Main.SetRewardMonthDay((int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay));
 
                     ProcessDailyRewards();
                 }

@@ -9,8 +9,6 @@ public class Dialog_Rate : MonoBehaviour
 
     public void DecideToShowRaitingWindow()
     {
-        ShowRatingWindow();
-
         if (UI_MainMenu.bIsReleased == false)
             return;
 

@@ -21,7 +21,7 @@ public class VirtualDebugConsole : MonoBehaviour
 	{
 		if(type == LogType.Log)
 		{
-			VirtualDebugConsoleItem go = ((GameObject) GameObject.Instantiate (prefab_virtualDebug)).GetComponent<VirtualDebugConsoleItem> ();
+			VirtualDebugConsoleItem go = ((GameObject) GameObject.Instantiate (prefab_virtualDebug2)).GetComponent<VirtualDebugConsoleItem> ();
 			go.gameObject.SetActive (true);
 			go.txt.text = logString;
 			go.gameObject.transform.SetParent (content2);
@@ -99,6 +99,11 @@ public class VirtualDebugConsole : MonoBehaviour
 		Hide2 ();
 		Application.RegisterLogCallback(HandleLog);
 	}	
+
+	void OnDestroy()
+	{
+		Application.RegisterLogCallback(null);
+	}
 	
 	void Start () 
 	{	

@@ -157,15 +157,16 @@ public class System_Main : ISystem
 
 	public static bool CanShowNormalAd()
 	{
+		float adInterval = System_Main.AdInterval;
 		if (!UI_MainMenu.bIsReleased)
 		{
-			System_Main.AdInterval = System_Main.AdInterval * 2f;
+			adInterval = System_Main.AdInterval * 2f;
 		}
 		if (System_Main.IsFullVer())
 		{
 			return false;
 		}
-		if (Time.realtimeSinceStartup - System_Main.LastAdTime >= System_Main.AdInterval || System_Main.LastAdTime == 0f)
+		if (Time.realtimeSinceStartup - System_Main.LastAdTime >= adInterval || System_Main.LastAdTime == 0f)
 		{
 			return true;
 		}
