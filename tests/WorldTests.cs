@@ -249,11 +249,66 @@ public class WorldTests : GameTest
         data.SetHeights(0, 0, slope);
         Terrain t = new GameObject("Terrain").AddComponent<Terrain>();
         t.terrainData = data;
+        TerrainData data2 = new TerrainData { size = new Vector3(32, 10, 32) };
+        data2.SetHeights(0, 0, slope);
+        Terrain t2 = new GameObject("Terrain2").AddComponent<Terrain>();
+        t2.terrainData = data2;
+        t2.transform.position = new Vector3(32, 2, 0); // the next tile, a little higher
 
         HeightMods.smoothPath(t, new List<Vector3> { new Vector3(16, 0, 4), new Vector3(16, 0, 28) }, 2.5f, HeightMod.SnapToCenterH);
-        float[,] h = data.GetHeights(0, 0, 33, 33);
-        for (int x = 15; x <= 17; x++) Assert.Equal(0.5f, h[16, x], 3); // the strip along the path: the path's height
-        Assert.Equal(10 / 32f, h[16, 10], 3); // away from it: untouched
+        HeightMods.smoothPath(t2, new List<Vector3> { new Vector3(48, 0, 4), new Vector3(48, 0, 28) }, 2.5f, HeightMod.SnapToCenterH);
+        float[,] h = data.GetHeights(0, 0, 33, 33), h2 = data2.GetHeights(0, 0, 33, 33);
+        for (int x = 14; x <= 18; x++) Assert.Equal(0.5f, h[16, x], 3); // the strip along the path: the path's height
+        for (int x = 14; x <= 18; x++) Assert.Equal(0.5f, h2[16, x], 3); // and on the next tile, in the world's coordinates
+        Assert.Equal(19 / 32f, h[16, 19], 3); // 3 m away: untouched
+        Assert.Equal(10 / 32f, h[16, 10], 3);
         Assert.Equal(5f, HeightMods.projectPointOnTerrain(new Vector3(16, 100, 16)).y, 3);
+        Assert.Equal(7f, HeightMods.projectPointOnTerrain(new Vector3(48, 100, 16)).y, 3); // the tile under the point, at its height
+    }
+
+    [Fact]
+    public void HoleArenasAreWalledAlongEveryEdgeOfTheirGroundAndInvisibleWallsStandAround()
+    {
+        ProceduralGeneratorLibrary pgl = null;
+        GameObject arena = null;
+        for (int kind = 0; kind < 2; kind++)
+        {
+            pgl = new ProceduralGeneratorLibrary();
+            if (kind == 0) pgl.generateArena_quadraholes(Vector3.up, Vector3.forward, Vector3.zero);
+            else pgl.generateArena_quadraholesAndJumps(Vector3.up, Vector3.forward, Vector3.zero);
+            arena = pgl.GenerateObject("Arena", "ArenaMesh", Color.blue, true);
+            Assert.Equal(Color.blue, arena.GetComponent<MeshRenderer>().sharedMaterial.color);
+
+            Mesh m = arena.GetComponent<MeshFilter>().sharedMesh;
+            Vector3[] v = m.vertices;
+            int[] tri = m.triangles;
+            HashSet<(int, int)> ground = new HashSet<(int, int)>();
+            HashSet<(float, float, float, float)> walls = new HashSet<(float, float, float, float)>();
+            for (int i = 0; i < tri.Length; i += 3)
+            {
+                Vector3[] p = { v[tri[i]], v[tri[i + 1]], v[tri[i + 2]] };
+                Vector3[] top = Array.FindAll(p, q => q.y == 0);
+                if (Array.TrueForAll(p, q => q.y == -2)) // the underside of a 12 m tile of ground
+                    ground.Add((Mathf.FloorToInt((p[0].x + p[1].x + p[2].x) / 36), Mathf.FloorToInt((p[0].z + p[1].z + p[2].z) / 36)));
+                else if (top.Length == 2 && Array.Exists(p, q => q.y == -2)) // a wall down from a ground edge
+                {
+                    walls.Add((top[0].x, top[0].z, top[1].x, top[1].z));
+                    walls.Add((top[1].x, top[1].z, top[0].x, top[0].z));
+                }
+            }
+            Assert.InRange(ground.Count, 376, 396); // 400 tiles, up to 24 holes
+            foreach ((int x, int z) in ground)
+                foreach ((int dx, int dz) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
+                {
+                    if (ground.Contains((x + dx, z + dz))) continue;
+                    float ax = (x + Math.Max(dx, 0)) * 12, az = (z + Math.Max(dz, 0)) * 12;
+                    Assert.Contains((ax, az, ax + (dz != 0 ? 12 : 0), az + (dx != 0 ? 12 : 0)), walls); // ground by a hole or the border
+                }
+        }
+
+        pgl.spawnInvisibleWallsAround(arena.GetComponent<MeshFilter>().sharedMesh.bounds, false, false);
+        GameObject bands = GameObject.Find("BandsObject");
+        Assert.Equal(16, bands.GetComponent<MeshCollider>().sharedMesh.vertices.Length); // four walls around the arena
+        Assert.Null(bands.GetComponent<MeshRenderer>());
     }
 }

@@ -129,8 +129,11 @@ public class ProceduralGeneratorLibrary : MeshData
 
 		MeshRenderer renderer = generatedObject.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
 		
-		MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
-		mc.sharedMesh = meshFilter.sharedMesh;
+		if (bWantscollision)
+		{
+			MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
+			mc.sharedMesh = meshFilter.sharedMesh;
+		}
 
 
 		renderer.material = obj;
@@ -153,8 +156,11 @@ public class ProceduralGeneratorLibrary : MeshData
 
 		MeshRenderer renderer = generatedObject.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
 
-		MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
-		mc.sharedMesh = meshFilter.sharedMesh;
+		if (bWantscollision)
+		{
+			MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
+			mc.sharedMesh = meshFilter.sharedMesh;
+		}
 
 
 		Texture2D texture = new Texture2D(1, 1);
@@ -162,6 +168,8 @@ public class ProceduralGeneratorLibrary : MeshData
 		texture.Apply();
 
         renderer.sharedMaterial = Resources.Load("Materials/RedMaterial") as Material;
+		renderer.material.mainTexture = texture;
+		renderer.material.color = c;
 
 
 		return generatedObject;
@@ -234,8 +242,11 @@ public class ProceduralGeneratorLibrary : MeshData
 
 		MeshRenderer renderer = generatedObject.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
 
-		MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
-		mc.sharedMesh = meshFilter.sharedMesh;
+		if (bWantscollision)
+		{
+			MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
+			mc.sharedMesh = meshFilter.sharedMesh;
+		}
 
 
 
@@ -262,8 +273,11 @@ public class ProceduralGeneratorLibrary : MeshData
 
 		MeshRenderer renderer = generatedObject.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
 
-		MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
-		mc.sharedMesh = meshFilter.sharedMesh;
+		if (bWantscollision)
+		{
+			MeshCollider mc = generatedObject.AddComponent<MeshCollider>();
+			mc.sharedMesh = meshFilter.sharedMesh;
+		}
 
 
 		renderer.sharedMaterials = obj;
@@ -1362,10 +1376,13 @@ public class ProceduralGeneratorLibrary : MeshData
 					if (bXA)
 						addQuadInv(verticesABC[x,y],verticesABC[x,y+1],verticesABC[x,y+1]+thicknessDir,verticesABC[x,y]+thicknessDir);
 
+					// B walls: a ground tile's far edge (the border), else a hole's near edge (ground before it)
+					int xb = tileMap[x,y] ? x+1 : x;
+					int yb = tileMap[x,y] ? y+1 : y;
 					if (bXB)
-						addQuadInv(verticesABC[x,y],verticesABC[x+1,y],verticesABC[x+1,y]+thicknessDir,verticesABC[x,y]+thicknessDir);
+						addQuad(verticesABC[xb,y],verticesABC[xb,y+1],verticesABC[xb,y+1]+thicknessDir,verticesABC[xb,y]+thicknessDir);
 					if (bYB)
-						addQuad(verticesABC[x,y],verticesABC[x,y+1],verticesABC[x,y+1]+thicknessDir,verticesABC[x,y]+thicknessDir);
+						addQuadInv(verticesABC[x,yb],verticesABC[x+1,yb],verticesABC[x+1,yb]+thicknessDir,verticesABC[x,yb]+thicknessDir);
 				}
 
 			}
@@ -1519,10 +1536,13 @@ public class ProceduralGeneratorLibrary : MeshData
 					if (bXA)
 						addQuadInv(verticesABC[x,y],verticesABC[x,y+1],verticesABC[x,y+1]+thicknessDir,verticesABC[x,y]+thicknessDir);
 
+					// B walls: a ground tile's far edge (the border), else a hole's near edge (ground before it)
+					int xb = tileMap[x,y] != 0 ? x+1 : x;
+					int yb = tileMap[x,y] != 0 ? y+1 : y;
 					if (bXB)
-						addQuadInv(verticesABC[x,y],verticesABC[x+1,y],verticesABC[x+1,y]+thicknessDir,verticesABC[x,y]+thicknessDir);
+						addQuad(verticesABC[xb,y],verticesABC[xb,y+1],verticesABC[xb,y+1]+thicknessDir,verticesABC[xb,y]+thicknessDir);
 					if (bYB)
-						addQuad(verticesABC[x,y],verticesABC[x,y+1],verticesABC[x,y+1]+thicknessDir,verticesABC[x,y]+thicknessDir);
+						addQuadInv(verticesABC[x,yb],verticesABC[x+1,yb],verticesABC[x+1,yb]+thicknessDir,verticesABC[x,yb]+thicknessDir);
 				}
 
 			}
@@ -2143,7 +2163,7 @@ public class ProceduralGeneratorLibrary : MeshData
 	}
 	public GameObject createGameObjectForMeshAndColor(Mesh m,string name,Color c,int layer)
 	{
-     if (validateAll()==true)
+     if (m == null || m.vertices.Length == 0)
      {
          return null;
      }
@@ -2170,7 +2190,7 @@ public class ProceduralGeneratorLibrary : MeshData
 
 	public GameObject createGameObjectInvisibleForMesh(Mesh m,string name,int layer)
 	{
-     if (validateAll()==true)
+     if (m == null || m.vertices.Length == 0)
      {
          return null;
      }
@@ -2189,7 +2209,7 @@ public class ProceduralGeneratorLibrary : MeshData
 
 	public GameObject createGameObjectForMeshAndTexture(Mesh m,string name,Texture t,int layer)
 	{
-     if (validateAll()==true)
+     if (m == null || m.vertices.Length == 0)
      {
          return null;
      }
@@ -2213,7 +2233,7 @@ public class ProceduralGeneratorLibrary : MeshData
 	
 	public GameObject createGameObjectForMeshAndMaterial(Mesh m,string name,Material t,int layer)
 	{
-     if (validateAll()==true)
+     if (m == null || m.vertices.Length == 0)
      {
          return null;
      }

@@ -9,7 +9,7 @@ public class HeightMods
     public static void smoothPoint(Terrain t, float[,] h, Vector3 p, float radius, float terrainSizeXZ, HeightMod mod)
     {
         float offsetTry = 0.0f;
-        float precision = terrainSizeXZ / (float)h.GetLength(0);
+        float precision = terrainSizeXZ / (float)(h.GetLength(0) - 1);
         float maxZ = (float)t.terrainData.size.y;
         float radSq = radius * radius;
         if (mod == HeightMod.MoveToAVGH_FallofLinear)
@@ -22,8 +22,8 @@ public class HeightMods
                 for (int y = 0; y < h.GetLength(0); y++)
                 {
                     float zt = (float)y * precision;
-                    float dx = p.x - zt;
-                    float dy = p.z - xt;
+                    float dx = p.x - t.transform.position.x - zt;
+                    float dy = p.z - t.transform.position.z - xt;
                     float distSq = dx * dx + dy * dy;
                     if (distSq > radSq)
                         continue;
@@ -45,8 +45,8 @@ public class HeightMods
             for (int y = 0; y < h.GetLength(0); y++)
             {
                 float zt = (float)y * precision;
-                float dx = p.x - zt;
-                float dy = p.z - xt;
+                float dx = p.x - t.transform.position.x - zt;
+                float dy = p.z - t.transform.position.z - xt;
 
                 float distSq = dx * dx + dy * dy;
 
@@ -167,8 +167,9 @@ public class HeightMods
         for (int index = 0; index < Terrain.activeTerrains.Length; index++)
         {
             Terrain t = Terrain.activeTerrains[index];
-
-            pt.y = t.SampleHeight(pt);
+            Vector3 local = pt - t.transform.position;
+            if (local.x >= 0 && local.z >= 0 && local.x <= t.terrainData.size.x && local.z <= t.terrainData.size.z)
+                pt.y = t.SampleHeight(pt) + t.transform.position.y;
 
         }
         return pt;
