@@ -243,21 +243,23 @@ public class AITests : GameTest
     [Fact]
     public void AIWalksToItsGoalThenChasesAndShootsAnEnemyThatComesInView()
     {
-        StartMatch(AIGameMode.Deathmatch, 1, 0, () => { Field(2); Marker<GoalPoint>(new Vector3(600, 0, 560)); });
+        StartMatch(AIGameMode.Deathmatch, 1, 0, () => { Field(2); Marker<GoalPoint>(new Vector3(600, 0, 400)); });
         CharacterAI ai = AIs().Single();
         ai.agent.Warp(new Vector3(600, 0, 480));
-        PlayerCharacter.Singleton.transform.position = new Vector3(600, 0, 470); // behind it, out of its view
+        ai.agent.transform.rotation = Quaternion.Euler(0, 180, 0); // facing south, where yaw turns from 180 to -180
+        PlayerCharacter.Singleton.transform.position = new Vector3(600, 0, 490); // behind it, out of its view
         Engine.RunFrames(120);
         Assert.Equal(AITask.GoToGoalPoint, ai.currentTask);
-        Assert.InRange(ai.transform.position.z, 483f, 485f); // 2 s at 2 m/s
+        Assert.InRange(ai.transform.position.z, 475f, 477f); // 2 s at 2 m/s
         Assert.Equal(1f, ai.GetComponent<CharacterInput>().forwardMove, 3); // the body walks as the agent goes
         Assert.Equal(100f, Player.health);
 
-        PlayerCharacter.Singleton.transform.position = ai.transform.position + new Vector3(0, 0, 15);
+        PlayerCharacter.Singleton.transform.position = ai.transform.position + new Vector3(0, 0, -15); // right ahead
         Engine.RunFrames(120);
         Assert.Equal(AITask.ChaseAndAttackEnemy, ai.currentTask);
         Assert.Equal(Player, ai.enemy);
         Assert.InRange(Player.health, 1f, 90f); // hit, not yet dead
+        Assert.DoesNotContain(log, l => l.Contains("child of itself"));
     }
 
     [Fact]

@@ -105,7 +105,7 @@ public class InputTests : GameTest
         RaftJoystick stick = PlayScene.Build<RaftJoystick>("JoystickLeft", j => { j.AxisXCode = CustomInputCode.Touch_joystick1_X; j.AxisYCode = CustomInputCode.Touch_joystick1_Y; });
         stick.imgBg.transform.position = new Vector3(200f, 200f, 0f);
         stick.imgBg.rectTransform.sizeDelta = new Vector2(200f, 200f);
-        TouchButton crouch = PlayScene.Build<TouchButton>("Crouch", b => b.keyInputCode = CustomInputCode.Touch_buttonToggleCrouch);
+        TouchButton crouch = PlayScene.Build<TouchButton>("Crouch", b => { b.keyInputCode = CustomInputCode.Touch_buttonToggleCrouch; b.transform.SetParent(System_HUD.singleton.uiHud.hidables[0].transform); }); // on a part of the HUD that a window hides
         SimplyTouchButton fire = PlayScene.Build<SimplyTouchButton>("Fire", b => { b.keyInputCode = CustomInputCode.Touch_buttonShoot; b.supportMouseLook = true; });
         Engine.RunFrame(); // no finger on the screen yet
 
@@ -148,6 +148,15 @@ public class InputTests : GameTest
         Assert.True(screen.bAllowScreenInput());
         fire.OnPointerUp(Pointer(0f, 0f)); Engine.RunFrame();
         Assert.False(pc.inp.bAttack);
+
+        Input.touches = new[] { new Touch { fingerId = 2, phase = TouchPhase.Moved } }; // a finger holds the button
+        crouch.OnPointerDown(new PointerEventData(EventSystem.current) { pointerId = 2 }); Engine.RunFrame();
+        PlayScene.Tap(KeyCode.Escape); PlayScene.Tap(KeyCode.Escape); // the pause menu hides the button a while
+        Assert.Equal(1f, System_InputAction.customInputs[(int)CustomInputCode.Touch_buttonToggleCrouch]);
+        PlayScene.Tap(KeyCode.Escape);
+        Input.touches = new Touch[0]; // the finger lifts off the hidden button: no pointer-up comes
+        PlayScene.Tap(KeyCode.Escape);
+        Assert.Equal(0f, System_InputAction.customInputs[(int)CustomInputCode.Touch_buttonToggleCrouch]);
     }
 
     [Fact]

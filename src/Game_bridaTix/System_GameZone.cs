@@ -24,7 +24,7 @@ public class System_GameZone : ISystem
 		singleton = null;
 	}
 
-    internal static bool isWithinGameZone(Vector3 position)
+    internal static bool isWithinGameZone(Vector3 position, float radiusScale = 1.0f)
     {
         if (singleton == null)
             return false;
@@ -33,7 +33,7 @@ public class System_GameZone : ISystem
         var diff = position - gameZone.gameObject.transform.position;
         diff.y = 0;
         var mag = diff.magnitude;
-        if (mag > gameZone.radius)
+        if (mag > gameZone.radius * radiusScale)
         {
             return false;
         }
@@ -52,7 +52,7 @@ public class System_GameZone : ISystem
             {
                 int i = (j + startOffset) % AI_RandomTarget.all.Count;
                 var rndTarget = AI_RandomTarget.all[i];
-                if (!isWithinGameZone(rndTarget.transform.position))
+                if (!isWithinGameZone(rndTarget.transform.position, radiusScale))
                     continue;
                 return rndTarget.transform.position;
             }

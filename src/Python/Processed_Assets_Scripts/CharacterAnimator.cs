@@ -583,7 +583,7 @@ public class CharacterAnimator : MonoBehaviour {
 			}
 		}
 
-		an.speed *= System_Main.gameSpeed;
+		an.speed = (this.bAutoAnimate ? an.speed : 1f) * System_Main.gameSpeed;
 	}
 
 	private void setTorsoStateVars(CharacterTorsoState s)

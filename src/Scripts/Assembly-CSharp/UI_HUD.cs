@@ -14,17 +14,17 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 
 	public void onTestInput1(string str)
 	{
-		UI_HUD.testInput1 = float.Parse(str);
+		float.TryParse(str, out UI_HUD.testInput1);
 	}
 
 	public void onTestInput2(string str)
 	{
-		UI_HUD.testInput2 = float.Parse(str);
+		float.TryParse(str, out UI_HUD.testInput2);
 	}
 
 	public void onTestInput3(string str)
 	{
-		UI_HUD.testInput3 = float.Parse(str);
+		float.TryParse(str, out UI_HUD.testInput3);
 	}
 
 	public void UpdateLeftScreenLabel(string text)
@@ -250,7 +250,7 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 		}
 		float fieldOfView = Camera.main.fieldOfView;
 		float num = fieldOfView;
-		if (PlayerCharacter.Singleton.ch.isSprinting())
+		if (PlayerCharacter.Singleton != null && PlayerCharacter.Singleton.ch.isSprinting())
 		{
 			num = 75f;
 		}

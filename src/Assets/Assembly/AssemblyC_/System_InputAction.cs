@@ -135,6 +135,10 @@ public class InputAction
 			InputBind inputBind = binds[i];
 			if (inputBind.bindName == bindName)
 			{
+				if (inputBind.value != 0f)
+				{
+					downCount--;
+				}
 				binds.Remove(inputBind);
 				break;
 			}

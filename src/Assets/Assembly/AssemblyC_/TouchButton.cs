@@ -27,6 +27,11 @@ public class TouchButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		}
 	}
 
+	private void OnEnable()
+	{
+		isDown = isDown && System.Array.Exists(Input.touches, touch => touch.fingerId == downEventData.pointerId && touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled);
+	}
+
 	private void OnDisable()
 	{
 		System_InputAction.UpdateCustomInput(keyInputCode, 0f);

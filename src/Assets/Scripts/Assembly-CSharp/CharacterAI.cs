@@ -57,6 +57,7 @@ public class CharacterAI : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		UnityEngine.Object.Destroy(this.target_dummy);
 		if (this.myLeader != null)
 		{
 			this.myLeader.onFollowerDeath(this);
@@ -169,7 +170,7 @@ public class CharacterAI : MonoBehaviour
 			rigidbody.isKinematic = true;
 		}
 		base.gameObject.layer = 21;
-		base.transform.SetParent(base.transform);
+		base.transform.SetParent(this.agent.transform);
 		base.transform.localPosition = Vector3.zero;
 		base.transform.localRotation = Quaternion.identity;
 		if (this.ch.team != AITeam.Zombies)
@@ -1153,7 +1154,7 @@ public class CharacterAI : MonoBehaviour
 		v.Normalize();
 		float num3 = Mathf.Atan2(v.x, v.z) * 57.29578f;
 		float num4 = Mathf.Acos(v.y) * 57.29578f;
-		this.yawDelta = num3 - num;
+		this.yawDelta = Mathf.DeltaAngle(num, num3);
 		this.pitchDelta = num4 - num2;
 		float maxDegreesDelta = speed * Time.deltaTime * System_Main.gameSpeed;
 		float smoothScale = this.getSmoothScale(this.yawDelta);
