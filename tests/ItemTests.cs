@@ -127,7 +127,13 @@ public class ItemTests : GameTest
     {
         box.OnClicked();
         foreach (CSItemMenu m in InvUI.dropdownMenu.GetComponentsInChildren<CSItemMenu>())
-            if (m.Title.text == title) { m.Clicked(); Engine.RunFrame(); return; }
+            if (m.Title.text == title)
+            {
+                m.Title.transform.position = Input.mousePosition = new Vector3(9000f, 100f, 0f);
+                Press(KeyCode.Mouse0); // pressed on the entry's label: the menu stays for the click
+                Assert.True(m != null && InvUI.dropdownMenu.IsShowing);
+                m.Clicked(); Engine.RunFrame(); return;
+            }
         throw new Exception("no menu entry " + title);
     }
 
@@ -233,8 +239,19 @@ public class ItemTests : GameTest
         Assert.True(Inv.addItem(ItemType.GoldBar, 7)); // gold goes to the purse
         Assert.Equal(7, System_Gold.GetGold());
         Assert.Empty(Counts(ItemType.GoldBar));
+        Assert.True(Inv.addItem(ItemType.Vest1, 1, false, true)); // not to be equipped: the chest stays free
+        Assert.NotNull(Inv.findSlotWithSlotType(ItemType.Vest1, SlotType.Backpack));
+        while (Inv.getInventorySlotCountWithSlotType(SlotType.Backpack) < 63) Inv.addItem(ItemType.Vest1);
+        Assert.False(Inv.addItem(ItemType.Plank, 40)); // two stacks for one free slot: none is taken
+        Assert.Equal(new[] { 20, 20, 5 }, Counts(ItemType.Plank));
         while (Inv.addItem(ItemType.Vest1)) { }
         Assert.Equal(64, Inv.getInventorySlotCountWithSlotType(SlotType.Backpack));
+
+        Press(KeyCode.I); // six pages of twelve show each backpack slot once, the equipped ones aside
+        HashSet<InventorySlot> shown = new HashSet<InventorySlot>();
+        for (int page = 0; page < 6; page++, InvUI.NextInventoryPage())
+            foreach (UI_ItemBox b in InvUI.content.GetComponentsInChildren<UI_ItemBox>()) shown.Add(b.inventorySlot);
+        Assert.Equal(64, shown.Count);
     }
 
     [Fact]
@@ -262,8 +279,9 @@ public class ItemTests : GameTest
     {
         box.OnClicked();
         string[] titles = Array.ConvertAll(InvUI.dropdownMenu.GetComponentsInChildren<CSItemMenu>(), m => m.Title.text);
-        InvUI.dropdownMenu.Hide();
-        Engine.RunFrame();
+        Input.mousePosition = new Vector3(9000f, 9000f, 0f);
+        Press(KeyCode.Mouse0); // a click where nothing is closes the menu
+        Assert.False(InvUI.dropdownMenu.IsShowing);
         return titles;
     }
 
@@ -464,18 +482,19 @@ public class ItemTests : GameTest
         Assert.Empty(Inv.slots);
         trade.Clicked_Close();
 
-        chest.setContents(new List<InventorySlot> { Slot(ItemType.WP_Makarov, 8) });
+        chest.setContents(new List<InventorySlot> { Slot((ItemType)40, 2), Slot(ItemType.WP_Makarov, 8) }); // the first an item this game has no entry for
         chest.OnLocalPlayerInteraction();
+        Assert.Equal("2x", TradeBox(trade.content_traderItems, (ItemType)40).txt_num.text);
         TradeBox(trade.content_traderItems, ItemType.WP_Makarov).OnClicked();
         Assert.Equal("1", trade.field_itemAmount.text);
         trade.TradeToLeft();
-        Assert.Empty(chest.getItems());
+        Assert.Single(chest.getItems());
         Assert.Equal(8, Inv.findSlotWithSlotType(ItemType.WP_Makarov, SlotType.Weapon1).count);
 
         TradeBox(trade.content_clientItems, ItemType.WP_Makarov).OnClicked();
         trade.TradeToRight();
         Assert.Empty(Inv.slots);
-        Assert.Equal(new[] { "WP_Makarov 8" }, chest.getItems().ConvertAll(x => x.type + " " + x.count).ToArray());
+        Assert.Equal(new[] { "40 2", "WP_Makarov 8" }, chest.getItems().ConvertAll(x => x.type + " " + x.count).ToArray());
     }
 
     [Fact]
@@ -524,7 +543,7 @@ public class ItemTests : GameTest
 
     static GameObject Buildable(BuildableType t)
     {
-        Buildable b = Prefab<Buildable>(t.ToString(), x => { x.type = t; x.gameObject.AddComponent<MeshRenderer>(); x.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f); });
+        Buildable b = Prefab<Buildable>(t.ToString(), x => { x.type = t; x.gameObject.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null) { color = Color.white }, new Material((Shader)null) { color = Color.white } }; x.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f); });
         new GameObject("Part").transform.SetParent(b.transform);
         return b.gameObject;
     }
@@ -533,7 +552,10 @@ public class ItemTests : GameTest
     public void HammerInHandPlacesTheChosenBuildableWhereThePlayerAims()
     {
         StartPlay();
+        Press(KeyCode.F9); // a save before the map's building system is there: nothing is written, nothing fails
+        Assert.DoesNotContain(log, l => l.StartsWith("NullReferenceException"));
         BuildSystem build = Make<BuildSystem>("BuildSystem", b => {
+            b.tempObject = null; // no ghost until the system makes one
             b.prefab_floor = Buildable(BuildableType.Floor); b.prefab_stairs = Buildable(BuildableType.Stairs);
             b.prefab_wall = Buildable(BuildableType.Wall); b.prefab_wall_window = Buildable(BuildableType.WallWithWindow);
             b.prefab_wall_balustrade = Buildable(BuildableType.WallBalustrade); b.prefab_catcher = Buildable(BuildableType.Floor_Catcher);
@@ -553,11 +575,30 @@ public class ItemTests : GameTest
         Assert.Equal(BuildableType.Floor, placed.type);
         Assert.Equal(new[] { 0, 0, 2 }, new[] { placed.gridX, placed.gridY, placed.gridZ });
         Assert.Equal(new Vector3(0f, 0f, 4f), placed.transform.position);
+        Assert.Equal(new[] { Color.white, Color.white }, Array.ConvertAll(placed.GetComponent<MeshRenderer>().sharedMaterials, m => m.color)); // the ghost's tint is its own
 
         Press(KeyCode.Y);
         Assert.Equal(1, build.chosenRotIndex);
         Assert.Equal(90f, build.tempObject.transform.eulerAngles.y, 3);
         Press(KeyCode.U);
         Assert.Equal(BuildableType.Stairs, build.getCurrentBuildableType());
+
+        string save = System.IO.Path.Combine(Application.persistentDataPath, "testsave.h");
+        Press(KeyCode.F9); // nor without the save system
+        Make<DataSystem>("DataSystem");
+        Assert.False(System.IO.File.Exists(save));
+        Press(KeyCode.F9);
+        Assert.True(System.IO.File.Exists(save));
+    }
+
+    [Fact]
+    public void OfflineTimerWithoutTheAirDropSceneSendsNoPlane()
+    {
+        StartPlay();
+        Make<MainPlay>("MainPlay");
+        Time.timeScale = 5f;
+        Engine.RunFrames(365); // the first drop is due after 30 s
+        Assert.Null(Find<AirDropPlane>());
+        Assert.DoesNotContain(log, l => l.StartsWith("NullReferenceException"));
     }
 }

@@ -66,15 +66,15 @@ public class UI_ItemBoxDropdownMenu : MonoBehaviour
                 EventSystem.current.RaycastAll(eventData, hits);
                 foreach (var hit in hits)
                 {
-                    if (hit.gameObject.GetComponent<CSItemMenu>() != null ||
+                    if (hit.gameObject.GetComponentInParent<CSItemMenu>() != null ||
                         hit.gameObject.GetComponent<UI_ItemBoxDropdownMenu>() != null ||
                         hit.gameObject.GetComponent<UI_ItemBox>() != null)
                     {
                         return;
                     }
-                    Hide();
                     break;
                 }
+                Hide();
             }
         }
     }

@@ -53,12 +53,12 @@ public class UI_ItemBox : MonoBehaviour
                 }
             }
             var info = GetItemInfo();
-            if (info.Class == ItemClass.Gun)
+            if (info != null && info.Class == ItemClass.Gun)
             {
                 txt_num.text = inventorySlot.count + "/" + WeaponManager.Singleton.getMaxClipSizeForItemType(itemType);
                 return;
             }
-            if (info.isNonStackable)
+            if (info != null && info.isNonStackable)
             {
                 txt_num.text = string.Empty;
                 return;

@@ -45,11 +45,11 @@ public class DataSystem : MonoBehaviour {
 	public static bool read(string saveName) {
 		if (bIsBusyWriting == true) {
 			Debug.Log ("Read: " + saveName + " not reading because i am writing");
-			return true;
+			return false;
 		}
 
 		string mapName = System.IO.Path.Combine (Application.persistentDataPath, saveName);
-		BinaryReader br = new BinaryReader (System.IO.File.Open (mapName, FileMode.Open));
+		using BinaryReader br = new BinaryReader (System.IO.File.Open (mapName, FileMode.Open));
 
 		if (read (br) == true) {
 			return true;
@@ -144,6 +144,7 @@ public class DataSystem : MonoBehaviour {
 			//give the pickup a rot as well
 			if (p != null) {
 				p.transform.rotation = pickupRot;
+				p.bDroppedByPlayer = pickupWasDroppedByPlayer;
 			}
 		}
 
@@ -151,7 +152,7 @@ public class DataSystem : MonoBehaviour {
 
 		BuildSystem.Singleton.rebatchWorld ();
 
-		return false;
+		return true;
 	}
 
 	public static List<string> getSavesList() {
@@ -186,11 +187,6 @@ public class DataSystem : MonoBehaviour {
 			return;
 		}
 
-		bIsBusyWriting = true;
-
-		PlayerCharacter.Singleton.checkForDeletedObjects ();
-		BuildSystem.Singleton.checkForFriedBuildables ();
-
 		if (PlayerCharacter.Singleton == null) {
 			Debug.Log ("save: not saving " + saveName + " because PM is null");
 			return;
@@ -205,6 +201,11 @@ public class DataSystem : MonoBehaviour {
 			Debug.Log ("save: not saving " + saveName + " because DataSystem is null");
 			return;
 		}
+
+		bIsBusyWriting = true;
+
+		PlayerCharacter.Singleton.checkForDeletedObjects ();
+		BuildSystem.Singleton.checkForFriedBuildables ();
 
 		string sPath = System.IO.Path.Combine (Application.persistentDataPath, saveName);
 

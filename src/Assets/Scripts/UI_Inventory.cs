@@ -111,7 +111,7 @@ public class UI_Inventory : MonoBehaviour, IListener_Inventory
     public void OnSelectedItemInInv(UI_ItemBox item)
     {
         selectedItemWindow.SetActive(true);
-        selectedItemWindowDesc.text = item.txt_name.text;
+        selectedItemWindowDesc.text = item.itemInfo != null ? item.itemInfo.Desc : string.Empty;
         selectedItemWindowName.text = item.txt_name.text;
     }
 
@@ -329,7 +329,12 @@ public class UI_Inventory : MonoBehaviour, IListener_Inventory
 
         int slotsFound = 0;
 
-        int i2 = slotPos - 1;
+        int i2 = -1;
+        for (int skipped = 0; skipped < slotPos && i2 + 1 < System_Inventory.singleton.slots.Count; i2++)
+        {
+            if (System_Inventory.singleton.slots[i2 + 1].slotType == SlotType.Backpack)
+                skipped++; // the backpack slots of the pages before
+        }
         int slotNum = slotPos;
         InventorySlot slot2;
         for (int i = 0; i < itemsPerPage; i++)

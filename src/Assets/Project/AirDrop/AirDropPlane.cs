@@ -48,6 +48,7 @@ public class AirDropPlane : MonoBehaviour
 				// Drop crate here
 				doCargoDrop();
 				bDroppedCargo = true;
+				Destroy(gameObject, 10f); // it came from 1000 away at 100 a second: gone as far past the drop
 			}
 
 			prevDistanceToDestinationSQ = sqrMagnitude;

@@ -502,9 +502,11 @@ public class BuildSystem : MonoBehaviour {
     }
 
     public void convertMaterialsToSelected(MeshRenderer mr) {
-        for (int i = 0; i < mr.sharedMaterials.Length; i++) {
-            mr.sharedMaterials[i] = convertMaterialToSelected(mr.sharedMaterials[i]);
+        Material[] mats = mr.sharedMaterials; // a copy: set back below
+        for (int i = 1; i < mats.Length; i++) { // the first is made on the line below
+            mats[i] = convertMaterialToSelected(mats[i]);
         }
+        mr.sharedMaterials = mats;
         mr.sharedMaterial = convertMaterialToSelected(mr.sharedMaterial);
     }
 
@@ -517,7 +519,10 @@ public class BuildSystem : MonoBehaviour {
     }
 
     public void setupPlacingObject(GameObject go) {
-        if (tempObject != null) Destroy(tempObject);
+        if (tempObject != null) {
+            foreach (Material m in tempObject.GetComponent<MeshRenderer>().sharedMaterials) Destroy(m); // the ghost's own copies, made below
+            Destroy(tempObject);
+        }
         tempObjectPfb = go;
         tempObject = Instantiate(go);
         tempObject.active = false;
@@ -967,6 +972,7 @@ public class BuildSystem : MonoBehaviour {
             updateBuilding();
         } else { // no building mode
             if (tempObject != null) {
+                foreach (Material m in tempObject.GetComponent<MeshRenderer>().sharedMaterials) Destroy(m);
                 Destroy(tempObject);
             }
         }

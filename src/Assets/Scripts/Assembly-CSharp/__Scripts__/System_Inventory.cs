@@ -876,7 +876,11 @@ public class System_Inventory : ISystem
                 }
                 else
                 {
-                    addItem(t, rem);
+                    if (addItem(t, rem, doNotShowNotif, doNotTryAutoEquip) == false)
+                    {
+                        slots.Remove(slot); // no room for the rest: the new slot is taken back, nothing is added
+                        return false;
+                    }
                     break;
                 }
             }
@@ -888,7 +892,8 @@ public class System_Inventory : ISystem
         onInventoryModified();       
 
         //attempt auto equip
-        equipInventorySlot(slot, hideNotifs: true);
+        if (!doNotTryAutoEquip)
+            equipInventorySlot(slot, hideNotifs: true);
         
         return true;
     }

@@ -52,7 +52,7 @@ public class MainPlay : MonoBehaviour {
             }
             if (Scene_Play.requestedMapName == "Ugandan") {
                 int caped = 0;
-                if (caped < AirDropSpawnAreaManager.singleton.spawnAreas.Length) {
+                if (AirDropSpawnAreaManager.singleton != null && caped < AirDropSpawnAreaManager.singleton.spawnAreas.Length) {
                     BoxCollider b = AirDropSpawnAreaManager.singleton.spawnAreas[caped];
                     float newX = UnityEngine.Random.Range(b.bounds.min.x, b.bounds.max.x);
                     float newZ = UnityEngine.Random.Range(b.bounds.min.z, b.bounds.max.z);
@@ -67,6 +67,10 @@ public class MainPlay : MonoBehaviour {
             }
 
             if (AIManager.aiGameMode == AIGameMode.DropOutGame) {
+                return;
+            }
+
+            if (System_AirDrop.airDropMgr == null) {
                 return;
             }
 
