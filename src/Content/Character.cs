@@ -457,8 +457,6 @@ public class Content_Character : IContent {
 					cloth.setShoesColor(System_Main.ClothColorIdToColor(System_SimplyData.GetInt("cloth_shoes_colorId")));
 					cloth.SetSkinColor(System_Main.SkinColorIdToColor(System_SimplyData.GetInt("skin_color_id")));
 				}
-			}
-			if(chrObj != null) {
 				CharacterFullBodySkins fullBodySkins = chrObj.GetComponent<CharacterFullBodySkins>();
 				fullBodySkins.SetSkin(System_SimplyData.GetInt("skin_id"));
 				
