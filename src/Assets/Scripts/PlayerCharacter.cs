@@ -51,7 +51,7 @@
       this.inp = this.GetComponent<CharacterInput>();
       this.ch = this.GetComponent<Character>();
       this.camTarget = new GameObject("CamTarget");
-      if ((UnityEngine.Object) this.ch != (UnityEngine.Object) null)
+      if (this.ch != null)
       {
         this.ch.myPC = this;
         this.ch.team = AIManager.playerTeam;
@@ -61,14 +61,14 @@
 
     public bool repairLastUsedVehicle()
     {
-      if ((UnityEngine.Object) this.ch != (UnityEngine.Object) null)
+      if (this.ch != null)
         return this.ch.repairLastUsedVehicle();
       return true;
     }
 
     public void giveStartingItems()
     {
-      if ((UnityEngine.Object) WeaponManager.Singleton != (UnityEngine.Object) null && WeaponManager.Singleton.isOnlyBazookaGame())
+      if (WeaponManager.Singleton != null && WeaponManager.Singleton.isOnlyBazookaGame())
       {
         System_Inventory.singleton.addItem(ItemType.WP_Bazooka, 1, false, false);
         if (AIManager.aiGameMode == AIGameMode.Zombie1vsAll || AIManager.aiGameMode == AIGameMode.ZombieTDM)
@@ -76,7 +76,7 @@
         else
           System_Inventory.singleton.addItem(ItemType.Ammo_Rocket, 20, false, false);
       }
-      else if ((UnityEngine.Object) WeaponManager.Singleton != (UnityEngine.Object) null && WeaponManager.Singleton.isBazookaEnabled())
+      else if (WeaponManager.Singleton != null && WeaponManager.Singleton.isBazookaEnabled())
       {
         System_Inventory.singleton.addItem(ItemType.WP_Bazooka, 1, false, false);
         if (AIManager.aiGameMode == AIGameMode.Zombie1vsAll || AIManager.aiGameMode == AIGameMode.ZombieTDM)
@@ -137,7 +137,7 @@
 
     internal static void setTeam(AITeam playerTeam)
     {
-      if (!((UnityEngine.Object) PlayerCharacter.Singleton != (UnityEngine.Object) null) || !((UnityEngine.Object) PlayerCharacter.Singleton.ch != (UnityEngine.Object) null))
+      if (!(PlayerCharacter.Singleton != null) || !(PlayerCharacter.Singleton.ch != null))
         return;
       PlayerCharacter.Singleton.ch.team = playerTeam;
     }
@@ -176,22 +176,22 @@
       {
         camera.transform.position = this.transform.position + new Vector3(0.0f, 1.5f, 0.0f);
         camera.transform.eulerAngles = new Vector3(this.camPitch, this.camYaw + 180f, 0.0f);
-        if ((UnityEngine.Object) this.viewWeapon == (UnityEngine.Object) null)
+        if (this.viewWeapon == null)
         {
-          if ((UnityEngine.Object) this.ch.curWeapon != (UnityEngine.Object) null)
+          if (this.ch.curWeapon != null)
             this.viewWeapon = WeaponManager.Singleton.instanceWeaponForId(this.ch.curWeapon.weaponId);
         }
-        else if ((UnityEngine.Object) this.ch.curWeapon == (UnityEngine.Object) null)
+        else if (this.ch.curWeapon == null)
         {
-          UnityEngine.Object.Destroy((UnityEngine.Object) this.viewWeapon.gameObject);
-          this.viewWeapon = (Weapon) null;
+          UnityEngine.Object.Destroy(this.viewWeapon.gameObject);
+          this.viewWeapon = null;
         }
         else if (this.ch.curWeapon.weaponId != this.viewWeapon.weaponId)
         {
-          UnityEngine.Object.Destroy((UnityEngine.Object) this.viewWeapon.gameObject);
+          UnityEngine.Object.Destroy(this.viewWeapon.gameObject);
           this.viewWeapon = WeaponManager.Singleton.instanceWeaponForId(this.ch.curWeapon.weaponId);
         }
-        if ((UnityEngine.Object) this.viewWeapon != (UnityEngine.Object) null)
+        if (this.viewWeapon != null)
         {
           this.viewWeapon.gameObject.active = true;
           this.viewWeapon.transform.position = camera.transform.position - camera.transform.up * 0.3f + camera.transform.forward * 0.1f;
@@ -200,77 +200,76 @@
       }
       else
       {
-        if ((UnityEngine.Object) this.viewWeapon != (UnityEngine.Object) null)
+        if (this.viewWeapon != null)
         {
-          UnityEngine.Object.Destroy((UnityEngine.Object) this.viewWeapon.gameObject);
-          this.viewWeapon = (Weapon) null;
+          UnityEngine.Object.Destroy(this.viewWeapon.gameObject);
+          this.viewWeapon = null;
         }
-        Vector3 vector3_1;
-        float num1;
+        Vector3 focus;
+        float radius;
         if (this.inp.bAim)
         {
-          vector3_1 = this.aim_focusOfs;
-          num1 = this.aim_camRadius;
+          focus = this.aim_focusOfs;
+          radius = this.aim_camRadius;
         }
         else
         {
-          vector3_1 = this.focusOfs;
-          num1 = this.camRadius;
+          focus = this.focusOfs;
+          radius = this.camRadius;
         }
-        if ((UnityEngine.Object) this.addons != (UnityEngine.Object) null)
+        if (this.addons != null)
         {
-          int num2 = this.addons.getCurrentAd(0);
-          if (num2 == 1)
-            vector3_1 += this.bigHats_focusOfs;
-          if (num2 == 5)
-            vector3_1 += this.bigHats_focusOfs;
-          if (num2 == 6)
-            vector3_1 += this.bigHats_focusOfs;
-          if (num2 == 11)
-            vector3_1 += this.bigHats_focusOfs;
+          int addon = this.addons.getCurrentAd(0);
+          if (addon == 1)
+            focus += this.bigHats_focusOfs;
+          if (addon == 5)
+            focus += this.bigHats_focusOfs;
+          if (addon == 6)
+            focus += this.bigHats_focusOfs;
+          if (addon == 11)
+            focus += this.bigHats_focusOfs;
         }
-        if ((UnityEngine.Object) this.ch.currentVehicle != (UnityEngine.Object) null)
-          num1 *= 3.5f;
+        if (this.ch.currentVehicle != null)
+          radius *= 3.5f;
         if (this.ch.bCrouch)
-            vector3_1.y *= this.crouchFocusOfsDelta;
-        Vector3 vector3_2;
-        if ((UnityEngine.Object) this.ch.currentVehicle != (UnityEngine.Object) null)
+            focus.y *= this.crouchFocusOfsDelta;
+        Vector3 pivot;
+        if (this.ch.currentVehicle != null)
         {
           if (this.inp.bAttack)
             this.ch.currentVehicle.onAttackHeld();
-          if ((UnityEngine.Object) this.ch.currentVehicle.turret != (UnityEngine.Object) null)
+          if (this.ch.currentVehicle.turret != null)
           {
-            vector3_2 = this.ch.currentVehicle.turret.transform.position;
+            pivot = this.ch.currentVehicle.turret.transform.position;
             this.ch.currentVehicle.targetTurretRot = this.camYaw + 180f;
           }
           else
-            vector3_2 = this.ch.currentVehicle.transform.position + Vector3.up;
+            pivot = this.ch.currentVehicle.transform.position + Vector3.up;
           this.ch.currentVehicle.targetGunRot = this.camPitch;
         }
         else
-          vector3_2 = this.transform.position;
-        this.camLookAt = vector3_2 + this.transform.rotation * vector3_1;
+          pivot = this.transform.position;
+        this.camLookAt = pivot + this.transform.rotation * focus;
         if (this.ch.bCrouch)
           this.camLookAt += (Vector3.up * this.crouchCamOfs);
-        this.camOfs.x = Mathf.Sin(this.camYaw * ((float) Math.PI / 180f));
-        this.camOfs.y = Mathf.Sin(this.camPitch * ((float) Math.PI / 180f));
-        this.camOfs.z = Mathf.Cos(this.camYaw * ((float) Math.PI / 180f));
+        this.camOfs.x = Mathf.Sin(this.camYaw * Mathf.Deg2Rad);
+        this.camOfs.y = Mathf.Sin(this.camPitch * Mathf.Deg2Rad);
+        this.camOfs.z = Mathf.Cos(this.camYaw * Mathf.Deg2Rad);
         this.camOfs.Normalize();
-        this.camOfs *= num1;
+        this.camOfs *= radius;
         this.camOfs += this.camLookAt;
         Vector3 b = this.camOfs - this.camLookAt;
         this.dirToCam = b;
         this.dirToCam.Normalize();
         RaycastHit hitInfo;
-        if (Physics.Raycast(this.camLookAt, this.dirToCam, out hitInfo, num1, 1))
+        if (Physics.Raycast(this.camLookAt, this.dirToCam, out hitInfo, radius, 1))
         {
           this.camOfs = hitInfo.point;
-          double num2 = (double) hitInfo.distance * 0.200000002980232;
-          this.camOfs -= this.dirToCam * (float) num2;
+          this.camOfs -= this.dirToCam * (hitInfo.distance * 0.2f);
         }
         this.camTarget.transform.position = this.camOfs;
         this.camTarget.transform.LookAt(this.camLookAt);
-        if ((UnityEngine.Object) camera != (UnityEngine.Object) null)
+        if (camera != null)
         {
           Vector3 diff = camTarget.transform.position - camera.transform.position;
           float mag = diff.sqrMagnitude;
@@ -397,7 +396,7 @@
 
     public void OnTriggerEnter(Collider other)
     {
-      GameObject obj = (other).gameObject;
+      GameObject obj = other.gameObject;
       if (obj == null)
       {
         return;
@@ -542,8 +541,8 @@
       }
       else
       {
-        this.smootherInputX = (float) System_InputController.lookX.value;
-        this.smootherInputY = -(float) System_InputController.lookY.value;
+        this.smootherInputX = System_InputController.lookX.value;
+        this.smootherInputY = -System_InputController.lookY.value;
       }
       float m;
       if (this.inp.bAim)
@@ -571,7 +570,7 @@
         x = System_InputController.actionMoveX.value;
         y = System_InputController.actionMoveY.value;
       }
-      if ((UnityEngine.Object) this.ch.currentVehicle != (UnityEngine.Object) null)
+      if (this.ch.currentVehicle != null)
       {
         VehiclePhysics vehiclePhysics = this.ch.currentVehicle.GetComponent<VehiclePhysics>();
         vehiclePhysics.controlVertical = y;
@@ -581,7 +580,7 @@
         y = 0.0f;
       }
 
-      if (this.isStrafeMode() || (UnityEngine.Object) this.ch.parachute != (UnityEngine.Object) null)
+      if (this.isStrafeMode() || this.ch.parachute != null)
       {
         this.inp.forwardMove = y;
         this.inp.sideMove = x;
@@ -593,11 +592,11 @@
         this.inp.sideMove = 0.0f;
         this.dir.x = x;
         this.dir.z = y;
-        if ((double) this.dir.sqrMagnitude > 0.00999999977648258)
+        if (this.dir.sqrMagnitude > 0.01f)
         {
           dx = Mathf.Atan2(this.dir.x, this.dir.z) * 57.29578f;
           this.inp.forwardMove = 1f;
-          if ((double) Mathf.Abs(this.inp.forwardMove) > 0.100000001490116)
+          if (Mathf.Abs(this.inp.forwardMove) > 0.1f)
             this.inp.yaw = this.camYaw + 180f + dx;
         }
       }
@@ -606,7 +605,7 @@
 
     internal static int getKillCount()
     {
-      if ((UnityEngine.Object) PlayerCharacter.Singleton == (UnityEngine.Object) null)
+      if (PlayerCharacter.Singleton == null)
         return 0;
       return PlayerCharacter.Singleton.ch.kills;
     }
@@ -619,7 +618,7 @@
     internal void onPlayerDeath()
     {
       PlayerCharacter.lastDeathPosition = this.transform.position;
-      if ((UnityEngine.Object) this.ch.currentVehicle != (UnityEngine.Object) null)
+      if (this.ch.currentVehicle != null)
         this.ch.removeFromVehicle();
       if (AIManager.aiGameMode == AIGameMode.DefendBeach || AIManager.aiGameMode == AIGameMode.TankAttack)
       {
@@ -643,7 +642,7 @@
     {
       if (lastPickupHit == null)
         return;
-      if ((UnityEngine.Object) this.ch != (UnityEngine.Object) null && !this.ch.isAlive())
+      if (this.ch != null && !this.ch.isAlive())
         return;
       int count;
       if (!lastPickupHit.bDroppedByPlayer && WeaponManager.Singleton.isWeapon(lastPickupHit.itemType))
@@ -666,8 +665,8 @@
       lastPickupHit.gameObject.active = false;
       CharacterAudio component = this.GetComponent<CharacterAudio>();
       component.OnPickupItem(true, lastPickupHit.itemType);
-      UnityEngine.Object.Destroy((UnityEngine.Object) lastPickupHit.gameObject);
-      lastPickupHit = (ItemPickup) null;
+      UnityEngine.Object.Destroy(lastPickupHit.gameObject);
+      lastPickupHit = null;
     }
 
     public void requestReload()
@@ -707,7 +706,7 @@
 
     private bool canReloadCurrentWeapon()
     {
-      if ((UnityEngine.Object) this.ch.curWeapon == (UnityEngine.Object) null)
+      if (this.ch.curWeapon == null)
       {
         Core.DebugLog("Cant erload because has no weapon");
         return false;
