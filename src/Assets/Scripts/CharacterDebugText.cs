@@ -21,7 +21,7 @@ public class CharacterDebugText : MonoBehaviour {
 		if(this.ch == null)
 			return;
 
-		int netId = (int)this.ch.getNetClientId();
+		int netId = this.ch.getNetClientId();
 		
 		this.tm.text = string.Empty;
 		CharacterAI cha = this.ch.GetComponent<CharacterAI>();

@@ -361,7 +361,7 @@ public class System_InputAction : ISystem
 			}
 			else if (inputAction.downCount > 0)
 			{
-				inputAction.value = num / (float)num2;
+				inputAction.value = num / num2;
 				if (downCount <= 0)
 				{
 					TriggerInputAction(TypeActionInput.OnDown, inputAction.name, inputAction.value);

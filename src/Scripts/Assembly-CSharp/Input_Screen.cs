@@ -65,7 +65,7 @@ public class Input_Screen : MonoBehaviour
 					{
 						this.fullScreenFingerID = touch.fingerId;
 					}
-					if (touch.position.x < (float)(Screen.width / 2))
+					if (touch.position.x < Screen.width / 2)
 					{
 						this.lFingerID = touch.fingerId;
 						this.lFingerCenter = touch.position;

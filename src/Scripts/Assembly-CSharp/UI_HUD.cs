@@ -184,7 +184,7 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 		}
 		else
 		{
-			this.m_lastFramerate = (float)this.m_frameCounter / this.m_timeCounter;
+			this.m_lastFramerate = this.m_frameCounter / this.m_timeCounter;
 			this.m_frameCounter = 0;
 			this.m_timeCounter = 0f;
 		}
@@ -358,13 +358,13 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 		Vector3 vector4 = rotation.ToEulerAngles();
 		float num3 = vector4.y * 57.29578f;
 		float num4 = num3 - num2;
-		float num5 = (float)(Screen.width / 2);
+		float num5 = Screen.width / 2;
 		float num6 = 100f;
-		float num7 = (float)(Screen.height / 2);
+		float num7 = Screen.height / 2;
 		float num8 = 180f + num4;
 		float num9 = num4 + 90f;
-		float num10 = Mathf.Sin(num9 * 0.017453292f) * num6;
-		float num11 = Mathf.Cos(num9 * 0.017453292f) * num6;
+		float num10 = Mathf.Sin(num9 * Mathf.Deg2Rad) * num6;
+		float num11 = Mathf.Cos(num9 * Mathf.Deg2Rad) * num6;
 		this.img_damageIndicator.GetComponent<RectTransform>().rotation = Quaternion.Euler(0f, 0f, num8 + 180f);
 		this.img_damageIndicator.GetComponent<RectTransform>().position = new Vector3(num5 + num11, num7 + num10, 0f);
 		this.img_damageIndicator.CrossFadeAlpha(1f, 0f, true);

@@ -152,7 +152,7 @@ public class CharacterAI : MonoBehaviour
 				this.fieldOfView = 180f;
 			}
 		}
-		this.fieldOfViewDot = Mathf.Cos(0.017453292f * this.fieldOfView * 0.5f);
+		this.fieldOfViewDot = Mathf.Cos(Mathf.Deg2Rad * this.fieldOfView * 0.5f);
 		this.ch.setZombieSkinIfNeeded();
 		this.ch.setupSkinForTeamIfRequired();
 		if (!this.isQueen() && UnityEngine.Random.RandomRange(0, 100) < 25)

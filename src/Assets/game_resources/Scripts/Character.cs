@@ -1853,7 +1853,7 @@ public class Character : MonoBehaviour
             if (currentVehicle != null) {
                 prog = currentVehicle.getHealthFrac();
             } else {
-                prog = (float)health / (float)maxHealth;
+                prog = health / maxHealth;
             }
             if (System_HUD.singleton != null) {
                 System_HUD.singleton.UpdateHpBar(prog);
