@@ -602,18 +602,18 @@ public class AIManager : MonoBehaviour {
 		scr.wantedWeapon = wantedWeapon;
 		scr.agent = agent;
 		
-		Character chia = characterGO.GetComponent<Character>();
-		chia.team = team;
-		chia.myAI = scr;
-		scr.ch = chia;
+		Character character = characterGO.GetComponent<Character>();
+		character.team = team;
+		character.myAI = scr;
+		scr.ch = character;
 		if(aiGameMode == AIGameMode.TeamDeathMatch) {
 			setTeamColors();
 		}
 		
-		CharacterAddons chad = chia.GetComponent<CharacterAddons>();
-		if(chad != null) {
-			chad.destroyAllAddonsObject();
-			Destroy(chad);
+		CharacterAddons addons = character.GetComponent<CharacterAddons>();
+		if(addons != null) {
+			addons.destroyAllAddonsObject();
+			Destroy(addons);
 		}
 		
 		refreshPlayerCounts();
@@ -776,13 +776,13 @@ public class AIManager : MonoBehaviour {
 			int totSeconds = (int)elapsedGameTime;
 			int seconds = totSeconds % 60;
 			int minutes = (totSeconds - seconds) / 60;
-			string scorm = "" + minutes + ":";
+			string timeText = "" + minutes + ":";
 			if(seconds<10) {
-				scorm += "0";
+				timeText += "0";
 			}
-			scorm += seconds;
+			timeText += seconds;
 			
-			System_HUD.SetPlayerNum("STAGE " + countLevel + "     KILLS " + countKills + "    ALIVE ENEMIES " + countTotalEnemies + "   TIME " + scorm);
+			System_HUD.SetPlayerNum("STAGE " + countLevel + "     KILLS " + countKills + "    ALIVE ENEMIES " + countTotalEnemies + "   TIME " + timeText);
 		} else if(aiGameMode == AIGameMode.TeamDeathMatch || aiGameMode == AIGameMode.DefendBeach || aiGameMode == AIGameMode.TankAttack) {
 			int red   = Character.countTeamAlive(AITeam.Reds);
 			int blues = Character.countTeamAlive(AITeam.Blues);
@@ -798,15 +798,15 @@ public class AIManager : MonoBehaviour {
 				int totSeconds = (int)timeLeft;
 				int seconds = totSeconds % 60;
 				int minutes = (totSeconds - seconds) / 60;
-				string scorm = "" + minutes + ":";
+				string timeText = "" + minutes + ":";
 				if(seconds<10) {
-					scorm += "0";
+					timeText += "0";
 				}
-				scorm += seconds;
+				timeText += seconds;
 				if(aiGameMode == AIGameMode.TankAttack) {
-					bottom += "    " + FlagOneTimeCapture.getTriggeredCount() + "/" + FlagOneTimeCapture.getTotalCounter() + " FLAGS   " + scorm + " TIMELEFT";
+					bottom += "    " + FlagOneTimeCapture.getTriggeredCount() + "/" + FlagOneTimeCapture.getTotalCounter() + " FLAGS   " + timeText + " TIMELEFT";
 				} else {
-					bottom += "    " + TriggerTargetZone.getTriggeredCount() + "/" + TriggerTargetZone.getTotalCounter() + " BUNKERS   " + scorm + " TIMELEFT";
+					bottom += "    " + TriggerTargetZone.getTriggeredCount() + "/" + TriggerTargetZone.getTotalCounter() + " BUNKERS   " + timeText + " TIMELEFT";
 				}
 			}
 			System_HUD.SetPlayerNum(bottom);

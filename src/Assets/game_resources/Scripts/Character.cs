@@ -114,7 +114,7 @@ public class Character : MonoBehaviour
     public float remainingFlyingModeTime = 0;
 
     private float deltaUseSpeed = 0.1f;
-    private float deltaRealVerl = 0.0001f;
+    private float deltaRealMove = 0.0001f;
 
     public List<Character> followers = new List<Character>();
 
@@ -269,11 +269,11 @@ public class Character : MonoBehaviour
 
     public void enableParachute() {
         if (this.parachute != null) return;
-        GameObject ng = CharactersManager.instance.instantiateChute();
-        if (ng == null) return;
-        ng.transform.SetParent(this.transform, false);
-        ng.transform.localPosition = Vector3.zero;
-        this.parachute = ng;
+        GameObject chute = CharactersManager.instance.instantiateChute();
+        if (chute == null) return;
+        chute.transform.SetParent(this.transform, false);
+        chute.transform.localPosition = Vector3.zero;
+        this.parachute = chute;
     }
 
     internal void handleRespawn() {
@@ -597,10 +597,10 @@ public class Character : MonoBehaviour
                 SkinnedMeshRenderer[] skinnedMeshRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
 
                 for (int i = 0; i < skinnedMeshRenderers.Length; i++) {
-                    Material[] mtv = skinnedMeshRenderers[i].materials;
+                    Material[] mats = skinnedMeshRenderers[i].materials;
 
-                    for (int j = 0; j < mtv.Length; j++) {
-                        Material matI = mtv[j];
+                    for (int j = 0; j < mats.Length; j++) {
+                        Material matI = mats[j];
                         if (matI.name.StartsWith("KnucklesMat")) {
                             if (state) {
                                 matI.shader = zoneShader;
@@ -612,10 +612,10 @@ public class Character : MonoBehaviour
                                 matI.color = Color.white;
                             }
                         }
-                        mtv[j] = matI;
+                        mats[j] = matI;
                     }
 
-                    skinnedMeshRenderers[i].materials = mtv;
+                    skinnedMeshRenderers[i].materials = mats;
                 }
             }
         }
@@ -629,28 +629,28 @@ public class Character : MonoBehaviour
                 SkinnedMeshRenderer[] skinnedMeshRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
 
                 for (int i = 0; i < skinnedMeshRenderers.Length; i++) {
-                    Material[] mtv = skinnedMeshRenderers[i].materials;
+                    Material[] mats = skinnedMeshRenderers[i].materials;
 
-                    for (int j = 0; j < mtv.Length; j++) {
-                        Material matI = mtv[j];
+                    for (int j = 0; j < mats.Length; j++) {
+                        Material matI = mats[j];
                         if (matI.name.StartsWith("KnucklesMat")) {
                             matI = Instantiate(matI);
-                            AITeam ait;
+                            AITeam skinTeam;
                             if (AIManager.aiGameMode == AIGameMode.MazeGame || AIManager.aiGameMode == AIGameMode.DropOutGame) {
                                 if (team == AITeam.Zombies) {
-                                    ait = AITeam.Zombies;
+                                    skinTeam = AITeam.Zombies;
                                 } else if (myPC != null) {
-                                    ait = AITeam.Reds;
-                                } else ait = AITeam.Blues;
+                                    skinTeam = AITeam.Reds;
+                                } else skinTeam = AITeam.Blues;
                             } else {
-                                ait = team;
+                                skinTeam = team;
                             }
-                            matI.mainTexture = charFullBodySkins.pickTextureForTeam(ait);
+                            matI.mainTexture = charFullBodySkins.pickTextureForTeam(skinTeam);
                         }
-                        mtv[j] = matI;
+                        mats[j] = matI;
                     }
 
-                    skinnedMeshRenderers[i].materials = mtv;
+                    skinnedMeshRenderers[i].materials = mats;
                 }
             }
         }
@@ -808,8 +808,8 @@ public class Character : MonoBehaviour
     }
 
     static float getCamDistToPointSQUARED(Vector3 p) {
-        Vector3 difts = (Camera.main.transform.position - p);
-        float dist = difts.sqrMagnitude;
+        Vector3 diff = (Camera.main.transform.position - p);
+        float dist = diff.sqrMagnitude;
         return dist;
     }
 
@@ -845,17 +845,17 @@ public class Character : MonoBehaviour
         timeUntilNextAttack = curWeapon.fireRate;
         Ray r;
 
-        Ray ab = getMuzzleRay(curWeaponMuzzle);
+        Ray muzzleRay = getMuzzleRay(curWeaponMuzzle);
         if (myPC != null && bLocalPlayer) {
             r = Camera.main.ViewportPointToRay(new Vector3(.5f, .5f, .5f));
         } else {
-            r = ab;
+            r = muzzleRay;
         }
 
         if (curWeapon.ammoType == ItemType.Ammo_Rocket) {
             Ray sp = new Ray();
 
-            sp.origin = ab.origin - ab.direction * 0.2f;
+            sp.origin = muzzleRay.origin - muzzleRay.direction * 0.2f;
 
             RaycastHit rh;
             int mask = LayerMask.GetMask(shootableMaskStr);
@@ -1192,22 +1192,21 @@ public class Character : MonoBehaviour
                         r.timeout = v;
 
                     } else {
-                        float v = 60f;
                         CharacterHideAftertime hideAfterTime = this.gameObject.AddComponent<CharacterHideAftertime>();
-                        hideAfterTime.timeout = v;
+                        hideAfterTime.timeout = 60f;
                     }
                 }
             }
 
             if (NetGame.state == NetGameState.Offline) {
-                string us = getNickName();
+                string victim = getNickName();
                 string killer;
                 if (oh != null) {
                     killer = oh.getNickName();
                 } else {
                     killer = "Zone";
                 }
-                System_Characters.Trigger_OnPlayerDeath(us, killer, atkWpn);
+                System_Characters.Trigger_OnPlayerDeath(victim, killer, atkWpn);
             }
             System_AI.aiMgr.refreshPlayerCounts();
 
@@ -1352,18 +1351,18 @@ public class Character : MonoBehaviour
                 
                 timeSinceLastZoneDamage += Time.deltaTime;
                 if (timeSinceLastZoneDamage > 0.5f) {
-                    int sw;
+                    int zoneDamage;
                     if (myAI != null) {
                         if (team == AITeam.Zombies) {
-                            sw = 10;
+                            zoneDamage = 10;
                         } else {
-                            sw = 1;
+                            zoneDamage = 1;
                         }
                     } else {
-                        sw = 1;
+                        zoneDamage = 1;
                     }
 
-                    applyDamage_offline(null, sw, ItemType.Zone);
+                    applyDamage_offline(null, zoneDamage, ItemType.Zone);
                     timeSinceLastZoneDamage = 0;
                 }
             }
@@ -1421,8 +1420,7 @@ public class Character : MonoBehaviour
             updateZoneDamage();
 
             if (hasVelocity()) {
-                float si = 3f;
-                chrAudio.OnPlayerWalking(bLocalPlayer, CharacterAudio.GroundType.Default, si);
+                chrAudio.OnPlayerWalking(bLocalPlayer, CharacterAudio.GroundType.Default, 3f);
             }
 
             if (health <= 0) {
@@ -1644,7 +1642,7 @@ public class Character : MonoBehaviour
                 if (timeUntilNextWalkEvent <= 0) {
                     if (Mathf.Abs(spd) > deltaUseSpeed) {
                         float m = delta.sqrMagnitude;
-                        if (m > deltaRealVerl) {
+                        if (m > deltaRealMove) {
                             System_AI.aiMgr.OnCharacterWalking(this, groundType, spd);
                             timeUntilNextWalkEvent = INTERVAL_BETWEEN_AI_WALK_SOUND_EVENTS;
                         }
@@ -1655,7 +1653,7 @@ public class Character : MonoBehaviour
 
                 if (Mathf.Abs(spd) > deltaUseSpeed) {
                     float m = delta.sqrMagnitude;
-                    if (m > deltaRealVerl) {
+                    if (m > deltaRealMove) {
                         chrAudio.OnPlayerWalking(bLocalPlayer, groundType, spd);
                     }
                 }
@@ -1954,19 +1952,19 @@ public class Character : MonoBehaviour
             string nameFixedBone = "MyGunBoneFixDummy";
             wpnAttach = transform.FindDeepChild(nameFixedBone);
             if (wpnAttach == null) {
-                Transform ajG = transform.FindDeepChild("Hand_R");
-                if (ajG != null) {
+                Transform hand = transform.FindDeepChild("Hand_R");
+                if (hand != null) {
                     GameObject dmy = new GameObject(nameFixedBone);
-                    dmy.transform.SetParent(ajG);
+                    dmy.transform.SetParent(hand);
                     dmy.transform.localPosition = new Vector3(0.164f, 0.007f, 0.011f);
                     dmy.transform.localEulerAngles = new Vector3(87.33701f, 217.902f, 136.632f);
                     dmy.transform.localScale = Vector3.one * 0.04f;
                     wpnAttach = dmy.transform;
                 } else {
-                    ajG = transform.FindDeepChild("Chr_RightHand");
-                    if (ajG != null) {
+                    hand = transform.FindDeepChild("Chr_RightHand");
+                    if (hand != null) {
                         GameObject dmy = new GameObject(nameFixedBone);
-                        dmy.transform.SetParent(ajG);
+                        dmy.transform.SetParent(hand);
                         dmy.transform.localPosition = Vector3.zero;
                         dmy.transform.localEulerAngles = new Vector3(0, 0, 90f);
                         dmy.transform.localScale = Vector3.one * 0.01f;
@@ -2274,14 +2272,14 @@ public class Character : MonoBehaviour
     }
 
     public static List<Character> getCharactersInRange(Vector3 pos, float radius) {
-        float rsqp = radius * radius;
+        float radiusSQ = radius * radius;
 
         List<Character> res = new List<Character>();
         for (int i = 0; i < chars.Count; i++) {
             Character ci = chars[i];
             Vector3 d = ci.getEyes() - pos;
-            float dc = d.sqrMagnitude;
-            if (dc < rsqp) {
+            float distSQ = d.sqrMagnitude;
+            if (distSQ < radiusSQ) {
                 res.Add(ci);
             }
         }
