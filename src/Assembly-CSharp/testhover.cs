@@ -70,9 +70,9 @@ public class testhover : MonoBehaviour
         fr.x += bc.size.x / 2;
         fr.z += bc.size.z / 2;
 
-        Vector3 brr = center;
-        brr.x -= bc.size.x / 2;
-        brr.z -= bc.size.z / 2;
+        Vector3 bl = center;
+        bl.x -= bc.size.x / 2;
+        bl.z -= bc.size.z / 2;
 
         Vector3 fl = center;
         fl.x -= bc.size.x / 2;
@@ -84,12 +84,12 @@ public class testhover : MonoBehaviour
 
         // Convert the magnet points to world coordinates
         fr = rb.transform.TransformPoint(fr);
-        brr = rb.transform.TransformPoint(brr);
+        bl = rb.transform.TransformPoint(bl);
         fl = rb.transform.TransformPoint(fl);
         br = rb.transform.TransformPoint(br);
 
         ApplyWaterForce(fr);
-        ApplyWaterForce(brr);
+        ApplyWaterForce(bl);
         ApplyWaterForce(fl);
         ApplyWaterForce(br);
     }

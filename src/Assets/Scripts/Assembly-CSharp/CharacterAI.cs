@@ -368,12 +368,12 @@ public class CharacterAI : MonoBehaviour
 		return this.ch.isQueen();
 	}
 
-	public void spawnDroppedGoldbar(float remoeveTime)
+	public void spawnDroppedGoldbar(float removeTime)
 	{
-		ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.GoldBar, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), remoeveTime);
+		ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.GoldBar, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 	}
 
-	public void spawnRandomMedkitOrBandage(float remoeveTime)
+	public void spawnRandomMedkitOrBandage(float removeTime)
 	{
 		int num = UnityEngine.Random.RandomRange(0, 10);
 		ItemType type;
@@ -385,7 +385,7 @@ public class CharacterAI : MonoBehaviour
 		{
 			type = ItemType.FirstAidKit;
 		}
-		ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(type, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, UnityEngine.Random.Range(1, 3), ItemPickup.getAndIncreaseNetItemCounter(), remoeveTime);
+		ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(type, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, UnityEngine.Random.Range(1, 3), ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 	}
 
 	public void onCharacterDeath(Character killer)
