@@ -23,26 +23,26 @@ public static class CharacterNames
 	}
 	public static string getRandomNameNickStyle()
 	{
-		int num;
+		int number;
 		int v = UnityEngine.Random.RandomRange(0, 3);
 		if (v == 0)
 		{
-			num = UnityEngine.Random.RandomRange(1970, 2000);
+			number = UnityEngine.Random.RandomRange(1970, 2000);
 		}
 		else if (v == 1)
 		{
-			num = UnityEngine.Random.RandomRange(70, 99);
+			number = UnityEngine.Random.RandomRange(70, 99);
 		}
 		else
 		{
-			num = UnityEngine.Random.RandomRange(0, 1000);
+			number = UnityEngine.Random.RandomRange(0, 1000);
 		}
 		string str = getRandomWord();
 		if (UnityEngine.Random.RandomRange(0, 100) > 50)
 		{
 			str = str.ToLower();
 		}
-		return str + num;
+		return str + number;
 	}
 	
 	public static string getRandomNameOfficialStyle()

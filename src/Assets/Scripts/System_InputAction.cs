@@ -304,8 +304,8 @@ public class System_InputAction : ISystem
 			{
 				continue;
 			}
-			float num = 0f;
-			int num2 = 0;
+			float sum = 0f;
+			int count = 0;
 			float value = inputAction.value;
 			int downCount = inputAction.downCount;
 			for (int j = 0; j < inputAction.binds.Count; j++)
@@ -337,8 +337,8 @@ public class System_InputAction : ISystem
 							inputAction.downCount = inputAction.binds.Count;
 						}
 					}
-					num += inputBind.value;
-					num2++;
+					sum += inputBind.value;
+					count++;
 				}
 				else
 				{
@@ -361,7 +361,7 @@ public class System_InputAction : ISystem
 			}
 			else if (inputAction.downCount > 0)
 			{
-				inputAction.value = num / num2;
+				inputAction.value = sum / count;
 				if (downCount <= 0)
 				{
 					TriggerInputAction(TypeActionInput.OnDown, inputAction.name, inputAction.value);

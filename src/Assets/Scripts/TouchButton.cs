@@ -11,12 +11,12 @@ public class TouchButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
 	private void UpdateDown()
 	{
-		float num = 1f;
+		float pressure = 1f;
 		if (Input.touchPressureSupported && Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
 		{
-			num = System.Array.Find(Input.touches, touch => touch.fingerId == downEventData.pointerId).pressure;
+			pressure = System.Array.Find(Input.touches, touch => touch.fingerId == downEventData.pointerId).pressure;
 		}
-		System_InputAction.UpdateCustomInput(keyInputCode, num);
+		System_InputAction.UpdateCustomInput(keyInputCode, pressure);
 	}
 
 	private void Update()

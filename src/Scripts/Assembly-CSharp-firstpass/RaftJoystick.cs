@@ -14,16 +14,14 @@ public class RaftJoystick : MonoBehaviour
 		Vector2 vector = Vector2.zero;
 		if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this.imgBg.rectTransform, pointerEventData.position, pointerEventData.pressEventCamera, out vector))
 		{
-			float num = this.imgBg.rectTransform.sizeDelta.x / 2f * 0.9f;
-			float num2 = vector.x / num;
-			float num3 = vector.y / num;
-			this.joystickVec.x = num2;
+			float radius = this.imgBg.rectTransform.sizeDelta.x / 2f * 0.9f;
+			this.joystickVec.x = vector.x / radius;
 			this.joystickVec.y = 0f;
-			this.joystickVec.z = num3;
+			this.joystickVec.z = vector.y / radius;
 			this.joystickVec = ((this.joystickVec.magnitude <= 1f) ? this.joystickVec : this.joystickVec.normalized);
 			System_InputAction.UpdateCustomInput(this.AxisXCode, this.joystickVec.x);
 			System_InputAction.UpdateCustomInput(this.AxisYCode, this.joystickVec.z);
-			this.joystickImg.rectTransform.anchoredPosition = new Vector3(this.joystickVec.x * num, this.joystickVec.z * num);
+			this.joystickImg.rectTransform.anchoredPosition = new Vector3(this.joystickVec.x * radius, this.joystickVec.z * radius);
 		}
 	}
 

@@ -85,12 +85,12 @@ public class Input_Screen : MonoBehaviour
 					if (this.lFingerID == touch.fingerId)
 					{
 						this.mDiff = touch.position - this.lFingerCenter;
-						float num = this.mDiff.magnitude * 100f / this.moveStickDiff;
-						if (num > 100f)
+						float percent = this.mDiff.magnitude * 100f / this.moveStickDiff;
+						if (percent > 100f)
 						{
-							num = 100f;
+							percent = 100f;
 						}
-						this.lFingerFixedInput = this.mDiff.normalized * num / 100f;
+						this.lFingerFixedInput = this.mDiff.normalized * percent / 100f;
 						this.lFingerInput = touch.deltaPosition;
 					}
 					if (this.rFingerID == touch.fingerId)

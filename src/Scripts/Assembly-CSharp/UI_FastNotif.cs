@@ -5,7 +5,7 @@ public class UI_FastNotif : MonoBehaviour
 {
 	private void Update()
 	{
-		float num = this.leftDuration / this.secsDuration;
+		float alpha = this.leftDuration / this.secsDuration;
 		this.leftDuration -= Time.deltaTime;
 		if (this.leftDuration <= 0f)
 		{
@@ -13,7 +13,7 @@ public class UI_FastNotif : MonoBehaviour
 			base.gameObject.transform.SetParent(null);
 			base.gameObject.SetActive(false);
 		}
-		this.cnvsGroup.alpha = num;
+		this.cnvsGroup.alpha = alpha;
 	}
 
 	public Text leftText;

@@ -249,22 +249,22 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 			return;
 		}
 		float fieldOfView = Camera.main.fieldOfView;
-		float num = fieldOfView;
+		float targetFov = fieldOfView;
 		if (PlayerCharacter.Singleton != null && PlayerCharacter.Singleton.ch.isSprinting())
 		{
-			num = 75f;
+			targetFov = 75f;
 		}
 		else
 		{
-			num = 60f;
+			targetFov = 60f;
 		}
-		if (Mathf.Abs(fieldOfView - num) > 0.01f)
+		if (Mathf.Abs(fieldOfView - targetFov) > 0.01f)
 		{
-			Camera.main.fieldOfView = Mathf.Lerp(Camera.main.fieldOfView, num, this.fovLerpSpeed);
+			Camera.main.fieldOfView = Mathf.Lerp(Camera.main.fieldOfView, targetFov, this.fovLerpSpeed);
 		}
-		else if (fieldOfView != num)
+		else if (fieldOfView != targetFov)
 		{
-			Camera.main.fieldOfView = num;
+			Camera.main.fieldOfView = targetFov;
 		}
 	}
 
@@ -343,30 +343,28 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 	public void FlashDamageIndicator(Vector3 sourcePos)
 	{
 		Vector3 position = Camera.main.transform.position;
-		Vector3 vector = sourcePos;
-		Vector3 vector2 = position - vector;
-		vector2.y = 0f;
-		float magnitude = vector2.magnitude;
-		Vector3 normalized = vector2.normalized;
+		Vector3 fromSource = position - sourcePos;
+		fromSource.y = 0f;
+		float magnitude = fromSource.magnitude;
+		Vector3 normalized = fromSource.normalized;
 		Vector3 normalized2 = Camera.main.transform.forward;
 		normalized2.y = 0f;
 		normalized2.Normalize();
 		float num = Vector3.Dot(normalized2, normalized);
-		float num2 = Mathf.Atan2(-normalized.x, -normalized.z) * 57.29578f;
+		float sourceYaw = Mathf.Atan2(-normalized.x, -normalized.z) * 57.29578f;
 		Quaternion rotation = Camera.main.transform.rotation;
-		Vector3 vector3 = rotation.ToEulerAngles();
-		Vector3 vector4 = rotation.ToEulerAngles();
-		float num3 = vector4.y * 57.29578f;
-		float num4 = num3 - num2;
-		float num5 = Screen.width / 2;
-		float num6 = 100f;
-		float num7 = Screen.height / 2;
-		float num8 = 180f + num4;
-		float num9 = num4 + 90f;
-		float num10 = Mathf.Sin(num9 * Mathf.Deg2Rad) * num6;
-		float num11 = Mathf.Cos(num9 * Mathf.Deg2Rad) * num6;
-		this.img_damageIndicator.GetComponent<RectTransform>().rotation = Quaternion.Euler(0f, 0f, num8 + 180f);
-		this.img_damageIndicator.GetComponent<RectTransform>().position = new Vector3(num5 + num11, num7 + num10, 0f);
+		Vector3 camAngles = rotation.ToEulerAngles();
+		float camYaw = camAngles.y * 57.29578f;
+		float relativeYaw = camYaw - sourceYaw;
+		float centerX = Screen.width / 2;
+		float radius = 100f;
+		float centerY = Screen.height / 2;
+		float rotationZ = 180f + relativeYaw;
+		float angle = relativeYaw + 90f;
+		float offsetY = Mathf.Sin(angle * Mathf.Deg2Rad) * radius;
+		float offsetX = Mathf.Cos(angle * Mathf.Deg2Rad) * radius;
+		this.img_damageIndicator.GetComponent<RectTransform>().rotation = Quaternion.Euler(0f, 0f, rotationZ + 180f);
+		this.img_damageIndicator.GetComponent<RectTransform>().position = new Vector3(centerX + offsetX, centerY + offsetY, 0f);
 		this.img_damageIndicator.CrossFadeAlpha(1f, 0f, true);
 		this.img_damageIndicator.CrossFadeAlpha(0f, 0.5f, true);
 	}
@@ -385,12 +383,12 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 
 	public void UpdateHpBar(float newFrac)
 	{
-		int num = (int)(newFrac * 100f);
-		if (num == this.prevHpVal)
+		int percent = (int)(newFrac * 100f);
+		if (percent == this.prevHpVal)
 		{
 			return;
 		}
-		this.prevHpVal = num;
+		this.prevHpVal = percent;
 		this.hpFracBar.fillAmount = newFrac;
 		string text = this.prevHpVal.ToString();
 		this.hp.text = text + "%";
@@ -398,12 +396,12 @@ public class UI_HUD : MonoBehaviour, IListener_Character, IListener_Settings
 
 	public void UpdateStaminaBar(float newFrac)
 	{
-		int num = (int)(newFrac * 100f);
-		if (num == this.prevStamVal)
+		int percent = (int)(newFrac * 100f);
+		if (percent == this.prevStamVal)
 		{
 			return;
 		}
-		this.prevStamVal = num;
+		this.prevStamVal = percent;
 		this.staminaFracBar.fillAmount = newFrac;
 		string text = ((int)(newFrac * 100f)).ToString();
 		this.stamina.text = text + "%";
