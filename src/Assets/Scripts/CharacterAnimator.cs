@@ -492,16 +492,16 @@ public class CharacterAnimator : MonoBehaviour {
 		}
 		return string.Empty;
 	}
-	public void setAnimation(CharacterState ant,bool bNoLerp=false)
+	public void setAnimation(CharacterState anim,bool bNoLerp=false)
 	{
-		this.state = ant;
+		this.state = anim;
 		
 		if(bNoLerp)
 		{
-			string s = this.findStateNameForAnim(ant);
+			string s = this.findStateNameForAnim(anim);
 			if(s.Length == 0)
 			{
-				Core.DebugLog("State not found for anim "+ant.ToString());
+				Core.DebugLog("State not found for anim "+anim.ToString());
 				return;
 			}
 			else

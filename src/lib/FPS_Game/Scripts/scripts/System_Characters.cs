@@ -270,7 +270,7 @@ public class System_Characters : ISystem, IListener_Inventory {
 
 
         int availableItemsCount = 0;
-        int coolIndex = 0;
+        int foundIndex = 0;
         SlotType st = SlotType.Any;
         InventorySlot foundSlot = null;
         for(int i = 0; i < slots.Length; i++) {
@@ -282,7 +282,7 @@ public class System_Characters : ISystem, IListener_Inventory {
             if(s.count != 0 && s.type != ItemType.None) {
                 foundSlot = s;
                 availableItemsCount ++;
-                coolIndex = i;
+                foundIndex = i;
                 st = s.slotType;
             }
         }
@@ -295,7 +295,7 @@ public class System_Characters : ISystem, IListener_Inventory {
             return;
         }
 
-        activeItem = coolIndex;
+        activeItem = foundIndex;
         activeItemSlot = st;
         onActiveItemChange();
         
