@@ -403,25 +403,25 @@ public class CharacterAI : MonoBehaviour
 		this.agent.enabled = false;
 		UnityEngine.Object.Destroy(this.agent);
 		this.notifyLeaderAboutHealthChange();
-		float num;
+		float removeTime;
 		if (AIManager.aiGameMode == AIGameMode.DefendBeach || AIManager.aiGameMode == AIGameMode.TankAttack)
 		{
-			num = 30f;
+			removeTime = 30f;
 		}
 		else
 		{
-			num = 300f;
+			removeTime = 300f;
 		}
 		if (this.isQueen())
 		{
-			num += 1000f;
+			removeTime += 1000f;
 		}
 		if (AIManager.aiGameMode == AIGameMode.DropOutGame)
 		{
 			this.ch.immediatelyRemoveNextOrCurWeapon();
 			return;
 		}
-		ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(this.ch.getCurWeaponItemType(), this.ch.getEyes(), this.ch.getCurWewaponMaxClipCount(), ItemPickup.getAndIncreaseNetItemCounter(), num);
+		ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(this.ch.getCurWeaponItemType(), this.ch.getEyes(), this.ch.getCurWewaponMaxClipCount(), ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 		this.ch.immediatelyRemoveNextOrCurWeapon();
 		CharacterAnimator component = base.GetComponent<CharacterAnimator>();
 		if (component != null && component.curHelmet != null)
@@ -434,32 +434,32 @@ public class CharacterAI : MonoBehaviour
 		}
 		if (!WeaponManager.Singleton.isOnlyBazookaGame() || this.isQueen())
 		{
-			int num2;
+			int ammoChance;
 			if (AIManager.aiGameMode == AIGameMode.TankAttack)
 			{
-				num2 = 20;
+				ammoChance = 20;
 			}
 			else if (AIManager.aiGameMode == AIGameMode.Arena)
 			{
-				num2 = 95;
+				ammoChance = 95;
 			}
 			else
 			{
-				num2 = 75;
+				ammoChance = 75;
 			}
 			if (this.isQueen())
 			{
-				num2 *= 5;
+				ammoChance *= 5;
 			}
-			if (UnityEngine.Random.RandomRange(0, 100) < num2)
+			if (UnityEngine.Random.RandomRange(0, 100) < ammoChance)
 			{
-				ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Ammo_9mm, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, UnityEngine.Random.Range(3, 7) * 25, ItemPickup.getAndIncreaseNetItemCounter(), num);
+				ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Ammo_9mm, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, UnityEngine.Random.Range(3, 7) * 25, ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 			}
 		}
 		if (this.isQueen())
 		{
-			this.spawnDroppedGoldbar(num);
-			this.spawnDroppedGoldbar(num);
+			this.spawnDroppedGoldbar(removeTime);
+			this.spawnDroppedGoldbar(removeTime);
 		}
 		if (killer != null)
 		{
@@ -469,86 +469,86 @@ public class CharacterAI : MonoBehaviour
 				{
 					if (PlayerCharacter.Singleton != null)
 					{
-						int num3 = 25;
+						int healChance = 25;
 						if (PlayerCharacter.Singleton.ch.health < 25f)
 						{
-							num3 = 75;
+							healChance = 75;
 						}
 						else if (PlayerCharacter.Singleton.ch.health < 50f)
 						{
-							num3 = 50;
+							healChance = 50;
 						}
-						int num4 = UnityEngine.Random.RandomRange(0, 100);
-						if (num4 < num3)
+						int healRoll = UnityEngine.Random.RandomRange(0, 100);
+						if (healRoll < healChance)
 						{
-							this.spawnRandomMedkitOrBandage(num);
+							this.spawnRandomMedkitOrBandage(removeTime);
 						}
 					}
-					int num5;
+					int goldChance;
 					if (AIManager.aiGameMode == AIGameMode.TankAttack || AIManager.aiGameMode == AIGameMode.Arena || AIManager.aiGameMode == AIGameMode.DefendBeach)
 					{
-						num5 = 40;
+						goldChance = 40;
 					}
 					else
 					{
-						num5 = 75;
+						goldChance = 75;
 					}
-					int num6 = UnityEngine.Random.RandomRange(0, 100);
-					if (num6 < num5)
+					int goldRoll = UnityEngine.Random.RandomRange(0, 100);
+					if (goldRoll < goldChance)
 					{
-						this.spawnDroppedGoldbar(num);
+						this.spawnDroppedGoldbar(removeTime);
 					}
 				}
 			}
 		}
 		if (AIManager.aiGameMode == AIGameMode.Arena && UnityEngine.Random.RandomRange(0, 10) > 8)
 		{
-			this.spawnRandomMedkitOrBandage(num);
+			this.spawnRandomMedkitOrBandage(removeTime);
 		}
 		if (this.isQueen())
 		{
-			this.spawnRandomMedkitOrBandage(num);
-			this.spawnRandomMedkitOrBandage(num);
-			this.spawnRandomMedkitOrBandage(num);
+			this.spawnRandomMedkitOrBandage(removeTime);
+			this.spawnRandomMedkitOrBandage(removeTime);
+			this.spawnRandomMedkitOrBandage(removeTime);
 		}
 		if (AIManager.aiGameMode == AIGameMode.TankAttack && UnityEngine.Random.RandomRange(0, 100) > 10)
 		{
 			return;
 		}
-		int num7;
+		int minDrops;
 		if (this.isQueen())
 		{
-			num7 = 3;
+			minDrops = 3;
 		}
 		else if (AIManager.aiGameMode == AIGameMode.MazeGame)
 		{
-			num7 = 2;
+			minDrops = 2;
 		}
 		else
 		{
-			num7 = 1;
+			minDrops = 1;
 		}
 		if (UnityEngine.Random.RandomRange(0, 100) > 75)
 		{
-			int num8 = UnityEngine.Random.Range(num7, 3 * num7);
-			for (int i = 0; i < num8; i++)
+			int dropCount = UnityEngine.Random.Range(minDrops, 3 * minDrops);
+			for (int i = 0; i < dropCount; i++)
 			{
-				int num9 = UnityEngine.Random.RandomRange(0, 4);
-				if (num9 == 0)
+				int dropKind = UnityEngine.Random.RandomRange(0, 4);
+				if (dropKind == 0)
 				{
-					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Ammo_9mm, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, UnityEngine.Random.Range(2, 5) * 30, ItemPickup.getAndIncreaseNetItemCounter(), num);
+					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Ammo_9mm, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, UnityEngine.Random.Range(2, 5) * 30, ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 				}
-				else if (num9 == 1)
+				else if (dropKind == 1)
 				{
-					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Bandage, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), num);
+					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Bandage, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 				}
-				else if (num9 == 2)
+				else if (dropKind == 2)
 				{
-					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.FirstAidKit, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), num);
+					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.FirstAidKit, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 				}
-				else if (num9 == 3)
+				else if (dropKind == 3)
 				{
-					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Pills, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), num);
+					ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(ItemType.Pills, this.ch.getEyes() + Vector3.up * 0.25f + 0.25f * UnityEngine.Random.insideUnitSphere, 1, ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 				}
 			}
 		}
@@ -1148,14 +1148,14 @@ public class CharacterAI : MonoBehaviour
 			origin = muzzleRay.origin;
 		}
 		direction.Normalize();
-		float num = Mathf.Atan2(direction.x, direction.z) * 57.29578f;
-		float num2 = Mathf.Acos(direction.y) * 57.29578f;
+		float curYaw = Mathf.Atan2(direction.x, direction.z) * 57.29578f;
+		float curPitch = Mathf.Acos(direction.y) * 57.29578f;
 		Vector3 v = this.lastSeenEnemyPos - origin;
 		v.Normalize();
-		float num3 = Mathf.Atan2(v.x, v.z) * 57.29578f;
-		float num4 = Mathf.Acos(v.y) * 57.29578f;
-		this.yawDelta = Mathf.DeltaAngle(num, num3);
-		this.pitchDelta = num4 - num2;
+		float targetYaw = Mathf.Atan2(v.x, v.z) * 57.29578f;
+		float targetPitch = Mathf.Acos(v.y) * 57.29578f;
+		this.yawDelta = Mathf.DeltaAngle(curYaw, targetYaw);
+		this.pitchDelta = targetPitch - curPitch;
 		float maxDegreesDelta = speed * Time.deltaTime * System_Main.gameSpeed;
 		float smoothScale = this.getSmoothScale(this.yawDelta);
 		this.ci.pitch = Mathf.MoveTowardsAngle(this.ci.pitch, this.ci.pitch + this.pitchDelta, maxDegreesDelta);
@@ -1170,14 +1170,14 @@ public class CharacterAI : MonoBehaviour
 		Vector3 eulerAngles = base.transform.eulerAngles;
 		eulerAngles.y = Mathf.MoveTowardsAngle(eulerAngles.y, eulerAngles.y + this.yawDelta, maxDegreesDelta * smoothScale);
 		base.transform.eulerAngles = eulerAngles;
-		float num5 = 80f;
-		if (this.ci.pitch > num5)
+		float maxPitch = 80f;
+		if (this.ci.pitch > maxPitch)
 		{
-			this.ci.pitch = num5;
+			this.ci.pitch = maxPitch;
 		}
-		else if (this.ci.pitch < -num5)
+		else if (this.ci.pitch < -maxPitch)
 		{
-			this.ci.pitch = -num5;
+			this.ci.pitch = -maxPitch;
 		}
 		return Mathf.Abs(this.yawDelta) + Mathf.Abs(this.pitchDelta);
 	}
