@@ -849,10 +849,8 @@ public class CharacterAI : MonoBehaviour
 			{
 				return;
 			}
-			Rigidbody rigidbody2 = rigidbody;
-			rigidbody2.drag += 0.15f;
-			Rigidbody rigidbody3 = rigidbody;
-			rigidbody3.angularDrag += 0.15f;
+			rigidbody.drag += 0.15f;
+			rigidbody.angularDrag += 0.15f;
 		}
 		this.ch.removeRagdoll();
 	}

@@ -1175,9 +1175,8 @@ public class Character : MonoBehaviour
             if (!bLocalPlayer) {
                 if (isQueen()) {
                     System_UINotification.SafeShow("Queen has been defeated! Don't worry, you can respawn her again in Extras Menu!");
-                    float v = 15f;
                     RemoveAfterTime r = this.gameObject.AddComponent<RemoveAfterTime>();
-                    r.timeout = v;
+                    r.timeout = 15f;
 
                     if (myAI != null && myAI.myLeader != null) {
                         myAI.myLeader.onFollowerDeath(myAI);
@@ -1187,9 +1186,8 @@ public class Character : MonoBehaviour
                     if (AIManager.aiGameMode == AIGameMode.DefendBeach ||
                         AIManager.aiGameMode == AIGameMode.TankAttack) {
 
-                        float v = 10f;
                         RemoveAfterTime r = this.gameObject.AddComponent<RemoveAfterTime>();
-                        r.timeout = v;
+                        r.timeout = 10f;
 
                     } else {
                         CharacterHideAftertime hideAfterTime = this.gameObject.AddComponent<CharacterHideAftertime>();
@@ -1707,7 +1705,7 @@ public class Character : MonoBehaviour
     }
 
     int getHealthPercentage() {
-        float hpfrac = health / (float)maxHealth;
+        float hpfrac = health / maxHealth;
         int percentHp = (int)(hpfrac * 100);
         return percentHp;
     }

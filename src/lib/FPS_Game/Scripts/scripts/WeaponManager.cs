@@ -141,7 +141,7 @@ public class WeaponManager : MonoBehaviour {
 			return null;
 		}
 		GameObject obj = weapons[v].gameObject;
-		GameObject newGun = GameObject.Instantiate(obj) as GameObject;
+		GameObject newGun = GameObject.Instantiate(obj);
 		newGun.active = false;
 		return newGun.GetComponent<Weapon>();
 	}
@@ -180,12 +180,12 @@ public class WeaponManager : MonoBehaviour {
 			if(pfb_BImpact_SoftBody == null) {
 				return;
 			}
-			fx = GameObject.Instantiate(pfb_BImpact_SoftBody) as GameObject;
+			fx = GameObject.Instantiate(pfb_BImpact_SoftBody);
 		}else {
 			if(pfb_BImpact_SoftBody_noDecal == null) {
 				return;
 			}
-			fx = GameObject.Instantiate(pfb_BImpact_SoftBody_noDecal) as GameObject;
+			fx = GameObject.Instantiate(pfb_BImpact_SoftBody_noDecal);
 		}
 
 			fx.transform.position = p;
@@ -231,7 +231,7 @@ public class WeaponManager : MonoBehaviour {
 			return;
 		}
 		
-		GameObject fx = GameObject.Instantiate(pfb_explosion) as GameObject;
+		GameObject fx = GameObject.Instantiate(pfb_explosion);
 		fx.transform.position = p;
 		fx.transform.forward = n;
 		RemoveAfterTime r = fx.AddComponent<RemoveAfterTime>();
@@ -259,7 +259,7 @@ public class WeaponManager : MonoBehaviour {
 	}
 
 	internal void doRocketAttack(Ray r, Character character, bool bImmediateExplode) {
-		GameObject rocketFX = GameObject.Instantiate(Singleton.pfb_rocket) as GameObject;
+		GameObject rocketFX = GameObject.Instantiate(Singleton.pfb_rocket);
 		rocketFX.transform.position = r.origin;
 		rocketFX.transform.forward = r.direction;
 
