@@ -305,10 +305,10 @@ public class CharacterAI : MonoBehaviour
 
 	public AI_CampSpot getRandomCampSpot(bool bMustBeInSafeZone = true)
 	{
-		int num = UnityEngine.Random.RandomRange(0, AI_CampSpot.allCampSpots.Count);
+		int randomStart = UnityEngine.Random.RandomRange(0, AI_CampSpot.allCampSpots.Count);
 		for (int i = 0; i < AI_CampSpot.allCampSpots.Count; i++)
 		{
-			int index = (i + num) % AI_CampSpot.allCampSpots.Count;
+			int index = (i + randomStart) % AI_CampSpot.allCampSpots.Count;
 			AI_CampSpot ai_CampSpot = AI_CampSpot.allCampSpots[index];
 			if (!ai_CampSpot.bTeamSpecific || ai_CampSpot.team == this.ch.team)
 			{
@@ -375,9 +375,9 @@ public class CharacterAI : MonoBehaviour
 
 	public void spawnRandomMedkitOrBandage(float removeTime)
 	{
-		int num = UnityEngine.Random.RandomRange(0, 10);
+		int roll = UnityEngine.Random.RandomRange(0, 10);
 		ItemType type;
-		if (num > 5)
+		if (roll > 5)
 		{
 			type = ItemType.Bandage;
 		}
@@ -952,10 +952,10 @@ public class CharacterAI : MonoBehaviour
 			else
 			{
 				velocity.Normalize();
-				float num = Vector3.Dot(velocity, base.transform.forward);
-				float num2 = Vector3.Dot(velocity, base.transform.right);
-				this.ci.forwardMove = num;
-				this.ci.sideMove = num2;
+				float forward = Vector3.Dot(velocity, base.transform.forward);
+				float side = Vector3.Dot(velocity, base.transform.right);
+				this.ci.forwardMove = forward;
+				this.ci.sideMove = side;
 			}
 		}
 	}
@@ -1000,11 +1000,11 @@ public class CharacterAI : MonoBehaviour
 			}
 		}
 		this.ci.bAim = true;
-		float num = this.aimTowards(this.lastSeenEnemyPos, this.aimAngleChangeSpeed);
+		float aimError = this.aimTowards(this.lastSeenEnemyPos, this.aimAngleChangeSpeed);
 		this.target_dummy.transform.position = this.lastSeenEnemyPos;
 		Vector3 a = this.ch.getEyes() - this.lastSeenEnemyPos;
 		this.lastDistToEnemy = a.magnitude;
-		if (num < 25f || this.lastDistToEnemy < 2f)
+		if (aimError < 25f || this.lastDistToEnemy < 2f)
 		{
 			if (this.timeSinceSeenEnemy < this.howLongShootAfterSeen)
 			{
@@ -1026,7 +1026,7 @@ public class CharacterAI : MonoBehaviour
 
 	private void moveAwayFromEnemy()
 	{
-		float num = 5f;
+		float fleeDist = 5f;
 		this.agent.stoppingDistance = 2f;
 		Vector3 a = base.transform.position - this.lastSeenEnemyPos;
 		a.y = 0f;
@@ -1035,7 +1035,7 @@ public class CharacterAI : MonoBehaviour
 		{
 			a = -base.transform.forward;
 		}
-		this.agent.SetDestination(base.transform.position + a * num);
+		this.agent.SetDestination(base.transform.position + a * fleeDist);
 	}
 
 	private void moveTowardsEnemy()
@@ -1112,20 +1112,20 @@ public class CharacterAI : MonoBehaviour
 		{
 			return false;
 		}
-		float num = r * r;
+		float rSQ = r * r;
 		Vector3 a = this.target.transform.position - base.transform.position;
 		a.y *= 0.125f;
-		return num < a.sqrMagnitude;
+		return rSQ < a.sqrMagnitude;
 	}
 
 	private float getSmoothScale(float delta)
 	{
-		float num = 8f;
-		if (delta > num)
+		float fullSpeedDelta = 8f;
+		if (delta > fullSpeedDelta)
 		{
 			return 1f;
 		}
-		float t = delta / num;
+		float t = delta / fullSpeedDelta;
 		return Mathf.Clamp01(1f - t);
 	}
 
@@ -1210,8 +1210,8 @@ public class CharacterAI : MonoBehaviour
 				{
 					if (this.fieldOfView < 359f)
 					{
-						float num = Vector3.Dot(this.lastSeeDir, base.transform.forward);
-						if (this.fieldOfViewDot > num)
+						float dot = Vector3.Dot(this.lastSeeDir, base.transform.forward);
+						if (this.fieldOfViewDot > dot)
 						{
 							return false;
 						}
@@ -1221,8 +1221,8 @@ public class CharacterAI : MonoBehaviour
 		}
 		this.ra.origin = this.ch.getEyes();
 		this.ra.direction = this.lastSeeDir;
-		int num2 = Physics.RaycastNonAlloc(this.ra, CharacterAI.hits, this.lastSeeDist, 1);
-		if (num2 != 0)
+		int hitCount = Physics.RaycastNonAlloc(this.ra, CharacterAI.hits, this.lastSeeDist, 1);
+		if (hitCount != 0)
 		{
 			RaycastHit raycastHit = CharacterAI.hits[0];
 			if (raycastHit.collider.gameObject != och.gameObject)
@@ -1350,7 +1350,7 @@ public class CharacterAI : MonoBehaviour
 
 	private void updateLook()
 	{
-		float num = AutoCameraUpdater.zFarReadOnly;
+		float closestDist = AutoCameraUpdater.zFarReadOnly;
 		Character character = null;
 		for (int i = 0; i < Character.chars.Count; i++)
 		{
@@ -1361,9 +1361,9 @@ public class CharacterAI : MonoBehaviour
 				{
 					if (this.canSee(character2))
 					{
-						if (this.lastSeeDist < num)
+						if (this.lastSeeDist < closestDist)
 						{
-							num = this.lastSeeDist;
+							closestDist = this.lastSeeDist;
 							character = character2;
 						}
 					}
@@ -1372,7 +1372,7 @@ public class CharacterAI : MonoBehaviour
 		}
 		if (AIManager.aiGameMode == AIGameMode.DropOutGame)
 		{
-			if (num > 20f)
+			if (closestDist > 20f)
 			{
 				character = null;
 			}
