@@ -650,8 +650,8 @@
         count = WeaponManager.Singleton.getMaxClipSizeForItemType(lastPickupHit.itemType);
         if (lastPickupHit.itemType == ItemType.WP_Bazooka)
         {
-          int num = UnityEngine.Random.RandomRange(1, 7);
-          System_Inventory.singleton.addItem(ItemType.Ammo_Rocket, num, false, false);
+          int rocketCount = UnityEngine.Random.RandomRange(1, 7);
+          System_Inventory.singleton.addItem(ItemType.Ammo_Rocket, rocketCount, false, false);
         }
       }
       else

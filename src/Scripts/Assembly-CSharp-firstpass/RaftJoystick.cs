@@ -11,13 +11,13 @@ public class RaftJoystick : MonoBehaviour
 	public void OnDrag(BaseEventData basePed)
 	{
 		PointerEventData pointerEventData = basePed as PointerEventData;
-		Vector2 vector = Vector2.zero;
-		if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this.imgBg.rectTransform, pointerEventData.position, pointerEventData.pressEventCamera, out vector))
+		Vector2 localPoint = Vector2.zero;
+		if (RectTransformUtility.ScreenPointToLocalPointInRectangle(this.imgBg.rectTransform, pointerEventData.position, pointerEventData.pressEventCamera, out localPoint))
 		{
 			float radius = this.imgBg.rectTransform.sizeDelta.x / 2f * 0.9f;
-			this.joystickVec.x = vector.x / radius;
+			this.joystickVec.x = localPoint.x / radius;
 			this.joystickVec.y = 0f;
-			this.joystickVec.z = vector.y / radius;
+			this.joystickVec.z = localPoint.y / radius;
 			this.joystickVec = ((this.joystickVec.magnitude <= 1f) ? this.joystickVec : this.joystickVec.normalized);
 			System_InputAction.UpdateCustomInput(this.AxisXCode, this.joystickVec.x);
 			System_InputAction.UpdateCustomInput(this.AxisYCode, this.joystickVec.z);

@@ -55,7 +55,6 @@ public class Input_Screen : MonoBehaviour
 	{
 		if (Input.GetMouseButton(0) && this.bAllowScreenInput())
 		{
-			Vector2 vector = Vector2.zero;
 			for (int i = 0; i < Input.touchCount; i++)
 			{
 				Touch touch = Input.touches[i];

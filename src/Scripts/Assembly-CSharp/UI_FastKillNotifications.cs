@@ -32,7 +32,7 @@ public class UI_FastKillNotifications : MonoBehaviour
 
 	public void TriggerFastNotification(string leftText, string rightText, float duration)
 	{
-		bool flag = false;
+		bool respawned = false;
 		leftText = leftText;
 		rightText = rightText;
 		foreach (UI_FastNotif ui_FastNotif in this.Slots)
@@ -40,11 +40,11 @@ public class UI_FastKillNotifications : MonoBehaviour
 			if (!ui_FastNotif.gameObject.active)
 			{
 				this.RespawnItem(ui_FastNotif, leftText, rightText, duration);
-				flag = true;
+				respawned = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!respawned)
 		{
 			Transform child = base.transform.GetChild(0);
 			if (child != null)
