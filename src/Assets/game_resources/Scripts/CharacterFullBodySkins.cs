@@ -12,15 +12,15 @@ public class CharacterFullBodySkins : MonoBehaviour
         skinId = id;
         foreach (SkinnedMeshRenderer r in GetComponentsInChildren<SkinnedMeshRenderer>())
         {
-            Material[] mtv = r.materials;
-            foreach (Material m in mtv)
+            Material[] mats = r.materials;
+            foreach (Material m in mats)
             {
                 if (m.name.StartsWith("KnucklesMat"))
                 {
                     m.mainTexture = skins[id];
                 }
             }
-            r.materials = mtv;
+            r.materials = mats;
         }
     }
 
