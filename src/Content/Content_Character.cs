@@ -43,7 +43,7 @@ public class Content_Character : IContent {
 	
 	public ClothViewItem AddClothViewItem(string name, int clothId, string cat)
 	{
-		GameObject obj = (GameObject)Instantiate(prefab_clothItem);
+		GameObject obj = Instantiate(prefab_clothItem);
 		obj.transform.SetParent(clothViewContentTransf.transform, false);
 		obj.transform.localScale = Vector3.one;
 		obj.active = true;
@@ -109,7 +109,6 @@ public class Content_Character : IContent {
 					if(item.cat == "addon_cat_"+i) {
 						CharacterAddonCategory cat = addonManager.cats[i];
 						for(int j=0; j<cat.list.Length; j++) {
-							Addon addon = cat.list[j];
 							if(j == item.clothId) {
 								selectedClothItem = item;
 								if(addonManager.isAddonSupportingColors(i, j)) {
@@ -206,7 +205,6 @@ public class Content_Character : IContent {
 					if(selectedClothItem.cat == "addon_cat_"+i) {
 						CharacterAddonCategory cat = addonManager.cats[i];
 						for(int j=0; j<cat.list.Length; j++) {
-							Addon addon = cat.list[j];
 							if(j == selectedClothItem.clothId) {
 								addonManager.setAddon(i, j, System_Main.ClothColorIdToColor(clothColorId));	
 								if(System_SimplyData.GetInt("addon_"+i) == selectedClothItem.clothId) {
@@ -460,9 +458,9 @@ public class Content_Character : IContent {
 				CharacterFullBodySkins fullBodySkins = chrObj.GetComponent<CharacterFullBodySkins>();
 				fullBodySkins.SetSkin(System_SimplyData.GetInt("skin_id"));
 				
-				CharacterAddons fullClothes = chrObj.GetComponent<CharacterAddons>();
-				if(fullClothes != null) {
-					fullClothes.setupPlayerAddons();
+				CharacterAddons addons = chrObj.GetComponent<CharacterAddons>();
+				if(addons != null) {
+					addons.setupPlayerAddons();
 				}
 			}
 			
@@ -505,11 +503,11 @@ public class Content_Character : IContent {
 						for(int j=0; j<cat.list.Length; j++) {
 							Addon addon = cat.list[j];
 							if(j == 0) {
-								ClothViewItem item = AddClothViewItem("None", j, "addon_cat_"+i);
+								AddClothViewItem("None", j, "addon_cat_"+i);
 							} else if(addon.name.Length == 0) {
-								ClothViewItem item = AddClothViewItem("addon_"+i+"_"+j, j, "addon_cat_"+i);
+								AddClothViewItem("addon_"+i+"_"+j, j, "addon_cat_"+i);
 							} else {
-								ClothViewItem item = AddClothViewItem(addon.name, j, "addon_cat_"+i);
+								AddClothViewItem(addon.name, j, "addon_cat_"+i);
 							}
 						}
 						

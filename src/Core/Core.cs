@@ -313,20 +313,20 @@ public class Core : MonoBehaviour
             }
         }
     }
-    static Func<GameObject, bool> bz;
+    static Func<GameObject, bool> isEventSystem;
 
     public static void CleanEventSystems()
     {
         GameObject[] allObjs = Resources.FindObjectsOfTypeAll<GameObject>();
-        if (bz == null)
+        if (isEventSystem == null)
         {
-            bz = (GameObject obj) =>
+            isEventSystem = (GameObject obj) =>
             {
                 return obj.name == "EventSystem";
             };
         }
 
-        IEnumerable<GameObject> events = allObjs.Where(bz);
+        IEnumerable<GameObject> events = allObjs.Where(isEventSystem);
         foreach (GameObject ev in events)
         {
             if (ev.name != "MainEventSystem")

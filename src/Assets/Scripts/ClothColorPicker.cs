@@ -5,7 +5,7 @@ public class ClothColorPicker : MonoBehaviour
 {
 	public Texture2D tex;
 
-	private bool Allow;
+	private bool pressed;
 
 	public Content_Character content_characters;
 
@@ -23,12 +23,12 @@ public class ClothColorPicker : MonoBehaviour
 
 	public void OnTap()
 	{
-		this.Allow = true;
+		this.pressed = true;
 	}
 
 	public void OnUntap()
 	{
-		this.Allow = false;
+		this.pressed = false;
 	}
 
 	private void Awake()
@@ -43,10 +43,10 @@ public class ClothColorPicker : MonoBehaviour
 		{
 			for (int j = 0; j < this.size; j++)
 			{
-				int num = i / this.dsize;
-				int num1 = j / this.dsize;
-				int sColorNum = num * this.count + num1;
-				this.tex.SetPixel(j, i, new Color(1.5f * ((float)System_Main.clothColorId[System_Main.clothColorNum - 1 - sColorNum].r / 255f), 1.5f * ((float)System_Main.clothColorId[System_Main.clothColorNum - 1 - sColorNum].g / 255f), 1.5f * ((float)System_Main.clothColorId[System_Main.clothColorNum - 1 - sColorNum].b / 255f)));
+				int row = i / this.dsize;
+				int column = j / this.dsize;
+				int cell = row * this.count + column;
+				this.tex.SetPixel(j, i, new Color(1.5f * (System_Main.clothColorId[System_Main.clothColorNum - 1 - cell].r / 255f), 1.5f * (System_Main.clothColorId[System_Main.clothColorNum - 1 - cell].g / 255f), 1.5f * (System_Main.clothColorId[System_Main.clothColorNum - 1 - cell].b / 255f)));
 			}
 		}
 		this.tex.Apply();
@@ -55,42 +55,33 @@ public class ClothColorPicker : MonoBehaviour
 
 	public void Update()
 	{
-		if (!this.Allow)
+		if (!this.pressed)
 		{
 			return;
 		}
-		Vector3 vector3 = Input.mousePosition - base.transform.position;
-		Vector3 vector31 = base.transform.lossyScale;
-		float single = vector3.x;
-		float single1 = vector3.y;
-		vector3.x = single / vector31.x;
-		vector3.y = single1 / vector31.y;
-		float single2 = vector3.x;
-		Rect rect = base.GetComponent<RectTransform>().rect;
-		float single3 = single2 / rect.width;
-		float single4 = vector3.y;
-		Rect rect1 = base.GetComponent<RectTransform>().rect;
-		float single5 = single4 / rect1.height;
-		single5 = -single5;
-		if (single3 < 0f || single3 > 1f)
+		Vector3 pointer = Input.mousePosition - base.transform.position;
+		Vector3 scale = base.transform.lossyScale;
+		pointer.x = pointer.x / scale.x;
+		pointer.y = pointer.y / scale.y;
+		float fracX = pointer.x / base.GetComponent<RectTransform>().rect.width;
+		float fracY = pointer.y / base.GetComponent<RectTransform>().rect.height;
+		fracY = -fracY;
+		if (fracX < 0f || fracX > 1f)
 		{
-			this.Allow = false;
+			this.pressed = false;
 		}
-		else if (single5 < 0f || single5 > 1f)
+		else if (fracY < 0f || fracY > 1f)
 		{
-			this.Allow = false;
+			this.pressed = false;
 		}
 		else
 		{
-			float width = (float)(this.tex.width) * single3;
-			float height = (float)(this.tex.height) * single5;
-			float single6 = (float)(this.tex.height) - height;
-			float single7 = single6 / (float)this.dsize;
-			float single8 = width / (float)this.dsize;
-			int num = (int)single8;
-			int num1 = (int)single7;
-			int sColorNum = num1 * this.count + num;
-			this.content_characters.OnCharacterColorPickerChangedColor(System_Main.clothColorNum - 1 - sColorNum);
+			float x = this.tex.width * fracX;
+			float y = this.tex.height * fracY;
+			int column = (int)(x / this.dsize);
+			int row = (int)((this.tex.height - y) / this.dsize);
+			int cell = row * this.count + column;
+			this.content_characters.OnCharacterColorPickerChangedColor(System_Main.clothColorNum - 1 - cell);
 		}
 	}
 }

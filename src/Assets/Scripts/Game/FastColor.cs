@@ -9,10 +9,10 @@ public struct FastColor
 
 	public byte b;
 
-	public FastColor(byte a, byte a2, byte a3)
+	public FastColor(byte r, byte g, byte b)
 	{
-		r = a;
-		g = a2;
-		b = a3;
+		this.r = r;
+		this.g = g;
+		this.b = b;
 	}
 }

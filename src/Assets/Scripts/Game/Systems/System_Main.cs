@@ -51,37 +51,34 @@ public class System_Main : ISystem
 
 	public static byte GetTorsoAndLegsClothIdByte()
 	{
-		byte num = (byte)System_SimplyData.GetInt("cloth_legs_colorId");
-		byte num1 = (byte)System_SimplyData.GetInt("cloth_shirt_colorId");
-		byte num2 = (byte)(num1 | num << 4);
-		return num2;
+		byte legsColorId = (byte)System_SimplyData.GetInt("cloth_legs_colorId");
+		byte shirtColorId = (byte)System_SimplyData.GetInt("cloth_shirt_colorId");
+		return (byte)(shirtColorId | legsColorId << 4);
 	}
 
 	public static int GetTorsoClothColorIdFromTorsoAndLegsClothIdByte(byte torsoAndLegsClothIdByte)
 	{
-		int num = torsoAndLegsClothIdByte & 15;
-		return num;
+		return torsoAndLegsClothIdByte & 15;
 	}
 
 	public static int GetLegsClothColorIdFromTorsoAndLegsClothIdByte(byte torsoAndLegsClothIdByte)
 	{
-		int num = torsoAndLegsClothIdByte >> 4 & 15;
-		return num;
+		return torsoAndLegsClothIdByte >> 4 & 15;
 	}
 
 	public static int ColorToClothColorId(Color fromCol)
 	{
-		int num = 0;
-		for (int i = 0; i < (int)System_Main.clothColorId.Length; i++)
+		int id = 0;
+		for (int i = 0; i < System_Main.clothColorId.Length; i++)
 		{
 			FastColor fastColor = System_Main.clothColorId[i];
 			if (fastColor.r == (byte)(fromCol.r * 255f) && fastColor.g == (byte)(fromCol.g * 255f) && fastColor.b == (byte)(fromCol.b * 255f))
 			{
-				num = i;
+				id = i;
 				break;
 			}
 		}
-		return num;
+		return id;
 	}
 
 	public static Color SkinColorIdToColor(int id)
@@ -127,27 +124,27 @@ public class System_Main : ISystem
 		{
 			return Color.red;
 		}
-		if ((int)System_Main.clothColorId.Length == 0)
+		if (System_Main.clothColorId.Length == 0)
 		{
 			return Color.green;
 		}
-		int length = 0;
-		if (clothColId < (int)System_Main.clothColorId.Length)
+		int index = 0;
+		if (clothColId < System_Main.clothColorId.Length)
 		{
 			if (clothColId < 0)
 			{
-				length = 0;
+				index = 0;
 			}
 			else
 			{
-				length = clothColId;
+				index = clothColId;
 			}
 		}
 		else
 		{
-			length = (int)System_Main.clothColorId.Length - 1;
+			index = System_Main.clothColorId.Length - 1;
 		}
-		return new Color((float)System_Main.clothColorId[length].r / 255f, (float)System_Main.clothColorId[length].g / 255f, (float)System_Main.clothColorId[length].b / 255f);
+		return new Color(System_Main.clothColorId[index].r / 255f, System_Main.clothColorId[index].g / 255f, System_Main.clothColorId[index].b / 255f);
 	}
 
 	public static bool IsFullVer()
@@ -237,15 +234,15 @@ public class System_Main : ISystem
 	{
 		System_Main.ResetGameSpeed();
 		Time.timeScale = 1f;
-		string str = System_SimplyData.GetString("playername");
-		if (str == string.Empty)
+		string playername = System_SimplyData.GetString("playername");
+		if (playername == string.Empty)
 		{
 			System_SimplyData.SetString("playername", "Unknown Bruddah");
 		}
 		if (!Advertisement.isInitialized)
 		{
-			bool flag = false;
-			Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID", flag);
+			bool testMode = false;
+			Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID", testMode);
 		}
 		Application.targetFrameRate = -1;
 		System_Main.Singleton = this;
