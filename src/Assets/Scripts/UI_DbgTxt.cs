@@ -11,7 +11,7 @@ public class UI_DbgTxt : MonoBehaviour
 
 	private List<string> lines = new List<string>();
 	
-	float timeSinceLastDbgTxt;
+	float lastDbgTxtTime;
 
 
 	private void Awake()
@@ -21,7 +21,7 @@ public class UI_DbgTxt : MonoBehaviour
 
 	public void AddDbgTxt(string txt)
     {
-		if (Time.time - timeSinceLastDbgTxt < 0.05f)
+		if (Time.time - lastDbgTxtTime < 0.05f)
 			return;
 
 		lines.Add(txt);
@@ -29,7 +29,7 @@ public class UI_DbgTxt : MonoBehaviour
 
 	private void LateUpdate()
     {
-		if (Time.time - timeSinceLastDbgTxt < 0.05f)
+		if (Time.time - lastDbgTxtTime < 0.05f)
 			return;
 
 		txt_dbg.text = string.Empty;
@@ -39,6 +39,6 @@ public class UI_DbgTxt : MonoBehaviour
 			txt_dbg.text += txt + "\n";
 		}
 		lines.Clear();
-		timeSinceLastDbgTxt = Time.time;
+		lastDbgTxtTime = Time.time;
 	}
 }

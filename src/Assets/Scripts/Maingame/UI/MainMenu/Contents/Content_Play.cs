@@ -35,24 +35,24 @@ public class Content_Play : IContent {
 
     void Awake()
     {
-        List<string> l1 = new List<string>();
+        List<string> modeLabels = new List<string>();
 
         foreach(AIGameMode val in Enum.GetValues(typeof(AIGameMode)))
         {
             if (val == AIGameMode.MaxGameModes)
                 continue;
-            l1.Add(System_Maps.getGameModeLabel(val).ToUpper());
+            modeLabels.Add(System_Maps.getGameModeLabel(val).ToUpper());
         }
 
-        dropdownGamemode.AddOptions(l1);
+        dropdownGamemode.AddOptions(modeLabels);
 
         UpdateTotalPlayers(1, 64);
 
-        List<string> l2 = new List<string>();
-        l2.Add("EASY");
-        l2.Add("NORMAL");
-        l2.Add("SURVIVAL");
-        dropdownDiffLvl.AddOptions(l2);
+        List<string> difficultyLabels = new List<string>();
+        difficultyLabels.Add("EASY");
+        difficultyLabels.Add("NORMAL");
+        difficultyLabels.Add("SURVIVAL");
+        dropdownDiffLvl.AddOptions(difficultyLabels);
     }
 
     public override void OnShow()
@@ -126,15 +126,15 @@ public class Content_Play : IContent {
         var val = dropdownGamemode.value;
         var mapsArrForSelectedGameMode = System_Maps.getMapLabelNamesForGameMode((AIGameMode)val);
         if (mapsArrForSelectedGameMode.Count > 0) {
-            List<string> l1 = new List<string>();
+            List<string> mapLabels = new List<string>();
 
             foreach (string s in mapsArrForSelectedGameMode) {
-                l1.Add(s.ToUpper());
+                mapLabels.Add(s.ToUpper());
             }
 
             dropdownMap.value = 0;
             dropdownMap.ClearOptions();
-            dropdownMap.AddOptions(l1);
+            dropdownMap.AddOptions(mapLabels);
         }
     }
     public void RefreshTeams()
@@ -145,25 +145,25 @@ public class Content_Play : IContent {
 
         this.dropdownTeam.gameObject.SetActive(false);
 
-        if (dropdownGamemode.value == 8 && dropdownMap.value == 0)
+        if (dropdownGamemode.value == (int)AIGameMode.TankAttack && dropdownMap.value == 0)
             UpdateTotalPlayers(1, 32);
         else
             UpdateTotalPlayers(1, 64);
 
-        if (teamsArr.Count > 0 && (dropdownGamemode.value != 8 || dropdownMap.value != 1)) 
+        if (teamsArr.Count > 0 && (dropdownGamemode.value != (int)AIGameMode.TankAttack || dropdownMap.value != 1)) 
         {
             this.dropdownTeam.gameObject.SetActive(true);
 
             {
-                List<string> l1 = new List<string>();
+                List<string> teamLabels = new List<string>();
 
                 foreach (string s in teamsArr) {
-                    l1.Add(s.ToUpper());
+                    teamLabels.Add(s.ToUpper());
                 }
 
                 dropdownTeam.value = 0;
                 dropdownTeam.ClearOptions();
-                dropdownTeam.AddOptions(l1);
+                dropdownTeam.AddOptions(teamLabels);
             }
 
             if (teamsArr.Count == 1)
@@ -186,7 +186,7 @@ public class Content_Play : IContent {
             this.sliderTeamACount.value = this.curMaxPlayersInTeam / 2 / 2;
             this.sliderTeamBCount.value = this.curMaxPlayersInTeam / 2 / 2; ;
 
-            if (countArrAvailiable.Count > 0 && (dropdownGamemode.value != 8 || dropdownMap.value != 1))
+            if (countArrAvailiable.Count > 0 && (dropdownGamemode.value != (int)AIGameMode.TankAttack || dropdownMap.value != 1))
             {
                 if (countArrAvailiable.Count == 1)
                 {
@@ -232,15 +232,15 @@ public class Content_Play : IContent {
 
         if (this.dropdownTeam.gameObject.activeInHierarchy) {
             if (Scene_Play.prefs_singleplayer_gamemode_id == AIGameMode.ZombieTDM) {
-                if (dropdownTeam.value == (int)1) {
+                if (dropdownTeam.value == 1) {
                     Scene_Play.prefs_singleplayer_opponents_team_a--;
-                } else if (dropdownTeam.value == (int)0) {
+                } else if (dropdownTeam.value == 0) {
                     Scene_Play.prefs_singleplayer_opponents_team_b--;
                 }
             } else if (Scene_Play.prefs_singleplayer_gamemode_id != AIGameMode.Zombie1vsAll) {
-                if (dropdownTeam.value == (int)0) {
+                if (dropdownTeam.value == 0) {
                     Scene_Play.prefs_singleplayer_opponents_team_a--;
-                } else if (dropdownTeam.value == (int)1) {
+                } else if (dropdownTeam.value == 1) {
                     Scene_Play.prefs_singleplayer_opponents_team_b--;
                 }
             }
