@@ -34,7 +34,7 @@ public class CharacterAddons : MonoBehaviour
         return cats[cat].list[id].supportColors;
     }
 
-    public int getCurrentAd(int cat)
+    public int getCurrentAddon(int cat)
     {
         Addon[] list = cats[cat].list;
         for (int j = 1; j < list.Length; j++)

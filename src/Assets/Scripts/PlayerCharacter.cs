@@ -219,7 +219,7 @@
         }
         if (this.addons != null)
         {
-          int addon = this.addons.getCurrentAd(0);
+          int addon = this.addons.getCurrentAddon(0);
           if (addon == 1)
             focus += this.bigHats_focusOfs;
           if (addon == 5)
