@@ -75,40 +75,40 @@ public class Dialog_PlayPrefs : MonoBehaviour {
 
     public void Play()
     {
-		int chooseMap = dropdownGamemode.value;
-		if (chooseMap == 0) {
+		int chosenMode = dropdownGamemode.value;
+		if (chosenMode == 0) {
 			Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.Deathmatch;
 		}
-		if (chooseMap == 1) {
+		if (chosenMode == 1) {
 			Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.AllVsPlayer;
 		}
-		if (chooseMap == 2) {
+		if (chosenMode == 2) {
 			Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.TeamDeathMatch;
 		}
-		if (chooseMap == 3) {
+		if (chosenMode == 3) {
             Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.Zombie1vsAll;
         }
-        if (chooseMap == 4)
+        if (chosenMode == 4)
         {
             Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.ZombieTDM;
         }
-        if (chooseMap == 5)
+        if (chosenMode == 5)
         {
             Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.DefendBeach;
         }
-        if (chooseMap == 6)
+        if (chosenMode == 6)
         {
             Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.MazeGame;
         }
-        if (chooseMap == 7)
+        if (chosenMode == 7)
         {
             Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.DropOutGame;
         }
-        if (chooseMap == 8)
+        if (chosenMode == 8)
         {
             Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.TankAttack;
         }
-        if (chooseMap == 9)
+        if (chosenMode == 9)
         {
             Scene_Play.prefs_singleplayer_gamemode_id = AIGameMode.Arena;
         }
