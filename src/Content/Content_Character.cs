@@ -120,7 +120,7 @@ public class Content_Character : IContent {
 									selectedClothColorId = clothColorId;
 									addonManager.setAddon(i, j, System_Main.ClothColorIdToColor(clothColorId));	
 								} else {
-									selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
+									selectedClothColorId = Random.Range(0, System_Main.clothColors.Length);
 									addonManager.setAddon(i, j, System_Main.ClothColorIdToColor(selectedClothColorId));	
 								}
 
@@ -155,7 +155,7 @@ public class Content_Character : IContent {
 						selectedClothColorId = clothColorId;
 						cloth.setShirtColor(System_Main.ClothColorIdToColor(clothColorId));
 					} else {
-						selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
+						selectedClothColorId = Random.Range(0, System_Main.clothColors.Length);
 						cloth.setShirtColor(System_Main.ClothColorIdToColor(selectedClothColorId));
 					}
 				}
@@ -168,7 +168,7 @@ public class Content_Character : IContent {
 						selectedClothColorId = clothColorId;
 						cloth.setShoesColor(System_Main.ClothColorIdToColor(clothColorId));
 					} else {
-						selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
+						selectedClothColorId = Random.Range(0, System_Main.clothColors.Length);
 						cloth.setShoesColor(System_Main.ClothColorIdToColor(selectedClothColorId));
 					}
 				}
@@ -180,7 +180,7 @@ public class Content_Character : IContent {
 						selectedClothColorId = clothColorId;
 						cloth.setLegsColor(System_Main.ClothColorIdToColor(clothColorId));
 					} else {
-						selectedClothColorId = Random.Range(0, System_Main.clothColorId.Length);
+						selectedClothColorId = Random.Range(0, System_Main.clothColors.Length);
 						cloth.setLegsColor(System_Main.ClothColorIdToColor(selectedClothColorId));
 					}
 				}

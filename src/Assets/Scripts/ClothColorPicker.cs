@@ -46,7 +46,7 @@ public class ClothColorPicker : MonoBehaviour
 				int row = i / this.dsize;
 				int column = j / this.dsize;
 				int cell = row * this.count + column;
-				this.tex.SetPixel(j, i, new Color(1.5f * (System_Main.clothColorId[System_Main.clothColorNum - 1 - cell].r / 255f), 1.5f * (System_Main.clothColorId[System_Main.clothColorNum - 1 - cell].g / 255f), 1.5f * (System_Main.clothColorId[System_Main.clothColorNum - 1 - cell].b / 255f)));
+				this.tex.SetPixel(j, i, new Color(1.5f * (System_Main.clothColors[System_Main.clothColorNum - 1 - cell].r / 255f), 1.5f * (System_Main.clothColors[System_Main.clothColorNum - 1 - cell].g / 255f), 1.5f * (System_Main.clothColors[System_Main.clothColorNum - 1 - cell].b / 255f)));
 			}
 		}
 		this.tex.Apply();

@@ -10,7 +10,7 @@ public class System_Main : ISystem
 
 	public static int clothColorNum = 16;
 
-	public static FastColor[] clothColorId = new FastColor[] { new FastColor(19, 19, 19), new FastColor(173, 173, 173), new FastColor(71, 71, 71), new FastColor(52, 52, 48), new FastColor(79, 34, 34), new FastColor(44, 52, 66), new FastColor(30, 104, 255), new FastColor(65, 141, 22), new FastColor(84, 45, 83), new FastColor(188, 151, 0), new FastColor(218, 122, 0), new FastColor(174, 28, 102), new FastColor(158, 13, 8), new FastColor(26, 23, 73), new FastColor(167, 161, 113), new FastColor(41, 28, 3) };
+	public static FastColor[] clothColors = new FastColor[] { new FastColor(19, 19, 19), new FastColor(173, 173, 173), new FastColor(71, 71, 71), new FastColor(52, 52, 48), new FastColor(79, 34, 34), new FastColor(44, 52, 66), new FastColor(30, 104, 255), new FastColor(65, 141, 22), new FastColor(84, 45, 83), new FastColor(188, 151, 0), new FastColor(218, 122, 0), new FastColor(174, 28, 102), new FastColor(158, 13, 8), new FastColor(26, 23, 73), new FastColor(167, 161, 113), new FastColor(41, 28, 3) };
 
 	public static float gameSpeed = 1f;
 
@@ -69,9 +69,9 @@ public class System_Main : ISystem
 	public static int ColorToClothColorId(Color fromCol)
 	{
 		int id = 0;
-		for (int i = 0; i < System_Main.clothColorId.Length; i++)
+		for (int i = 0; i < System_Main.clothColors.Length; i++)
 		{
-			FastColor fastColor = System_Main.clothColorId[i];
+			FastColor fastColor = System_Main.clothColors[i];
 			if (fastColor.r == (byte)(fromCol.r * 255f) && fastColor.g == (byte)(fromCol.g * 255f) && fastColor.b == (byte)(fromCol.b * 255f))
 			{
 				id = i;
@@ -120,16 +120,16 @@ public class System_Main : ISystem
 
 	public static Color ClothColorIdToColor(int clothColId)
 	{
-		if (System_Main.clothColorId == null)
+		if (System_Main.clothColors == null)
 		{
 			return Color.red;
 		}
-		if (System_Main.clothColorId.Length == 0)
+		if (System_Main.clothColors.Length == 0)
 		{
 			return Color.green;
 		}
 		int index = 0;
-		if (clothColId < System_Main.clothColorId.Length)
+		if (clothColId < System_Main.clothColors.Length)
 		{
 			if (clothColId < 0)
 			{
@@ -142,9 +142,9 @@ public class System_Main : ISystem
 		}
 		else
 		{
-			index = System_Main.clothColorId.Length - 1;
+			index = System_Main.clothColors.Length - 1;
 		}
-		return new Color(System_Main.clothColorId[index].r / 255f, System_Main.clothColorId[index].g / 255f, System_Main.clothColorId[index].b / 255f);
+		return new Color(System_Main.clothColors[index].r / 255f, System_Main.clothColors[index].g / 255f, System_Main.clothColors[index].b / 255f);
 	}
 
 	public static bool IsFullVer()
