@@ -478,13 +478,13 @@ public class Vehicle : MonoBehaviour, Interactionable  {
 		}
 	}
 
-	void setMaterial(Material mat_damaged) {
+	void setMaterial(Material mat) {
 		MeshRenderer[] renderers = GetComponentsInChildren<MeshRenderer> ();
 		foreach(MeshRenderer r in renderers) {
 			if (r.gameObject.layer != LayerMask.NameToLayer ("Vehicle")) {
 				continue;
 			}
-			r.sharedMaterial = mat_damaged;
+			r.sharedMaterial = mat;
 		}
 	}
 

@@ -76,10 +76,10 @@ public class ProceduralGeneratorLibrary : MeshData
 		Vector3 cc = new Vector3(bb.max.x, bb.center.y, bb.max.z);
 		Vector3 dd = new Vector3(bb.max.x, bb.center.y, bb.min.z);
 
-		markInvisibleWar( bSwap, aa, bbb, 0);
-		markInvisibleWar( bSwap, bbb, cc, 0);
-		markInvisibleWar( bSwap, cc, dd, 0);
-		markInvisibleWar( bSwap, dd, aa, 0);
+		markInvisibleWall( bSwap, aa, bbb, 0);
+		markInvisibleWall( bSwap, bbb, cc, 0);
+		markInvisibleWall( bSwap, cc, dd, 0);
+		markInvisibleWall( bSwap, dd, aa, 0);
 
 
 		buildInvisibleWalls(bDebugDraw);
@@ -440,28 +440,28 @@ public class ProceduralGeneratorLibrary : MeshData
 
 		addQuadInv(topLongA, botLongB, botLongA, topLongB);
 
-		markInvisibleWar(topLongB, topLongA, 0);
-		markInvisibleWar(topLongA, topA, 0);
-		markInvisibleWar(topB, topLongB, 0);
+		markInvisibleWall(topLongB, topLongA, 0);
+		markInvisibleWall(topLongA, topA, 0);
+		markInvisibleWall(topB, topLongB, 0);
 
 	}
 
 
 
-	public void markInvisibleWar(bool bSwap, Vector3 a, Vector3 b,int family)
+	public void markInvisibleWall(bool bSwap, Vector3 a, Vector3 b,int family)
 	{
 		if (bSwap == false)
 		{
-			markInvisibleWar(a, b,family);
+			markInvisibleWall(a, b,family);
 
 		}
 		else
 		{
-			markInvisibleWar(b, a,family);
+			markInvisibleWall(b, a,family);
 		}
 	}
 
-	public void markInvisibleWar(Vector3 a, Vector3 b,int family)
+	public void markInvisibleWall(Vector3 a, Vector3 b,int family)
 	{
       Vector3 vUp = new Vector3(0, 2.0f, 0);
 
@@ -549,7 +549,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			{
 				Vector3 a = marginPoints[0][lastOne];
 				Vector3 b = marginPoints[0][i];
-				markInvisibleWar(a,b,0);
+				markInvisibleWall(a,b,0);
 				lastOne = i;
 			}
 		}
@@ -560,7 +560,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			{
 				Vector3 a = innerPoints[0][lastOne];
 				Vector3 b = innerPoints[0][i];
-				markInvisibleWar(b,a,1);
+				markInvisibleWall(b,a,1);
 				lastOne = i;
 			}
 		}
@@ -583,10 +583,10 @@ public class ProceduralGeneratorLibrary : MeshData
 		addQuadInv(p11,p10,p10+thicknessDir,p11+thicknessDir);
 		addQuadInv(p10,p00,p00+thicknessDir,p10+thicknessDir);
 
-		markInvisibleWar(p00,p01,0);
-		markInvisibleWar(p01,p11,0);
-		markInvisibleWar(p11,p10,0);
-		markInvisibleWar(p10,p00,0);
+		markInvisibleWall(p00,p01,0);
+		markInvisibleWall(p01,p11,0);
+		markInvisibleWall(p11,p10,0);
+		markInvisibleWall(p10,p00,0);
 	}
 	public void generateArena_triangle(Vector3 up,Vector3 f,Vector3 center,float size,float thickness)
 	{
@@ -604,9 +604,9 @@ public class ProceduralGeneratorLibrary : MeshData
 		addQuadInv(p01,p10,p10+thicknessDir,p01+thicknessDir);
 		addQuadInv(p10,p00,p00+thicknessDir,p10+thicknessDir);
 
-		markInvisibleWar(p00,p01,0);
-		markInvisibleWar(p01,p10,0);
-		markInvisibleWar(p10,p00,0);
+		markInvisibleWall(p00,p01,0);
+		markInvisibleWall(p01,p10,0);
+		markInvisibleWall(p10,p00,0);
 	}
 
 
@@ -666,7 +666,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			{
 				Vector3 a = outerPoints[0][lastOne];
 				Vector3 b = outerPoints[0][i];
-				markInvisibleWar(a,b,0);
+				markInvisibleWall(a,b,0);
 				lastOne = i;
 			}
 		}
@@ -677,7 +677,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			{
 				Vector3 a = innerPoints[0][lastOne];
 				Vector3 b = innerPoints[0][i];
-				markInvisibleWar(b,a,1);
+				markInvisibleWall(b,a,1);
 				lastOne = i;
 			}
 		}
@@ -730,9 +730,9 @@ public class ProceduralGeneratorLibrary : MeshData
 				float stepAngle = wantedAngle / borderSegments;
 				for(int f1=0;f1<borderSegments;f1++)
 				{
-					float aaa = ((float)f1) * stepAngle;
+					float bandAngle = ((float)f1) * stepAngle;
 					
-					Vector3 dir = RotatePointAroundVector(normalForRotation,Vector3.down,aaa);
+					Vector3 dir = RotatePointAroundVector(normalForRotation,Vector3.down,bandAngle);
 					ringPointsMid[i][f1] = dir * borderRadius + fleshPoints[i];
 					ringPointsOut[i][f1] = dir * (borderRadius + thickness) + fleshPoints[i];					
 				}
@@ -774,7 +774,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			for(int i2=0;i2<segments;i2++)
 			{
 				addQuadInv(ringPointsOut[lastP][lastF],ringPointsMid[lastP][lastF],ringPointsMid[i2][lastF],ringPointsOut[i2][lastF]);
-				markInvisibleWar(ringPointsMid[lastP][lastF],ringPointsMid[i2][lastF],0);	
+				markInvisibleWall(ringPointsMid[lastP][lastF],ringPointsMid[i2][lastF],0);	
 				lastP = i2;
 			}
 		}
@@ -806,7 +806,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			for(int i3=0;i3<segments;i3++)
 			{
 				addQuad(innerPointsForBorderRing[1][i3],innerPointsForBorderRing[1][lastP],innerPointsForBorderRing[0][lastP],innerPointsForBorderRing[0][i3]);
-				markInvisibleWar(innerPointsForBorderRing[1][i3],innerPointsForBorderRing[1][lastP],1);
+				markInvisibleWall(innerPointsForBorderRing[1][i3],innerPointsForBorderRing[1][lastP],1);
 
 				lastP = i3;
 			}
@@ -849,9 +849,9 @@ public class ProceduralGeneratorLibrary : MeshData
 				float stepAngle = wantedAngle / borderSegments;
 				for(int f1=0;f1<borderSegments;f1++)
 				{
-					float aaa = ((float)f1) * stepAngle;
+					float bandAngle = ((float)f1) * stepAngle;
 
-					Vector3 dir = RotatePointAroundVector(normalForRotation,Vector3.down,aaa);
+					Vector3 dir = RotatePointAroundVector(normalForRotation,Vector3.down,bandAngle);
 					ringPointsMid[i][f1] = dir * borderRadius + fleshPoints[i];
 					ringPointsOut[i][f1] = dir * (borderRadius + thickness) + fleshPoints[i];
 				}
@@ -893,7 +893,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			for(int i2=0;i2<segments;i2++)
 			{
 				addQuadInv(ringPointsOut[lastP][lastF],ringPointsMid[lastP][lastF],ringPointsMid[i2][lastF],ringPointsOut[i2][lastF]);
-				markInvisibleWar(ringPointsMid[lastP][lastF],ringPointsMid[i2][lastF],0);	
+				markInvisibleWall(ringPointsMid[lastP][lastF],ringPointsMid[i2][lastF],0);	
 				lastP = i2;
 			}
 		}
@@ -989,8 +989,8 @@ public class ProceduralGeneratorLibrary : MeshData
 			Vector3 c = innerPoints[0][i3];
 
 
-			markInvisibleWar(a,b,0);
-			markInvisibleWar( b,c,0);
+			markInvisibleWall(a,b,0);
+			markInvisibleWall( b,c,0);
 
 			lastP = i3;
 		}
@@ -1069,14 +1069,14 @@ public class ProceduralGeneratorLibrary : MeshData
 						addQuad(innerPoints[0][lastP],innerPoints[1][lastP],innerPoints[1][i],innerPoints[0][i]);
 						addQuad(outerPoints[0][lastP],outerPoints[1][lastP],innerPoints[1][lastP],innerPoints[0][lastP]);
 						addQuadInv(outerPoints[0][i],outerPoints[1][i],innerPoints[1][i],innerPoints[0][i]);
-						markInvisibleWar(innerPoints[0][lastP],innerPoints[0][i],0);	
-						markInvisibleWar(outerPoints[0][lastP],innerPoints[0][lastP],0);	
-						markInvisibleWar(innerPoints[0][i],outerPoints[0][i],0);	
+						markInvisibleWall(innerPoints[0][lastP],innerPoints[0][i],0);	
+						markInvisibleWall(outerPoints[0][lastP],innerPoints[0][lastP],0);	
+						markInvisibleWall(innerPoints[0][i],outerPoints[0][i],0);	
 				}
 				else 
 				{
 					addQuad(outerPoints[0][lastP],outerPoints[1][lastP],outerPoints[1][i],outerPoints[0][i]);
-						markInvisibleWar(outerPoints[0][lastP],outerPoints[0][i],0);
+						markInvisibleWall(outerPoints[0][lastP],outerPoints[0][i],0);
 				}
 
 			lastP = i;
@@ -1164,7 +1164,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			if (gapInterval != 0 && (i % gapInterval == 0))
 			{
 				addQuad(innerPoints[0][lastP], innerPoints[1][lastP], innerPoints[1][i], innerPoints[0][i]);
-				markInvisibleWar(innerPoints[0][lastP], innerPoints[0][i], 0);
+				markInvisibleWall(innerPoints[0][lastP], innerPoints[0][i], 0);
 			}
 			else
 			{
@@ -1266,7 +1266,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			{
 				Vector3 a = outerPoints[0][lastOne];
 				Vector3 b = outerPoints[0][i];
-				markInvisibleWar(a,b,0);
+				markInvisibleWall(a,b,0);
 				lastOne = i;
 			}
 		}
@@ -1613,13 +1613,13 @@ public class ProceduralGeneratorLibrary : MeshData
 			{
 					Vector3[][] RA = corners[numRadiuses-1];
 					addQuad(RA[0][latOne],RA[1][latOne],RA[1][i],RA[0][i]);
-					markInvisibleWar( RA[0][latOne],RA[0][i] ,0);
+					markInvisibleWall( RA[0][latOne],RA[0][i] ,0);
 				
 				
 					Vector3[][] RZ = corners[0];
 					addQuadInv(RZ[0][latOne],RZ[1][latOne],RZ[1][i],RZ[0][i]);
 					
-					markInvisibleWar( RZ[0][i],RZ[0][latOne]  ,1);
+					markInvisibleWall( RZ[0][i],RZ[0][latOne]  ,1);
 
 				latOne = i;
 			}
@@ -1681,7 +1681,7 @@ public class ProceduralGeneratorLibrary : MeshData
 			{
 				Vector3 a = outerPoints[0][lastOne];
 				Vector3 b = outerPoints[0][i];
-				markInvisibleWar( a,b,0);
+				markInvisibleWall( a,b,0);
 				lastOne = i;
 			}
 		}
@@ -2274,45 +2274,45 @@ public class ProceduralGeneratorLibrary : MeshData
 	public void CreateTestArena()
 	{
       Mesh mesh;
-      ArenaType callmeThis = ArenaType.ARENA_ROUND_WITH_ROUND_BAND_AND_HOLE;
+      ArenaType arenaType = ArenaType.ARENA_ROUND_WITH_ROUND_BAND_AND_HOLE;
 
       Vector3 center = new Vector3(0, 10, 0);
-      callmeThis = (ArenaType)Random.RandomRange( 0,7);
+      arenaType = (ArenaType)Random.RandomRange( 0,7);
 
 
-      if (callmeThis == ArenaType.ARENA_RECT)
+      if (arenaType == ArenaType.ARENA_RECT)
          mesh = CreateMeshArena_Rect(Vector3.up, Vector3.forward, center, 80, 160, 4);
-      else if (callmeThis == ArenaType.ARENA_ROUND_WITH_ROUND_BAND)
+      else if (arenaType == ArenaType.ARENA_ROUND_WITH_ROUND_BAND)
          mesh = CreateMeshArena_RoundWithRoundBand(Vector3.up, Vector3.forward, center, 8, 55, 20, 32, 3, 10, 8, 0);
-      else if (callmeThis == ArenaType.ARENA_ROUND_WITH_ROUND_BAND_AND_HOLE)
+      else if (arenaType == ArenaType.ARENA_ROUND_WITH_ROUND_BAND_AND_HOLE)
          mesh = CreateMeshArena_RoundWithRoundBandAndHole(Vector3.up, Vector3.forward, center, 35, 55, 20, 32, 3, 10, 8, 0);
-      else if (callmeThis == ArenaType.ARENA_TRIANGLE)
+      else if (arenaType == ArenaType.ARENA_TRIANGLE)
          mesh = CreateMeshArena_Triangle(Vector3.up, Vector3.forward, center, 180, 4);
-      else if (callmeThis == ArenaType.ARENA_ROUND_WITH_HOLE)
+      else if (arenaType == ArenaType.ARENA_ROUND_WITH_HOLE)
          mesh = CreateMeshArena_RoundWithHole(Vector3.up, Vector3.forward, center, 8, 55, 20, 32, 3);
-      else if (callmeThis == ArenaType.ARENA_ROUND_WITH_HOLE_WITH_MARGIN)
+      else if (arenaType == ArenaType.ARENA_ROUND_WITH_HOLE_WITH_MARGIN)
          mesh = CreateMeshArena_RoundWithHoleWithMargin(Vector3.up, Vector3.forward, center, 8, 55, 85, 20, 32, 3);
-      else if (callmeThis == ArenaType.ARENA_MULTIRING)
+      else if (arenaType == ArenaType.ARENA_MULTIRING)
       {
          float[] ranges = { 20, 60, 120, 150, 180, 230 };
          float[] heights = { 0, 0, 10, 10, 15, 15, 15 };
          mesh = CreateMeshArena_MultiRings(Vector3.up, Vector3.forward, center, ranges, heights, 6, 3.0f);
       }
-      else if (callmeThis == ArenaType.ARENA_ROUND_STAR)
+      else if (arenaType == ArenaType.ARENA_ROUND_STAR)
          mesh = CreateMeshArena_Star(Vector3.up, Vector3.forward, center, 48, 85, 4, 6, 3);
-      else if (callmeThis == ArenaType.ARENA_ROUND_FAN)
+      else if (arenaType == ArenaType.ARENA_ROUND_FAN)
          mesh = CreateMeshArena_Fan(Vector3.up, Vector3.forward, center, 48, 145, 4, 6, 3);
-      else if (callmeThis == ArenaType.ARENA_ROUND_FAN2)
+      else if (arenaType == ArenaType.ARENA_ROUND_FAN2)
          mesh = CreateMeshArena_Fan2(Vector3.up, Vector3.forward, center, 48, 145, 4, 6, 3, 2);
-      else if (callmeThis == ArenaType.ARENA_ROUND_FAN2_NOGAPS)
+      else if (arenaType == ArenaType.ARENA_ROUND_FAN2_NOGAPS)
          mesh = CreateMeshArena_Fan2(Vector3.up, Vector3.forward, center, 48, 145, 4, 6, 3, 0);
-      else if (callmeThis == ArenaType.ARENA_ROUND_WITH_FLAT)
+      else if (arenaType == ArenaType.ARENA_ROUND_WITH_FLAT)
          mesh = CreateMeshArena_RoundWithFlat(Vector3.up, Vector3.forward, center, 28, 55, 4, 16, 3.0f);
-      else if (callmeThis == ArenaType.ARENA_ROUND)
+      else if (arenaType == ArenaType.ARENA_ROUND)
          mesh = CreateMeshArena_Round(Vector3.up, Vector3.forward, center, 55, 20, 16, 3);
-      else if (callmeThis == ArenaType.ARENA_QUADRAHOLES)
+      else if (arenaType == ArenaType.ARENA_QUADRAHOLES)
          mesh = CreateMeshArena_Quadraholes(Vector3.up, Vector3.forward, center);
-      else if (callmeThis == ArenaType.ARENA_QUADRAHOLESANDJUMPS)
+      else if (arenaType == ArenaType.ARENA_QUADRAHOLESANDJUMPS)
          mesh = CreateMeshArena_QuadraholesAndJumps(Vector3.up, Vector3.forward, center);
       else
          mesh = null;

@@ -23,14 +23,14 @@ public class Water_Manager : MonoBehaviour, IListener_Settings
 	{
 		if (name == "draw_dist" || name == "water_quality")
 		{
-			UpdaterWater();
+			UpdateWater();
 		}
 	}
 
 	void Awake()
 	{
 		System_Water.singleton.waterManager = this;
-		UpdaterWater ();
+		UpdateWater ();
 	}
 	
 	void Update () 
@@ -45,7 +45,7 @@ public class Water_Manager : MonoBehaviour, IListener_Settings
 		activeWater.transform.position = p;	
 	}
 
-	void UpdaterWater()
+	void UpdateWater()
 	{
 		int l = System_Settings.singleton.GetWaterQuality ();
 
