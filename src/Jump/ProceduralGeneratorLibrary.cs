@@ -396,11 +396,11 @@ public class ProceduralGeneratorLibrary : MeshData
 		}
 		Ry[0, 0] = 1.0f; Ry[1, 1] = 1.0f; Ry[2, 2] = 1.0f;
 		float d;
-		d = 0.0174532925f * degrees;
-		Ry[0, 0] = (float)Mathf.Cos(d);
-		Ry[0, 1] = (float)Mathf.Sin(d);
-		Ry[1, 0] = (float)-Mathf.Sin(d);
-		Ry[1, 1] = (float)Mathf.Cos(d);
+		d = Mathf.Deg2Rad * degrees;
+		Ry[0, 0] = Mathf.Cos(d);
+		Ry[0, 1] = Mathf.Sin(d);
+		Ry[1, 0] = -Mathf.Sin(d);
+		Ry[1, 1] = Mathf.Cos(d);
 
 
 		MatrixMultiply(vecSpace, Ry, temp);
@@ -701,7 +701,7 @@ public class ProceduralGeneratorLibrary : MeshData
 		for(int i=0;i< segments;i++)
 		{
 			float angle = i * angleStep;
-			float ang2Rad = 0.01745329251f * angle; // 2 * PI/360
+			float ang2Rad = Mathf.Deg2Rad * angle;
 			ringPoints[i] = new Vector3( Mathf.Sin(ang2Rad),0,Mathf.Cos(ang2Rad));
 			fleshPoints[i] = center + ringPoints[i] * otherRadius;
 
@@ -826,7 +826,7 @@ public class ProceduralGeneratorLibrary : MeshData
 		for(int i=0;i< segments;i++)
 		{
 			float angle = i * angleStep;
-			float ang2Rad = 0.01745329251f * angle; // 2 * PI/360
+			float ang2Rad = Mathf.Deg2Rad * angle;
 			ringPoints[i] = new Vector3( Mathf.Sin(ang2Rad),0,Mathf.Cos(ang2Rad));
 			fleshPoints[i] = center + ringPoints[i] * otherRadius;
 		}

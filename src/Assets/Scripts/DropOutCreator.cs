@@ -16,7 +16,7 @@ public class DropOutCreator : MonoBehaviour
         foreach (GameObject go in golist)
         {
             go.transform.SetParent(gocontainer.transform);
-            GameObject gospawn = (GameObject)Instantiate(pfb_spawnPoint);
+            GameObject gospawn = Instantiate(pfb_spawnPoint);
             gospawn.transform.position = go.transform.position + Vector3.up * 2;
         }
 

@@ -10,7 +10,7 @@ public class HeightMods
     {
         float offsetTry = 0.0f;
         float precision = terrainSizeXZ / (float)(h.GetLength(0) - 1);
-        float maxZ = (float)t.terrainData.size.y;
+        float maxZ = t.terrainData.size.y;
         float radSq = radius * radius;
         if (mod == HeightMod.MoveToAVGH_FallofLinear)
         {
@@ -52,7 +52,7 @@ public class HeightMods
 
                 if (distSq > radSq)
                     continue;
-                if ((int)mod == 0)
+                if (mod == HeightMod.ForceMaxHeight)
                 {
                     h[x, y] = 1.0f;
                 }
@@ -127,7 +127,7 @@ public class HeightMods
     {
         TerrainData td = t.terrainData;
 
-        float terrainSizeX = (float)td.size.x;
+        float terrainSizeX = td.size.x;
         int arrayWidth = td.heightmapWidth;
         int arrayHeight = td.heightmapHeight;
 

@@ -156,14 +156,12 @@ public class CloudsGen : MonoBehaviour, IListener_Settings
                     Vector3 camP = Camera.main.transform.position;
                     pos.x = camP.x + x * (Random.Range (0, 2) * 2 - 1);
                     pos.y = Random.Range (height - 20, height + 20);
-                    Vector3 cP = Camera.main.transform.position;
-                    pos.z = cP.z + z * (Random.Range (0, 2) * 2 - 1);
+                    pos.z = camP.z + z * (Random.Range (0, 2) * 2 - 1);
                 } else {
                     Vector3 p0 = Vector3.zero;
                     pos.x = p0.x + x * (Random.Range (0, 2) * 2 - 1);
                     pos.y = Random.Range (height - 20, height + 20);
-                    Vector3 p0z = Vector3.zero;
-                    pos.z = p0z.z + z * (Random.Range (0, 2) * 2 - 1);
+                    pos.z = p0.z + z * (Random.Range (0, 2) * 2 - 1);
                 }
 
                 if (isAnyActiveCloud) {
