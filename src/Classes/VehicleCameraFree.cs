@@ -60,9 +60,8 @@ public class VehicleCameraFree : MonoBehaviour {
 
 
 		CarCameraDistance = Mathf.Clamp (CarCameraDistance - Input.mouseScrollDelta.y, 2, 32);
-		float yourDistance = CarCameraDistance;
 		Vector3 fromPos = transform.gameObject.transform.position;
 		Ray r = new Ray (fromPos, -Camera.transform.forward);
-		Camera.transform.position = r.GetPoint (yourDistance);
+		Camera.transform.position = r.GetPoint (CarCameraDistance);
 	}
 }

@@ -120,7 +120,7 @@ public class ProceduralGeneratorLibrary : MeshData
 	}
 
 
-	public GameObject GenerateObject(string name, Material obj,bool bWantscollision)
+	public GameObject GenerateObject(string name, Material mat,bool bWantscollision)
 	{
 		GameObject generatedObject = new GameObject(name);
 		MeshFilter meshFilter = (MeshFilter)generatedObject.AddComponent(typeof(MeshFilter));
@@ -136,7 +136,7 @@ public class ProceduralGeneratorLibrary : MeshData
 		}
 
 
-		renderer.material = obj;
+		renderer.material = mat;
 
 		return generatedObject;
 	}
@@ -227,7 +227,7 @@ public class ProceduralGeneratorLibrary : MeshData
 	}
 
 
-	public GameObject GenerateObject(string objName, string meshName, Material obj, bool bWantscollision)
+	public GameObject GenerateObject(string objName, string meshName, Material mat, bool bWantscollision)
 	{
 
      if (validateAll())
@@ -251,13 +251,13 @@ public class ProceduralGeneratorLibrary : MeshData
 
 
 
-		renderer.material = obj;
+		renderer.material = mat;
 
 
 		return generatedObject;
 	}
 
-	public GameObject GenerateObject(string name, Material[] obj, bool bWantscollision)
+	public GameObject GenerateObject(string name, Material[] materials, bool bWantscollision)
 	{
 
      if (validateAll())
@@ -280,7 +280,7 @@ public class ProceduralGeneratorLibrary : MeshData
 		}
 
 
-		renderer.sharedMaterials = obj;
+		renderer.sharedMaterials = materials;
 
 
 		return generatedObject;

@@ -8,7 +8,7 @@ public class HeightMods
     /// </summary>
     public static void smoothPoint(Terrain t, float[,] h, Vector3 p, float radius, float terrainSizeXZ, HeightMod mod)
     {
-        float offsetTry = 0.0f;
+        float targetHeight = 0.0f;
         float precision = terrainSizeXZ / (float)(h.GetLength(0) - 1);
         float maxZ = t.terrainData.size.y;
         float radSq = radius * radius;
@@ -32,11 +32,11 @@ public class HeightMods
                 }
             }
             double dH = avgH / (double)count;
-            offsetTry = (float)(dH * maxZ);
+            targetHeight = (float)(dH * maxZ);
         }
         else
         {
-            offsetTry = t.SampleHeight(p);
+            targetHeight = t.SampleHeight(p);
         }
 
         for (int x = 0; x < h.GetLength(0); x++)
@@ -58,12 +58,12 @@ public class HeightMods
                 }
                 else if (mod == HeightMod.SnapToCenterH)
                 {
-                    float newTarget = offsetTry / maxZ;
+                    float newTarget = targetHeight / maxZ;
                     h[x, y] = newTarget;
                 }
                 else if (mod == HeightMod.MoveToCenterH_FallofLinear || mod == HeightMod.MoveToAVGH_FallofLinear)
                 {
-                    float newTarget = offsetTry / maxZ;
+                    float newTarget = targetHeight / maxZ;
                     float dist = Mathf.Sqrt(distSq);
                     float falloff = dist / radius; // 1 at edge , 0 at center
                     falloff = 1 - falloff;
@@ -73,7 +73,7 @@ public class HeightMods
                 }
                 else if (mod == HeightMod.MoveToCenterH_FallofQuadric)
                 {
-                    float newTarget = offsetTry / maxZ;
+                    float newTarget = targetHeight / maxZ;
                     float falloff = distSq / radSq; // 1 at edge , 0 at center
                     falloff = 1 - falloff;
                     float h1 = h[x, y];
