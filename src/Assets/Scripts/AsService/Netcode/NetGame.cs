@@ -32,7 +32,7 @@ public class NetGame
 	float timeSinceNextPacket;
 	int randomSeed;
 	int clientID;
-	System.Random ra;
+	System.Random random;
 	bool bRespawnPingPong;
 	string playersInfoStr;
 	string eventTypesHistory;
@@ -43,7 +43,7 @@ public class NetGame
 
 	public NetGame()
 	{
-		ra = new System.Random(Time.frameCount);
+		random = new System.Random(Time.frameCount);
 	}
 
 	void clearNetGame()
@@ -102,7 +102,7 @@ public class NetGame
 		chosenServer = si;
 		setupUDPClient();
 		state = NetGameState.Connecting;
-		randomSeed = ra.Next();
+		randomSeed = random.Next();
 	}
 
 	public void setupUDPClient()
@@ -440,7 +440,7 @@ public class NetGame
 				}
 			} else if ( sEventType == ServerEvent.SE_StartSupplyDrop )
 			{
-				int drAnsiStrID = br.ReadUInt16();
+				int boxID = br.ReadUInt16();
 				int dropTimeInSeconds = br.ReadInt32();
 				float posx = br.ReadSingle();
 				float posy = br.ReadSingle();
@@ -449,7 +449,7 @@ public class NetGame
 				{
 					lastAckedServerEvent = eventIDToRead;
 					Vector3 pos = new Vector3(posx, posy, posz);
-					System_AirDrop.airDropMgr.doAirDrop(pos, drAnsiStrID, dropTimeInSeconds);
+					System_AirDrop.airDropMgr.doAirDrop(pos, boxID, dropTimeInSeconds);
 				}
 			} else if ( sEventType == ServerEvent.SE_SpawnItem )
 			{
@@ -605,7 +605,7 @@ public class NetGame
 
 		MemoryStream memStr = new MemoryStream();
 		BinaryWriter bw = new BinaryWriter(memStr);
-		bw.Write(NetworkProtocol.connResponseByte);
+		bw.Write(NetworkProtocol.connectRequestByte);
 		bw.Write(NetworkProtocol.dtgrBytesOfSizePlaceholder);
 		bw.Write(NetworkProtocol.checksumBytesPlaceholder);
 		bw.Write(randomSeed);

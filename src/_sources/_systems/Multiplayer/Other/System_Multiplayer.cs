@@ -205,7 +205,7 @@ class TCPRequestGetRoomsList : ClientTCP
                 int maxPlayers = br.ReadByte();
                 int port = br.ReadUInt16();
                 int timeOnMap = 0;
-                int peace = 0;
+                int password = 0;
 
                 rooms[i].name = name;
                 rooms[i].map = map;
@@ -213,7 +213,7 @@ class TCPRequestGetRoomsList : ClientTCP
                 rooms[i].players = players;
                 rooms[i].time = timeOnMap;
                 rooms[i].port = port;
-                rooms[i].isPassword = (peace != 0);
+                rooms[i].isPassword = (password != 0);
 
                 Core.DebugLog("ROOM - " + name + " playes " + players + " max " + maxPlayers + " time " + timeOnMap + " port " + port);
             }
