@@ -88,7 +88,7 @@ public class NetEventsQueue {
         mbw.Write( (Int16)hitClientID );
         mbw.Write( (Byte)dmg );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 1 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_HitPlayer );
     }
 
     public void addEvent_SetPlayerName( string newName ) {
@@ -98,7 +98,7 @@ public class NetEventsQueue {
 
         BinaryUtils.writeStr( mbw, newName );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 12 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_SetName );
     }
 
     public void addEvent_ClientSpawnItemsList( int clientID, ItemOnList[] items ) {
@@ -114,14 +114,14 @@ public class NetEventsQueue {
             mbw.Write( (byte)items[i].count );
         }
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 13 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_ClientSpawnItemsList );
 
     }
 
     public void addEvent_RequestRespawn() {
         Core.DebugLog( "addEvent_RequestRespawn: !" );
         mbw.BaseStream.Position = 0;
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 2 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_RequestRespawn );
     }
 
     internal void addEvent_ItemPickedUp( int netPickupID ) {
@@ -130,7 +130,7 @@ public class NetEventsQueue {
         mbw.BaseStream.Position = 0;
         mbw.Write( (UInt16)netPickupID );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 3 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_PickedItem );
     }
 
     internal void Clear() {
@@ -149,7 +149,7 @@ public class NetEventsQueue {
         mbw.Write( np.y );
         mbw.Write( np.z );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 4 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_DroppedItem );
     }
 
     public void addEvent_Heal( int healAmount ) {
@@ -159,7 +159,7 @@ public class NetEventsQueue {
 
         mbw.Write( (UInt16)healAmount );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 5 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_Heal );
     }
 
     public void addEvent_DoorStartedOpening( int doorID ) {
@@ -169,7 +169,7 @@ public class NetEventsQueue {
 
         mbw.Write( (UInt16)doorID );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 6 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_Door_Open );
     }
 
     public void addEvent_DoorStartedClosing( int doorID ) {
@@ -179,7 +179,7 @@ public class NetEventsQueue {
 
         mbw.Write( (UInt16)doorID );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 7 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_Door_Close );
     }
 
     public void addEvent_GetBoxContents(int boxID) {
@@ -189,7 +189,7 @@ public class NetEventsQueue {
 
         mbw.Write( (UInt16)boxID );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 9 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_Box_GetContents );
     }
 
     internal void addEvent_ItemSpawn( int count, ItemType itemType, Vector3 np ) {
@@ -203,7 +203,7 @@ public class NetEventsQueue {
         mbw.Write( (float)np.y );
         mbw.Write( (float)np.z );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 8 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_SpawnedItem );
     }
 
     internal void addEvent_TryToTakeItemFromChest( int netBoxID, ItemType t, int ccount ) {
@@ -215,7 +215,7 @@ public class NetEventsQueue {
         mbw.Write( (byte)t );
         mbw.Write( (UInt16)ccount );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 10 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_TryToTakeItemFromBox );
     }
 
     internal void addEvent_TryToAddItemToChest( int netBoxID, ItemType t, int ccount) {
@@ -227,6 +227,6 @@ public class NetEventsQueue {
         mbw.Write( (byte)t );
         mbw.Write( (UInt16)ccount );
 
-        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, 11 );
+        addEvent_Raw( ms.ToArray(), (int)mbw.BaseStream.Position, (int)ClientEvent.CE_TryToAddItemToChest );
     }
 }

@@ -33,7 +33,7 @@ public class NetPlayer : MonoBehaviour {
         float av_speed;
         float insharity = 0.95f;        //or else our legs will be in the air, since we're just a ice skating prick
         
-        inp.bSprint = ( ( tgFlags & 4 ) != 0 );
+        inp.bSprint = ( ( tgFlags & (int)PlayerFlags.PF_Sprinting ) != 0 );
 
         if( inp.bSprint ) {
             av_speed = ch.sprintSpeed*insharity;
@@ -65,11 +65,11 @@ public class NetPlayer : MonoBehaviour {
         inp.yaw = angles.y;
         
 
-        ch.bCrouch = ( ( tgFlags & 2 ) != 0 );
-        inp.bAim = ( ( tgFlags & 8 ) != 0 );
-        inp.bAttack = ( ( tgFlags & 16 ) != 0 );
+        ch.bCrouch = ( ( tgFlags & (int)PlayerFlags.PF_Crouched ) != 0 );
+        inp.bAim = ( ( tgFlags & (int)PlayerFlags.PF_Aiming ) != 0 );
+        inp.bAttack = ( ( tgFlags & (int)PlayerFlags.PF_Attack ) != 0 );
 
-        bool bReload = ( ( tgFlags & 64 ) != 0 );
+        bool bReload = ( ( tgFlags & (int)PlayerFlags.PF_Reloading ) != 0 );
         if( bReload && ch.wpState == CharWeaponState.Idle ) {
             ch.startReload();
         }

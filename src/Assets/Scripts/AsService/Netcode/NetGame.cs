@@ -214,10 +214,10 @@ public class NetGame
 				np.tgYaw = pyaw;
 				np.tgPitch = ppitch;
 				np.tgWeapon = pwep - 1;
-				bool bFirstPersonWasActive = ((np.tgFlags & 32) != 0);
-				bool bNowFirstPersonIsActive = ((pflags & 32) != 0);
+				bool bRespawnFlagWasSet = ((np.tgFlags & (int)PlayerFlags.PF_Respawned) != 0);
+				bool bRespawnFlagIsSet = ((pflags & (int)PlayerFlags.PF_Respawned) != 0);
 				np.tgFlags = pflags;
-				if ( bFirstPersonWasActive != bNowFirstPersonIsActive || created )
+				if ( bRespawnFlagWasSet != bRespawnFlagIsSet || created )
 				{
 					np.ch.transform.position = pos;
 					np.ch.handleRespawn();
@@ -640,9 +640,9 @@ public class NetGame
 		timeSinceNextPacket = 0.25f;
 		MemoryStream memStr = new MemoryStream();
 		BinaryWriter bw = new BinaryWriter(memStr);
-		bw.Write((byte)2);
-		bw.Write((ushort)0);
-		bw.Write(0);
+		bw.Write((byte)C2G.C2G_PlayerState);
+		bw.Write(NetworkProtocol.dtgrBytesOfSizePlaceholder);
+		bw.Write(NetworkProtocol.checksumBytesPlaceholder);
 		bw.Write(randomSeed);
 		bw.Write((short)clientID);
 		eventsQueue.writeTo(bw);
@@ -670,14 +670,14 @@ public class NetGame
 			}
 			bw.Write((byte)cweapon);
 			flags = 0;
-			if (localPlayer.isSprinting())  { flags |= 4; }
-			if (localPlayer.isInAir())      { flags |= 1; }
-			if (localPlayer.isCrouched())   { flags |= 2; }
-			if (localPlayer.isAiming())     { flags |= 8; }
-			if (localPlayer.isAttackHeld()) { flags |= 16; }
+			if (localPlayer.isSprinting())  { flags |= (byte)PlayerFlags.PF_Sprinting; }
+			if (localPlayer.isInAir())      { flags |= (byte)PlayerFlags.PF_InAir; }
+			if (localPlayer.isCrouched())   { flags |= (byte)PlayerFlags.PF_Crouched; }
+			if (localPlayer.isAiming())     { flags |= (byte)PlayerFlags.PF_Aiming; }
+			if (localPlayer.isAttackHeld()) { flags |= (byte)PlayerFlags.PF_Attack; }
 			if ( localPlayer.wpState == CharWeaponState.Reload )
 			{
-				flags |= 64;
+				flags |= (byte)PlayerFlags.PF_Reloading;
 			}
 		}
 		else
@@ -692,7 +692,7 @@ public class NetGame
 		}
 		if ( bRespawnPingPong )
 		{
-			flags |= 32;
+			flags |= (byte)PlayerFlags.PF_Respawned;
 		}
 		bw.Write(flags);
 		bw.Write((ushort)lastAckedServerEvent);
