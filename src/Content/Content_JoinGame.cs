@@ -42,7 +42,7 @@ public class Content_JoinGame : IContent, IListener_Multiplayer {
 
         for (int i = 0; i < servers.Length; i++)
         {
-            GameObject obj = (GameObject)Instantiate(prefab_ServerListItem);
+            GameObject obj = Instantiate(prefab_ServerListItem);
             obj.transform.parent = serverListContent.transform;
             obj.transform.localScale = Vector3.one;
             obj.active = true;

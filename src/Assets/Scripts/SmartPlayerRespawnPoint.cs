@@ -18,11 +18,11 @@ public class SmartPlayerRespawnPoint : MonoBehaviour {
 
     public static SmartPlayerRespawnPoint currentlyActive {
         get {
-            int caped = FlagOneTimeCapture.getTriggeredCount();
+            int captured = FlagOneTimeCapture.getTriggeredCount();
             SmartPlayerRespawnPoint best = null;
             for( int i = 0; i < all.Count; i++ ) {
                 SmartPlayerRespawnPoint p = all[i];
-                if( p.requiredCapturedFlags <= caped && ( best == null || p.requiredCapturedFlags > best.requiredCapturedFlags ) ) {
+                if( p.requiredCapturedFlags <= captured && ( best == null || p.requiredCapturedFlags > best.requiredCapturedFlags ) ) {
                     best = p;
                 }
             }

@@ -43,7 +43,7 @@ public class System_MainPlay :
         }
 
         CharacterType testType = CharacterType.Knubles;
-        GameObject go = CharactersManager.instance.spawnCharacter( testType, Vector3.zero, true, false );
+        CharactersManager.instance.spawnCharacter( testType, Vector3.zero, true, false );
 
         respawnPlayer();
     }
