@@ -31,9 +31,9 @@ public class UI_ItemBoxDropdownMenu : MonoBehaviour
             return;
         SelectedCSItem = null;
         gameObject.SetActive(false);
-        foreach (CSItemMenu youbannanas in CachedItems)
+        foreach (CSItemMenu menuItem in CachedItems)
         {
-            Destroy(youbannanas.gameObject);
+            Destroy(menuItem.gameObject);
         }
         CachedItems.Clear();
         IsShowing = false;

@@ -23,7 +23,7 @@ public class UI_ItemBox : MonoBehaviour
 
     private static Color blue = new Color(0.0f, 0.4039216f, 0.8745098f);
     private static Color brown = new Color(0.4941177f, 0.3215686f, 0.06666667f);
-    private static Color fiolet = new Color(0.6941177f, 0.3098039f, 0.7372549f);
+    private static Color violet = new Color(0.6941177f, 0.3098039f, 0.7372549f);
     private static Color darkGrey = new Color(0.3843137f, 0.3843137f, 0.3843137f);
     private static Color green = new Color(0.2666667f, 0.5882353f, 0.3215686f);
     private static Color orange = new Color(0.9254902f, 0.3607843f, 0f);
@@ -210,7 +210,7 @@ public class UI_ItemBox : MonoBehaviour
             }
             if (slotType == SlotType.Chest)
             {
-                img_bottom.color = fiolet;
+                img_bottom.color = violet;
             }
             if (slotType == SlotType.Head)
             {
@@ -238,7 +238,7 @@ public class UI_ItemBox : MonoBehaviour
             }
             if (itemInfo.Class == ItemClass.Vest)
             {
-                img_bottom.color = fiolet;
+                img_bottom.color = violet;
             }
             if (itemInfo.Class == ItemClass.Helmet)
             {

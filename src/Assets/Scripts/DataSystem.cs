@@ -89,13 +89,13 @@ public class DataSystem : MonoBehaviour {
 		//get and and setup inventory state
 		int inventorySlotsCount = br.ReadInt32 ();
 		for (int i = 0; i < inventorySlotsCount; i++) {
-			int role = br.ReadInt32 ();
+			int itemType = br.ReadInt32 ();
 			int count = br.ReadInt32 ();
-			int type = br.ReadInt32 ();
+			int slotType = br.ReadInt32 ();
 
 			System_Inventory.singleton.addSlotRaw (
-				(ItemType)role,
-				(SlotType)type,
+				(ItemType)itemType,
+				(SlotType)slotType,
 				count
 			);
 		}
@@ -128,7 +128,7 @@ public class DataSystem : MonoBehaviour {
 			pickupRot.z = br.ReadSingle ();
 			pickupRot.w = br.ReadSingle ();
 
-			int pickupCount2 = br.ReadInt32();
+			int pickupItemCount = br.ReadInt32();
 			int pickupTypeInt = br.ReadInt32 ();
 			ItemType pickupType = (ItemType)pickupTypeInt;
 			bool pickupWasDroppedByPlayer = br.ReadBoolean();
@@ -136,7 +136,7 @@ public class DataSystem : MonoBehaviour {
 			ItemPickup p = ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(
 				pickupType,
 				pickupPos, 
-				pickupCount2, 
+				pickupItemCount, 
 				ItemPickup.getAndIncreaseNetItemCounter(),
 				-1
 			);
@@ -209,15 +209,15 @@ public class DataSystem : MonoBehaviour {
 
 		string sPath = System.IO.Path.Combine (Application.persistentDataPath, saveName);
 
-		System.IO.MemoryStream m_streamWriter = new System.IO.MemoryStream ();
-		System.IO.BinaryWriter bw = new System.IO.BinaryWriter (m_streamWriter);
+		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream ();
+		System.IO.BinaryWriter bw = new System.IO.BinaryWriter (memoryStream);
 
 		//WRITE HERE
 		save (bw);
 
 		//CLOSE AND WRITE OUT
 		System.IO.FileStream file = System.IO.File.Open (sPath, FileMode.Create);
-		m_streamWriter.WriteTo (file);
+		memoryStream.WriteTo (file);
 		file.Close ();
 		bw.Close ();
 
@@ -245,10 +245,10 @@ public class DataSystem : MonoBehaviour {
 		bw.Write (System_Inventory.singleton.slots.Count);
 		for (int i = 0; i < System_Inventory.singleton.slots.Count; i++) {
 			InventorySlot s = System_Inventory.singleton.slots [i];
-			int slotRole = (int)s.type;
+			int itemType = (int)s.type;
 			int slotType = (int)s.slotType;
 
-			bw.Write (slotRole);
+			bw.Write (itemType);
 			bw.Write (s.count);
 			bw.Write (slotType);
 		}

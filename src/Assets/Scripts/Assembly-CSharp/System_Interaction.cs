@@ -89,7 +89,7 @@ public class System_Interaction : ISystem, IActionInputListener
         Interactionable bestInteractionable = null;
 
         float bestDist = 100000;
-        float bestDotProd = 9000;
+        float bestViewAngle = 9000;
 
         for (int i = 0; i < interactions.Count; i++)
         {
@@ -117,23 +117,23 @@ public class System_Interaction : ISystem, IActionInputListener
 
             if(squaredDistance < minInteractionDistSquare)
             {
-                float viewDot = Vector3.Angle(Camera.main.transform.forward, cameraNormal);
+                float viewAngle = Vector3.Angle(Camera.main.transform.forward, cameraNormal);
 
-                if (viewDot > 180.0f)
+                if (viewAngle > 180.0f)
                 {
-                    viewDot -= 360.0f;
+                    viewAngle -= 360.0f;
                 }
 
-                if (viewDot < -180.0f)
+                if (viewAngle < -180.0f)
                 {
-                    viewDot += 360.0f;
+                    viewAngle += 360.0f;
                 }
 
-                viewDot = Mathf.Abs(viewDot);
+                viewAngle = Mathf.Abs(viewAngle);
 
-                if (viewDot > 90) continue;
+                if (viewAngle > 90) continue;
 
-                if (viewDot > bestDotProd) continue;
+                if (viewAngle > bestViewAngle) continue;
 
                 Ray t_ray = new Ray(Camera.main.transform.position, t_target - Camera.main.transform.position);
 
@@ -150,7 +150,7 @@ public class System_Interaction : ISystem, IActionInputListener
 
                 {
                     bestDist = squaredDistance;
-                    bestDotProd = viewDot;
+                    bestViewAngle = viewAngle;
                     bestInteractionable = interaction;
                 }
             }
