@@ -36,7 +36,7 @@ public class AirDropManager : MonoBehaviour
 
 		AirDropPlane planeInstance = GameObject.Instantiate(planePrefab);
 
-		float angleRad = 0.017453292f * (float)(startTime % 360);
+		float angleRad = Mathf.Deg2Rad * (startTime % 360);
 		float dist = 1000f;
 		Vector3 offset = (new Vector3(Mathf.Sin(angleRad)*dist, 0, Mathf.Cos(angleRad) * dist));
 		Vector3 pos = target + offset;

@@ -110,8 +110,6 @@ public class System_Inventory : ISystem
 
         if (withExecute)
         {
-            var s1 = slot1.slotType;
-            var s2 = slot2.slotType;
             var i1 = slot1.type;
             var i2 = slot2.type;
             var c1 = slot1.count;

@@ -915,8 +915,8 @@ public class BuildSystem : MonoBehaviour {
             preferredRotIndex = 0;
         }
 
-        float buildSlot = PlayerCharacter.Singleton.transform.position.y;
-        int snapY = (int)Mathf.Floor((buildSlot + 0.5f) / (2 * BUILD_SCALE));
+        float playerY = PlayerCharacter.Singleton.transform.position.y;
+        int snapY = (int)Mathf.Floor((playerY + 0.5f) / (GRID_Y * BUILD_SCALE));
         placingPlane.transform.position = new Vector3(placingPlane.transform.position.x, snapY * GRID_Y * BUILD_SCALE, placingPlane.transform.position.z);
         placingPlaneTop.transform.position = new Vector3(placingPlane.transform.position.x, (snapY + 1) * GRID_Y * BUILD_SCALE, placingPlaneTop.transform.position.z);
         Ray r;

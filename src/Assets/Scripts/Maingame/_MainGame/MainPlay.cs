@@ -40,24 +40,22 @@ public class MainPlay : MonoBehaviour {
                     if (AirDropSpawnAreaManager.singleton == null) {
                         return;
                     }
-                    int caped = FlagOneTimeCapture.getTriggeredCount();
-                    if (caped < AirDropSpawnAreaManager.singleton.spawnAreas.Length) {
-                        BoxCollider b = AirDropSpawnAreaManager.singleton.spawnAreas[caped];
+                    int captured = FlagOneTimeCapture.getTriggeredCount();
+                    if (captured < AirDropSpawnAreaManager.singleton.spawnAreas.Length) {
+                        BoxCollider b = AirDropSpawnAreaManager.singleton.spawnAreas[captured];
                         float newX = UnityEngine.Random.Range(b.bounds.min.x, b.bounds.max.x);
                         float newZ = UnityEngine.Random.Range(b.bounds.min.z, b.bounds.max.z);
-                        Vector3 tmpPos = new Vector3(newX, 0, newZ);
-                        pos = tmpPos;
+                        pos = new Vector3(newX, 0, newZ);
                     }
                 }
             }
             if (Scene_Play.requestedMapName == "Ugandan") {
-                int caped = 0;
-                if (AirDropSpawnAreaManager.singleton != null && caped < AirDropSpawnAreaManager.singleton.spawnAreas.Length) {
-                    BoxCollider b = AirDropSpawnAreaManager.singleton.spawnAreas[caped];
+                int captured = 0;
+                if (AirDropSpawnAreaManager.singleton != null && captured < AirDropSpawnAreaManager.singleton.spawnAreas.Length) {
+                    BoxCollider b = AirDropSpawnAreaManager.singleton.spawnAreas[captured];
                     float newX = UnityEngine.Random.Range(b.bounds.min.x, b.bounds.max.x);
                     float newZ = UnityEngine.Random.Range(b.bounds.min.z, b.bounds.max.z);
-                    Vector3 tmpPos = new Vector3(newX, 0, newZ);
-                    pos = tmpPos;
+                    pos = new Vector3(newX, 0, newZ);
                 }
                 
             }
