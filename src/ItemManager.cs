@@ -81,8 +81,7 @@ public class ItemManager : MonoBehaviour
             return null;
         }
 
-        ItemPickup i = UnityEngine.Object.Instantiate(p);
-        return i;
+        return UnityEngine.Object.Instantiate(p);
     }
 
     public ItemPickup instantiateItemPickupAndSetupPhysics(ItemType t, Vector3 p, int itemCount, int netItemIndex, float removeTime=-1.0f)

@@ -39,7 +39,7 @@ public class UI_ItemBoxDropdownMenu : MonoBehaviour
         IsShowing = false;
     }
 
-    public void AddItem(string title, UI_ItemBox ListenerCSItem, string actionName)
+    public void AddItem(string title, UI_ItemBox itemBox, string actionName)
     {
         if (!IsShowing)
         {
@@ -49,7 +49,7 @@ public class UI_ItemBoxDropdownMenu : MonoBehaviour
         csItemMenu.transform.SetParent(this.transform);
         csItemMenu.gameObject.transform.localScale = new Vector3(1, 1, 1);
         csItemMenu.gameObject.SetActive(true);
-        csItemMenu.AttachedCSItem = ListenerCSItem;
+        csItemMenu.AttachedCSItem = itemBox;
         csItemMenu.Title.text = title.ToUpper();
         csItemMenu.actionName = actionName;
         CachedItems.Add(csItemMenu);

@@ -22,8 +22,7 @@ public class System_Items : ISystem
 
 	private void SetItemDesc(ItemType itemType, ItemInfo desc)
 	{
-		ItemInfo[] itemInfos = System_Items.ItemInfos;
-		itemInfos[(int)itemType] = desc;
+		System_Items.ItemInfos[(int)itemType] = desc;
 	}
 
 	public override void Load()
