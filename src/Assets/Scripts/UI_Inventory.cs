@@ -329,33 +329,33 @@ public class UI_Inventory : MonoBehaviour, IListener_Inventory
 
         int slotsFound = 0;
 
-        int i2 = -1;
-        for (int skipped = 0; skipped < slotPos && i2 + 1 < System_Inventory.singleton.slots.Count; i2++)
+        int slotIdx = -1;
+        for (int skipped = 0; skipped < slotPos && slotIdx + 1 < System_Inventory.singleton.slots.Count; slotIdx++)
         {
-            if (System_Inventory.singleton.slots[i2 + 1].slotType == SlotType.Backpack)
+            if (System_Inventory.singleton.slots[slotIdx + 1].slotType == SlotType.Backpack)
                 skipped++; // the backpack slots of the pages before
         }
         int slotNum = slotPos;
-        InventorySlot slot2;
+        InventorySlot nextSlot;
         for (int i = 0; i < itemsPerPage; i++)
         {
             while (true)
             {
-                slot2 = null;
-                i2++;
-                if (i2 >= System_Inventory.singleton.slots.Count || slotNum >= maxSlots)
+                nextSlot = null;
+                slotIdx++;
+                if (slotIdx >= System_Inventory.singleton.slots.Count || slotNum >= maxSlots)
                     break;
 
-                slot2 = System_Inventory.singleton.slots[i2];
-                if (slot2 != null && slot2.slotType == SlotType.Backpack)
+                nextSlot = System_Inventory.singleton.slots[slotIdx];
+                if (nextSlot != null && nextSlot.slotType == SlotType.Backpack)
                 {
                     UI_ItemBox box = ((GameObject)Instantiate(prefab_ItemBox)).GetComponent<UI_ItemBox>();
                     box.gameObject.SetActive(true);
 
                     box.transform.SetParent(content.transform);
                     box.transform.localScale = Vector3.one * 0.97f;
-                    box.inventorySlot = slot2;
-                    box.itemType = slot2.type;
+                    box.inventorySlot = nextSlot;
+                    box.itemType = nextSlot.type;
                     box.slotType = SlotType.Backpack;
                     box.type = UI_ItemBoxType.Inventory;
                     box.originalColor = Color.white;
