@@ -110,14 +110,14 @@ public class System_Interaction : ISystem, IActionInputListener
             
             Vector3 t_target = interaction.GetInteractionablePosition(); //~chest
 
-            Vector3 cameraNormal = (-Camera.main.transform.position) + t_target; // from player camera to object
-            Vector3 playerNormal = (-PlayerCharacter.Singleton.transform.position) + t_target; // vec from player body to item
+            Vector3 cameraToTarget = (-Camera.main.transform.position) + t_target; // from player camera to object
+            Vector3 playerToTarget = (-PlayerCharacter.Singleton.transform.position) + t_target; // vec from player body to item
 
-            float squaredDistance = playerNormal.sqrMagnitude;
+            float squaredDistance = playerToTarget.sqrMagnitude;
 
             if(squaredDistance < minInteractionDistSquare)
             {
-                float viewAngle = Vector3.Angle(Camera.main.transform.forward, cameraNormal);
+                float viewAngle = Vector3.Angle(Camera.main.transform.forward, cameraToTarget);
 
                 if (viewAngle > 180.0f)
                 {
@@ -138,7 +138,7 @@ public class System_Interaction : ISystem, IActionInputListener
                 Ray t_ray = new Ray(Camera.main.transform.position, t_target - Camera.main.transform.position);
 
                 RaycastHit t_hit;
-                Physics.Raycast(t_ray, out t_hit, cameraNormal.magnitude, 1);
+                Physics.Raycast(t_ray, out t_hit, cameraToTarget.magnitude, 1);
 
                 if(t_hit.collider != null)
                 {

@@ -452,10 +452,10 @@ public class BuildSystem : MonoBehaviour {
             return;
         }
         for (int i = 0; i < build.Count; i++) {
-            Buildable go = build[i];
-            int x = go.gridX;
-            int y = go.gridY;
-            int z = go.gridZ;
+            Buildable b = build[i];
+            int x = b.gridX;
+            int y = b.gridY;
+            int z = b.gridZ;
 
             if (x < minX) minX = x;
             if (x > maxX) maxX = x;
