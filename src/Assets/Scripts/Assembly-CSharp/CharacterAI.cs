@@ -423,13 +423,13 @@ public class CharacterAI : MonoBehaviour
 		}
 		ItemManager.Singleton.instantiateItemPickupAndSetupPhysics(this.ch.getCurWeaponItemType(), this.ch.getEyes(), this.ch.getCurWewaponMaxClipCount(), ItemPickup.getAndIncreaseNetItemCounter(), removeTime);
 		this.ch.immediatelyRemoveNextOrCurWeapon();
-		CharacterAnimator component = base.GetComponent<CharacterAnimator>();
-		if (component != null && component.curHelmet != null)
+		CharacterAnimator animator = base.GetComponent<CharacterAnimator>();
+		if (animator != null && animator.curHelmet != null)
 		{
-			ItemPickup component2 = component.curHelmet.GetComponent<ItemPickup>();
-			if (component2 != null)
+			ItemPickup helmetPickup = animator.curHelmet.GetComponent<ItemPickup>();
+			if (helmetPickup != null)
 			{
-				component2.enabled = true;
+				helmetPickup.enabled = true;
 			}
 		}
 		if (!WeaponManager.Singleton.isOnlyBazookaGame() || this.isQueen())
@@ -784,8 +784,8 @@ public class CharacterAI : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 a = base.transform.position - Camera.main.transform.position;
-		float sqrMagnitude = a.sqrMagnitude;
+		Vector3 fromCamera = base.transform.position - Camera.main.transform.position;
+		float sqrMagnitude = fromCamera.sqrMagnitude;
 		if (sqrMagnitude < 2500f)
 		{
 		}
@@ -1002,8 +1002,8 @@ public class CharacterAI : MonoBehaviour
 		this.ci.bAim = true;
 		float aimError = this.aimTowards(this.lastSeenEnemyPos, this.aimAngleChangeSpeed);
 		this.target_dummy.transform.position = this.lastSeenEnemyPos;
-		Vector3 a = this.ch.getEyes() - this.lastSeenEnemyPos;
-		this.lastDistToEnemy = a.magnitude;
+		Vector3 fromEnemy = this.ch.getEyes() - this.lastSeenEnemyPos;
+		this.lastDistToEnemy = fromEnemy.magnitude;
 		if (aimError < 25f || this.lastDistToEnemy < 2f)
 		{
 			if (this.timeSinceSeenEnemy < this.howLongShootAfterSeen)
@@ -1012,7 +1012,7 @@ public class CharacterAI : MonoBehaviour
 				{
 					this.ci.bAttack = true;
 				}
-				else if (a.magnitude < 5f)
+				else if (fromEnemy.magnitude < 5f)
 				{
 					this.ci.bAttack = true;
 				}
@@ -1028,14 +1028,14 @@ public class CharacterAI : MonoBehaviour
 	{
 		float fleeDist = 5f;
 		this.agent.stoppingDistance = 2f;
-		Vector3 a = base.transform.position - this.lastSeenEnemyPos;
-		a.y = 0f;
-		a.Normalize();
-		if (a.sqrMagnitude < 0.1f)
+		Vector3 fleeDir = base.transform.position - this.lastSeenEnemyPos;
+		fleeDir.y = 0f;
+		fleeDir.Normalize();
+		if (fleeDir.sqrMagnitude < 0.1f)
 		{
-			a = -base.transform.forward;
+			fleeDir = -base.transform.forward;
 		}
-		this.agent.SetDestination(base.transform.position + a * fleeDist);
+		this.agent.SetDestination(base.transform.position + fleeDir * fleeDist);
 	}
 
 	private void moveTowardsEnemy()
@@ -1068,16 +1068,16 @@ public class CharacterAI : MonoBehaviour
 	private void InstantlyTurn(Vector3 destination)
 	{
 		float d = 2f;
-		Vector3 a = destination - this.agent.transform.position;
-		a.y = 0f;
-		if (Mathf.Abs(a.x) < 0.01f)
+		Vector3 toDestination = destination - this.agent.transform.position;
+		toDestination.y = 0f;
+		if (Mathf.Abs(toDestination.x) < 0.01f)
 		{
-			if (Mathf.Abs(a.z) < 0.01f)
+			if (Mathf.Abs(toDestination.z) < 0.01f)
 			{
 				return;
 			}
 		}
-		Vector3 vector = a.normalized;
+		Vector3 vector = toDestination.normalized;
 		Quaternion to = Quaternion.LookRotation(vector);
 		this.agent.transform.rotation = Quaternion.Slerp(this.agent.transform.rotation, to, Time.deltaTime * d);
 	}
@@ -1090,12 +1090,12 @@ public class CharacterAI : MonoBehaviour
 		}
 		if (this.myLeader != null)
 		{
-			Vector3 a = this.myLeader.transform.position - base.transform.position;
-			float sqrMagnitude = a.sqrMagnitude;
+			Vector3 toLeader = this.myLeader.transform.position - base.transform.position;
+			float sqrMagnitude = toLeader.sqrMagnitude;
 			if (sqrMagnitude > 400f)
 			{
-				Vector3 a2 = this.myLeader.transform.position - this.lastSeenEnemyPos;
-				float sqrMagnitude2 = a2.sqrMagnitude;
+				Vector3 leaderToEnemy = this.myLeader.transform.position - this.lastSeenEnemyPos;
+				float sqrMagnitude2 = leaderToEnemy.sqrMagnitude;
 				if (sqrMagnitude2 > 400f)
 				{
 					return false;
@@ -1113,9 +1113,9 @@ public class CharacterAI : MonoBehaviour
 			return false;
 		}
 		float rSQ = r * r;
-		Vector3 a = this.target.transform.position - base.transform.position;
-		a.y *= 0.125f;
-		return rSQ < a.sqrMagnitude;
+		Vector3 toTarget = this.target.transform.position - base.transform.position;
+		toTarget.y *= 0.125f;
+		return rSQ < toTarget.sqrMagnitude;
 	}
 
 	private float getSmoothScale(float delta)
@@ -1351,20 +1351,20 @@ public class CharacterAI : MonoBehaviour
 	private void updateLook()
 	{
 		float closestDist = AutoCameraUpdater.zFarReadOnly;
-		Character character = null;
+		Character closest = null;
 		for (int i = 0; i < Character.chars.Count; i++)
 		{
-			Character character2 = Character.chars[i];
-			if (this.shouldAttackOther(character2))
+			Character other = Character.chars[i];
+			if (this.shouldAttackOther(other))
 			{
-				if (character2.isAlive())
+				if (other.isAlive())
 				{
-					if (this.canSee(character2))
+					if (this.canSee(other))
 					{
 						if (this.lastSeeDist < closestDist)
 						{
 							closestDist = this.lastSeeDist;
-							character = character2;
+							closest = other;
 						}
 					}
 				}
@@ -1374,14 +1374,14 @@ public class CharacterAI : MonoBehaviour
 		{
 			if (closestDist > 20f)
 			{
-				character = null;
+				closest = null;
 			}
 		}
-		if (character != null)
+		if (closest != null)
 		{
-			this.enemy = character;
+			this.enemy = closest;
 			this.timeSinceSeenEnemy = 0f;
-			this.lastSeenEnemyPos = character.getEyes();
+			this.lastSeenEnemyPos = closest.getEyes();
 		}
 		else
 		{
